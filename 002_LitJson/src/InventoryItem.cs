@@ -1,0 +1,49 @@
+using System;
+using UnityEngine;
+
+public class InventoryItem : MonoBehaviour
+{
+    public String[] canCombineWithArr;
+	public String[] combinedItemArr;
+
+	public InventoryItem()
+	{
+	}
+
+	/// <summary>
+	/// True when at least one combine entry is non-empty; a null array throws here.
+	/// </summary>
+	public bool HasCanCombine()
+	{
+		String[] str = this.canCombineWithArr;
+		for (int i = 0; i < (int)str.Length; i++)
+		{
+			if (!string.IsNullOrEmpty(str[i]))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Refuses every combine while any scene object is in flight, so the bar is not rebuilt under
+	/// an animation.
+	/// </summary>
+	public bool ItemCanCombineWith(InventoryItem item)
+	{
+		if (SceneObject.AreThereFlyingObjects())
+		{
+			return false;
+		}
+		String[] str = this.canCombineWithArr;
+		for (int i = 0; i < (int)str.Length; i++)
+		{
+			if (str[i] == item.name)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+}
