@@ -24,7 +24,7 @@ public class Chapter4
         // Only inventory additions are handled; every other message is ignored.
         switch (message)
         {
-            case Chapter.Message.ADD_ITEM_TO_INVENTORY:
+            case Chapter.Message.AddedToInventory:
                 {
                     OnAddedToInventory((string)param);
                     break;

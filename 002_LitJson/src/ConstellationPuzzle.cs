@@ -119,7 +119,7 @@ public class ConstellationPuzzle : SceneRoot {
 
     public override void OnSceneFadeInComplete() {
         base.OnSceneFadeInComplete();
-        PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookEntry.Entry33Gideon);
+        PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterThree.Entry.EnterDoor);
 
         if (!this.puzzleCompleted) {
             // The crank gesture is shown only once the dials are solved and the crank is in place.

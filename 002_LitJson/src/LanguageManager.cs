@@ -155,7 +155,7 @@ public class LanguageManager : MonoBehaviour
 			{
 				// English outside the main menu hides these materials fully instead of loading
 				// art.
-				if(currentLanguage == SystemLanguage.English && SceneManager.Instance.currentScene != SceneTypes.MainMenu)
+				if(currentLanguage == SystemLanguage.English && SceneManager.Instance.currentScene != Scene.MainMenu)
 				{
 					// don't make it transparent on the Main menu.
 					(oneMaterial as Material).color = new Color(0,0,0,0);

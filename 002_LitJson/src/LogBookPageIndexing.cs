@@ -223,7 +223,7 @@ public class LogBookPageIndexing
             return characterPageNumbers;
         }
 
-        if (tab == PersistentLogBook.Tab.Entries)
+        if (tab == PersistentLogBook.Tab.Entry)
         {
             return entryPageNumbers;
         }

@@ -121,4 +121,7 @@ public enum Scene {
     city_ConceptBook,
     city_ToolPuzzle,
     city_NestGame,
+
+    None = -1,
+    BOOT = -2,
 }

@@ -274,7 +274,7 @@ public class beach_Elevator_Knobs : VignetteRoot
         sliderControl.Initialize();
         sliderControl.setToPosition(currentSliderDivision);
 
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.Entries.Radio_Beach_Emergency_Elevator);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterTwo.Entry.LookAtElevatorControls);
 		GestureStacker.Transition(GestureType.Beach_Elevator_Dial);
     }
 

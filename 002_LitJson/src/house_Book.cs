@@ -369,7 +369,7 @@ public class house_Book : VignetteRoot {
             {
                 pestleMagnifier.Init(movablePestle, mortarAreaCollider, false);
             } else {
-                pestleMagnifier.Init(movablePestle, null, false);
+                pestleMagnifier.Init(movablePestle, (GameObject)null, false);
             }
         }
     }

@@ -99,7 +99,7 @@ public class sub_EngineRoom : SceneRoot
         if (Chapter1.CurrentState == Chapter1.Chapter1State.PIRATE_ATTACK && !SceneState.hasKey(PIRATE_ATTACK_VIDEO_PLAYED))
         {
 
-            PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.EntryTab.SubPiratesTakeBioCoil);
+            PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.ArriveInEngineRoom);
             SceneState.AddObject(PIRATE_ATTACK_VIDEO_PLAYED, "y");
             // The voice line waits for OnSceneFadeInComplete so it plays after the fade instead of
             // under the video.
@@ -192,8 +192,8 @@ public class sub_EngineRoom : SceneRoot
                 if (StateManager.Instance.GetScene(Scene.sub_engine_minigame.ToString()).hasKey(COMPLETED_KEY))
                 {
                     Debug.Log("Sub Mini Game complete");
-                    PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives, (int)LogBookManager.ObjectiveTab.Intro_six);
-                    PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.EntryTab.SubEngineRestored);
+                    PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives, (int)LogBookUnlocks.ChapterOne.Objective.CrossOutEngine);
+                    PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.FinishEngine);
                     if (EngineDamaged != null)
                     {
                         Destroy(EngineDamaged);
@@ -251,7 +251,7 @@ public class sub_EngineRoom : SceneRoot
             Chapter1.CurrentState = Chapter1.Chapter1State.ELECTRICAL_STORM_FISH;
             InventoryManager.Instance.OnAddItem("in_fusepurple", false);
             InventoryManager.Instance.OnAddItem("in_fusered", false);
-            PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.EntryTab.SubFuses);
+            PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.GetFuses);
             boxState = BoxState.DROPPED;
             Serialize();
             UpdateDisplay();

@@ -61,7 +61,7 @@ public class sub_Fish : MonoBehaviour
     {
         if (item == BottleToCollect)
         {
-            PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.EntryTab.SubMessageInBottle);
+            PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.MessageInABottle);
             BottleMessage.SetActiveRecursively(true);
             bottleBackground.SetActiveRecursively(true);
             bottleState = Bottle_State.Collected;

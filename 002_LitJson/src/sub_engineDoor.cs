@@ -34,7 +34,7 @@ public class sub_engineDoor : SceneRoot
     {
         base.OnSceneLoaded();
 
-        if (Chapter1.CurrentState == Chapter1.State.Harbor)
+        if (Chapter1.CurrentState == Chapter1.Chapter1State.IN_PORT)
         {
             harberAmbience.Play();
         }

@@ -224,7 +224,7 @@ public class sub_radio : VignetteRoot {
 		powerCord.SetActive(true);
         Destroy(powerCordText);
 		AudioSource.PlayClipAtPoint(installWire, Vector3.zero);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)PersistentLogBook.Objectives.RadioInstallWire);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)LogBookUnlocks.ChapterOne.Objective.CrossOutRadioCord);
 		// Checked before Save so the completion dialog shows the moment the last part goes in.
 		if (IsAssemblyCompleted()){
 			OnCompleteAssembly();
@@ -239,7 +239,7 @@ public class sub_radio : VignetteRoot {
 		antenna.SetActive(true);
         Destroy(antennaText);
 		AudioSource.PlayClipAtPoint(installAntenna, Vector3.zero);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)PersistentLogBook.Objectives.RadioInstallAntenna);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)LogBookUnlocks.ChapterOne.Objective.CrossOutRadioAntenna);
 		if (IsAssemblyCompleted()){
 			OnCompleteAssembly();
 		}
@@ -254,7 +254,7 @@ public class sub_radio : VignetteRoot {
 		knob.SetActive (true);
         Destroy(knobText);
 		AudioSource.PlayClipAtPoint(installKnob, Vector3.zero);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)PersistentLogBook.Objectives.RadioInstallKnob);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)LogBookUnlocks.ChapterOne.Objective.CrossOutRadioDial);
 		if (IsAssemblyCompleted()){
 			OnCompleteAssembly();
 		}
@@ -410,10 +410,10 @@ public class sub_radio : VignetteRoot {
 		GUIController.Instance.IsActive = false;
 		// Unlocks happen 3 seconds before the 8 second dialog ends, with GUI input off meanwhile.
 		yield return new WaitForSeconds(FOUND_STATION_TEXT_DELAY - 3);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)PersistentLogBook.Objectives.RadioMissionCoordinates);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.Entries.Radio_Installed);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.Entries.Radio_Power_On);
-		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)PersistentLogBook.Entries.Radio_Track_Down_Signal);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Objectives,(int)LogBookUnlocks.ChapterOne.Objective.CrossOutRadio);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.FinishRadio1);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.FinishRadio2);
+		PersistentLogBook.Instance.Unlock(PersistentLogBook.Tab.Entry, (int)LogBookUnlocks.ChapterOne.Entry.FinishRadio3);
 		GUIController.Instance.IsActive = true;
 		Complete();
 		ParentScene.SendMessage("OnRadioFixed");
