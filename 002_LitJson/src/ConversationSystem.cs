@@ -205,6 +205,7 @@ public class ConversationSystem : MonoBehaviour {
             {
                 Debug.Log("Completed all statements for the current conversation");
                 allStatementsShown = true;
+                ourSceneState.AddObject(ALL_STATEMENTS_SHOWN, "t");
                 int totalTimesCompleted = AchievementSystem.Instance.achievementSystemState.getValueAsInt(ALL_STATEMENTS_SHOWN, 0) + 1;
                 Debug.Log("numConversationsCompleted = " + totalTimesCompleted);
                 AchievementSystem.Instance.achievementSystemState.AddObject(ALL_STATEMENTS_SHOWN, totalTimesCompleted.ToString());

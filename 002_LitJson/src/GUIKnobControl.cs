@@ -300,8 +300,6 @@ public class GUIKnobControl : MonoBehaviour
 			} else {
 				currentAngle = Mathf.LerpAngle(currentAngle,targetAngleInNormalSpace,animationSpeed*Time.deltaTime);
 			}
-			// setToAngle stops the coroutine named "_animateToPosition"; the loop goes on only if
-			// that call does not stop the coroutine that made it.
 			setToAngle(currentAngle);
 			yield return null;
 		}
@@ -429,7 +427,6 @@ public class GUIKnobControl : MonoBehaviour
 	/// A <see cref="System.Single"/>
 	/// </param>
 	private void setToAngle(float angle) {
-		StopCoroutine("_animateToPosition");
 		// Adds the move to the change reported with the next event.
 		deltaDegreeSinceLastSend += forceAngleToNeg180To180(currentAngle - angle);
 		currentAngle = angle;
@@ -446,6 +443,7 @@ public class GUIKnobControl : MonoBehaviour
 	/// A <see cref="System.Single"/>
 	/// </param>
 	public void setToFrac (float frac) {
+		StopCoroutine("_animateToPosition");
 		setToAngle(getAngleForFrac(frac));
 	}
 	
@@ -520,6 +518,7 @@ public class GUIKnobControl : MonoBehaviour
 	/// A <see cref="System.Int32"/>
 	/// </param>
 	public void setToDivision(int division) {
+		StopCoroutine("_animateToPosition");
 		setToAngle(getAngleForDivision(division));
 	}
 	

@@ -133,7 +133,7 @@ public class city_Monkey : VignetteRoot
 		
 		updateDisplay();
 		
-		MiniGame.Start(SceneManager.Instance.currentScene.ToString());
+		MiniGame.Start(vignetteName);
 		if(CheatSystem.Instance.AutoCompletePuzzles)
 		{
 			MiniGame.Complete(vignetteName);

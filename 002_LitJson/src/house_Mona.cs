@@ -122,9 +122,9 @@ public class house_Mona : SceneRoot
 		
 		selectedIndexs = GetSelectedGroups(loadType);
 		for (int i = 0; i < selectedIndexs.Length; i++) {
-			// Per-group trim flags are read under GROUPS_KEY plus the group index, but Save writes
-			// them under GROUP_STATES_KEY plus the index.
-			string key = GROUPS_KEY + selectedIndexs[i];
+			// Per-group trim flags are read under GROUP_STATES_KEY plus the group index, as Save
+			// writes them.
+			string key = GROUP_STATES_KEY + selectedIndexs[i];
 			string flags = null;
 			if (SceneState.hasKey(key))
 			{

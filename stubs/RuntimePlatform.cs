@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.RuntimePlatform (engine): the platform the player runs on (Unity 4 values).
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		WindowsEditor = 7,
+		IPhonePlayer = 8,
+		Android = 11
+	}
+}
