@@ -611,7 +611,7 @@ public class LORVOZALibAndroidAdapter : LORVOZALibInterface
 	
 	public String getOurPackageName()
 	{
-		return integrationClass.CallStatic<string>( "isGooggetOurPackageNamelePlayApp" );
+		return integrationClass.CallStatic<string>( "getOurPackageName" );
 	}
 
 	public int getOurBundleVersionCode()

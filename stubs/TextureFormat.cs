@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.TextureFormat (engine): pixel formats of a texture.
+namespace UnityEngine
+{
+	public enum TextureFormat
+	{
+		RGB24 = 3,
+		ARGB32 = 5
+	}
+}
