@@ -9,7 +9,9 @@ public static class BootScene
 {
 	public static GameObject Build()
 	{
-		GameObject root = GameObject.CreateAsset("PersistentObjects");
+		// Built inactive, so every Awake runs once the scene is whole, as on a scene load.
+		GameObject root = new GameObject("PersistentObjects");
+		root.SetActive(false);
 		Bootloader bootloader = root.AddComponent<Bootloader>();
 
 		GameObject mainCamera = Child(root, "MainCamera");
@@ -37,9 +39,8 @@ public static class BootScene
 		bootloader.AchievementSystem = Child(root, "AchievementSystem");
 		bootloader.AchievementSystem.AddComponent<AchievementSystem>();
 
-		GameObject scene = (GameObject)Object.Instantiate(root);
-		scene.name = root.name;
-		return scene;
+		root.SetActive(true);
+		return root;
 	}
 
 	static GameObject Child(GameObject parent, string name)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -16,9 +17,9 @@ public static class Program
 
 		Console.WriteLine();
 		Console.WriteLine("Launch number: " + PlayerPrefs.GetInt("LAUNCH_NUMBER"));
-		foreach (Device.Call call in Device.Calls)
+		foreach (string method in Device.Calls.Select(call => call.ClassName + "." + call.Method).Distinct())
 		{
-			Console.WriteLine("Device call: " + call);
+			Console.WriteLine("Device asked: " + method + " x" + Device.Calls.Count(call => call.ClassName + "." + call.Method == method));
 		}
 		Console.WriteLine("Scenes asked for: " + string.Join(", ", Engine.LoadedScenes));
 		Console.WriteLine(reachedMenu ? "The boot reached the main menu." : "The boot did not reach the main menu.");
