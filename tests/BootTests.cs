@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -28,9 +30,19 @@ public class BootTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("LAUNCH_NUMBER"));
 	}
 
-	[Fact]
-	public void AnotherStoresBootHandsTheDownloaderTheUnpaidFileUrlAndSetsTheFallbackLocation()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void AnotherStoresBootHandsTheDownloaderTheUnpaidFileUrlAndSetsTheFileLocation(bool downloaderKnowsTheFile)
 	{
+		string storage = Path.Combine(Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N"));
+		string mainFile = storage + "/Android/obb/" + Device.PackageName + "/main.7." + Device.PackageName + ".obb";
+		if (downloaderKnowsTheFile)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(mainFile));
+			File.WriteAllText(mainFile, "");
+		}
+		Device.Answers["getExternalStorageDirectory"] = storage;
 		Device.Answers["isGooglePlayApp"] = false;
 		Device.Answers["getOurDownloadBaseURL"] = "http://downloads.invalid/";
 		Device.Answers["getOurBundleVersionCode"] = 7;
@@ -41,8 +53,13 @@ public class BootTests : GameTest
 		Device.Call download = Device.Calls.Single(call => call.Method == "setToDownloadURL");
 		Assert.Equal("http://downloads.invalid/AmazonFree.main.7.obb", download.Args[0]);
 		Assert.Equal(1234L, download.Args[1]);
+		string fallback = storage + "/Android/obb/" + LORVOZALib.getPlatformString() + "/main.7." + LORVOZALib.getPlatformString() + ".obb";
 		Device.Call location = Device.Calls.Single(call => call.Method == "setObbFileLocation");
-		Assert.EndsWith("/Android/obb/" + LORVOZALib.getPlatformString() + "/main.7." + LORVOZALib.getPlatformString() + ".obb", (string)location.Args[0]);
+		Assert.Equal(downloaderKnowsTheFile ? mainFile : fallback, location.Args[0]);
 		Assert.False(Asked("FetchOBB"));
+		if (downloaderKnowsTheFile)
+		{
+			Directory.Delete(storage, true);
+		}
 	}
 }
