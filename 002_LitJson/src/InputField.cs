@@ -13,6 +13,7 @@ public class InputField : MonoBehaviour
 	public TextProcessor textProcessor;
 
 	private bool isEditing;
+	private TouchScreenKeyboard keyboard;
 
 	void Awake()
 	{
@@ -33,7 +34,22 @@ public class InputField : MonoBehaviour
 		if (!isEditing)
 		{
 			isEditing = true;
+			keyboard = TouchScreenKeyboard.Open(actualString);
 			SendMessageUpwards("OnInputFieldStarted", this, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	void Update()
+	{
+		if (keyboard == null)
+		{
+			return;
+		}
+		ApplyTypedText(keyboard.text);
+		if (keyboard.done || !keyboard.active)
+		{
+			keyboard = null;
+			FinishEditing();
 		}
 	}
 
