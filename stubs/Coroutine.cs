@@ -66,6 +66,14 @@ namespace UnityEngine
 			{
 				finished = true;
 				Engine.coroutines.Remove(this);
+				// Those waiting for this one go on at once, as in the engine.
+				foreach (Coroutine c in Engine.coroutines.ToArray())
+				{
+					if (!c.Over && ReferenceEquals(c.waitingFor, this))
+					{
+						c.Step();
+					}
+				}
 				return;
 			}
 			waitingFor = routine.Current;

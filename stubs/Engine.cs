@@ -33,12 +33,6 @@ namespace UnityEngine
 
 		public static event Action Resetting;
 
-		// The live game objects in the scene (not templates).
-		internal static IEnumerable<GameObject> AllObjects
-		{
-			get { return objects.Where(go => !go.transform.root.gameObject.isAsset).ToArray(); }
-		}
-
 		// Back to a clean engine: no objects, time 0 (timeScale 1), empty records, no scenes or timers, default settings.
 		public static void Reset()
 		{
@@ -158,6 +152,16 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action build)
 		{
 			scenes[name] = build;
+		}
+
+		// Removes that very item (a destroyed object equals every other destroyed one).
+		internal static void Forget<T>(List<T> list, T item) where T : class
+		{
+			int i = list.FindIndex(x => ReferenceEquals(x, item));
+			if (i >= 0)
+			{
+				list.RemoveAt(i);
+			}
 		}
 
 		internal static void QueueDestroy(Object obj)

@@ -137,13 +137,13 @@ namespace UnityEngine
 				{
 					mb.Message("OnDestroy");
 				}
-				Engine.behaviours.Remove(mb);
+				Engine.Forget(Engine.behaviours, mb);
 			}
-			c.destroyed = true;
 			if ((object)c.gameObject != null)
 			{
-				c.gameObject.components.Remove(c);
+				Engine.Forget(c.gameObject.components, c);
 			}
+			c.destroyed = true;
 		}
 
 		// The object and all below it: OnDisable, then OnDestroy, then gone (equal to null).
@@ -179,18 +179,18 @@ namespace UnityEngine
 			root.transform.Detach();
 			foreach (GameObject go in tree)
 			{
-				go.destroyed = true;
 				foreach (Component c in go.components)
 				{
-					c.destroyed = true;
 					MonoBehaviour mb = c as MonoBehaviour;
 					if ((object)mb != null)
 					{
 						mb.StopAllCoroutines();
-						Engine.behaviours.Remove(mb);
+						Engine.Forget(Engine.behaviours, mb);
 					}
+					c.destroyed = true;
 				}
-				Engine.objects.Remove(go);
+				Engine.Forget(Engine.objects, go);
+				go.destroyed = true;
 			}
 		}
 
@@ -379,14 +379,14 @@ namespace UnityEngine
 
 		static bool IsSerializableClass(Type t)
 		{
-			return t.IsSerializable && !t.IsGenericType && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
+			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericType && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
 				&& !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly
 				&& !(t.Namespace ?? "").StartsWith("System", StringComparison.Ordinal);
 		}
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			return f.IsPublic && !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && IsSerializableType(f.FieldType, true);
+			return f.IsPublic && !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false) && IsSerializableType(f.FieldType, true);
 		}
 
 		static bool IsSerializableType(Type t, bool collections)

@@ -119,7 +119,7 @@ namespace UnityEngine
 		{
 			if ((object)m_Parent != null)
 			{
-				m_Parent.children.Remove(this);
+				Engine.Forget(m_Parent.children, this);
 				m_Parent = null;
 			}
 		}
