@@ -237,9 +237,8 @@ public class CheatMenuScript : MonoBehaviour
             {
                 currentChapter--;
                 // Jumps to the last page of the previous chapter: twelve states over five buttons
-                // gives 12 / 5 * 5 = 10; an exact multiple such as ten gives 10, a page with no
-                // states.
-                currentFirstState = (cheatChapters[currentChapter].states.Count / buttonGameObjects.Count) * (buttonGameObjects.Count);
+                // gives (12 - 1) / 5 * 5 = 10, ten states give 5.
+                currentFirstState = ((cheatChapters[currentChapter].states.Count - 1) / buttonGameObjects.Count) * (buttonGameObjects.Count);
                 UpdateDisplay();
             }
         }
