@@ -1,0 +1,196 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class Chapter3PuzzleTests : PuzzleTest
+{
+	static readonly string[] Shapes = { "eye", "star", "heart", "moon" };
+
+	/// <summary>
+	/// The door scene: four star shapes of six groups, six wheels with a drag button each, the
+	/// stage and crank clips, the crank slot and the knob. Each stage asks for one wheel only.
+	/// </summary>
+	static ConstellationPuzzle BuildDoor()
+	{
+		ConstellationPuzzle door = Root<ConstellationPuzzle>(Scene.house_Door);
+		GameObject root = door.gameObject;
+		door.correctRotations.AddRange(new[] { "3,0,0,0,0,0", "0,4,0,0,0,0", "0,0,5,0,0,0", "0,0,0,6,0,0" });
+		GameObject spin = Go("WheelsSpin", root);
+		foreach (string shape in Shapes)
+		{
+			GameObject stars = Go(shape + "Stars", root);
+			for (int j = 0; j < 6; j++)
+			{
+				GameObject star = Go("star", Go("group" + j, stars));
+				Go("starOn", star);
+				Go("starOff", star);
+				star.AddComponent<Star>();
+			}
+		}
+		for (int i = 1; i <= 6; i++)
+		{
+			GameObject wheel = Go("Wheel" + i, root, 2 * i - 7, 2);
+			GameObject button = Box("Wheel_btn" + i, spin, 2 * i - 7, -2);
+			foreach (string shape in Shapes)
+			{
+				Go(shape + "Pegs", wheel);
+				Go(shape + "Pegs", button);
+			}
+			button.AddComponent<GUIButton>();
+			button.AddComponent<WheelButton>();
+		}
+		for (int i = 0; i <= 4; i++)
+		{
+			GameObject step = Go("step" + i, root);
+			Add<MeshRenderer>("const_main", step);
+			door.stepAnimations.Add(Anim(step, 0.5f));
+		}
+		Go("moonAniPegs", root);
+		Anim(Box("upper_stone", root, -5, 3), 0.5f, "rockWiggle_ani", "rockFall_ani").gameObject.AddComponent<GUIButton>();
+		Anim(Go("intercom_string", root), 0.5f);
+		Add<MeshRenderer>("bulb", root);
+		Add<MeshRenderer>("ani_crank", root).enabled = false;
+		Go("in_crank", Go("complete_moon", Go("crank", Go("_dynamic", root))));
+		door.knob = Go("knob", root, 5, 3);
+		door.knob.AddComponent<GUIKnobControl>().knob = door.knob;
+		door.openDoor = Box("open_door", root, 0, 3);
+		door.openDoor.AddComponent<GUIButton>();
+		door.navArrow = Go("navArrow", root);
+		Anim(Go("arrow", door.navArrow), 0.5f);
+		return door;
+	}
+
+	/// <summary>Drags a wheel's button round its centre until the wheel shows the given position.</summary>
+	static void TurnWheel(WheelButton wheel, int position)
+	{
+		Vector2 centre = At(wheel.gameObject);
+		double angle = (position - wheel.CurrentRotation) * Math.PI / 4;
+		Drag(centre + new Vector2(20, 0), centre + new Vector2(20 * (float)Math.Cos(angle), 20 * (float)Math.Sin(angle)), 0.1f);
+		Engine.Run(2f);
+	}
+
+	[Fact]
+	public void ConstellationDoorOpensAfterFourStagesTheCrankAndTheKnob()
+	{
+		BootToMenu();
+		ConstellationPuzzle door = null;
+		Load(Scene.house_Door, () => door = BuildDoor());
+		WheelButton[] wheels = Enumerable.Range(1, 6).Select(i => GameObject.Find("Wheel_btn" + i).GetComponent<WheelButton>()).ToArray();
+
+		// A wheel set wrong leaves its stars dark and the stage where it is.
+		TurnWheel(wheels[0], wheels[0].CurrentRotation == 4 ? 5 : 4);
+		Assert.Equal(0, door.currentWheelStep);
+		Assert.False(GameObject.Find("eyeStars/group0/star").transform.Find("starOn").gameObject.activeSelf);
+
+		int[] answers = { 3, 4, 5, 6 };
+		for (int stage = 0; stage < 4; stage++)
+		{
+			if (door.currentWheelStep == stage)
+			{
+				TurnWheel(wheels[stage], answers[stage] - 1);
+			}
+			Assert.Equal(stage + 1, door.currentWheelStep);
+		}
+		Assert.Equal("4", Saved(Scene.house_Door).getValue("CurrentStep"));
+
+		// The knob does nothing until the crank is in its slot.
+		GUIKnobControl knob = door.knob.GetComponent<GUIKnobControl>();
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 90, door.knob));
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 0, door.knob));
+		Engine.Run(1f);
+		Assert.False(door.puzzleCompleted);
+
+		Use("in_crank", door.gameObject, "crank_collider");
+		Assert.Equal("True", Saved(Scene.house_Door).getValue("CrankPlaced"));
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 90, door.knob));
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 0, door.knob));
+		Engine.Run(2f);
+
+		Assert.Equal("True", Saved(Scene.house_Door).getValue("PuzzleCompleted"));
+		Assert.True(Unlocked(AchievementSystem.ACHIEVEMENT_TYPE.STARS_ALIGNED));
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDhouse_Door"));
+		Assert.True(InJournal((int)LogBookUnlocks.ChapterThree.Entry.EnterDoor));
+		Assert.True(door.navArrow.activeSelf);
+		Tap(door.openDoor);
+		Engine.Run(6f);
+		Assert.Equal("house_Atrium", Engine.LoadedScenes.Last());
+	}
+
+	static readonly string[] Glass = { "star", "circle", "pentagon", "square", "triangle", "octagon" };
+
+	/// <summary>
+	/// The window: two rows of seven leaves (counted from the right), three wheels a row whose
+	/// buttons are the wheels themselves, a blank of each shape on the bottom row. The top row is
+	/// left as one turn of its first wheel leaves a solved window.
+	/// </summary>
+	static house_GlassWindow BuildWindow()
+	{
+		house_GlassWindow window = Root<house_GlassWindow>(Scene.house_GlassWindow);
+		window.pieceRoot = Go("pieces", window.gameObject);
+		window.solvedRoot = Go("solved", window.gameObject);
+		window.glassStarPiece = Go("glassStar", window.gameObject);
+		for (int row = 0; row < 2; row++)
+		{
+			GameObject line = Go(row == 0 ? "topRow" : "bottomRow", window.pieceRoot, 0, row == 0 ? 2 : -2);
+			WindowWheel[] wheels = new WindowWheel[3];
+			for (int w = 0; w < 3; w++)
+			{
+				wheels[w] = Touchable<WindowWheel>("circle_collider" + (3 * row + w + 1), line, 2 - 2 * w, 0);
+				wheels[w].gameObject.AddComponent<GUIButton>();
+			}
+			for (int p = 0; p < 7; p++)
+			{
+				bool turned = row == 0 && p < 3;
+				int place = turned && p != 1 ? 2 - p : p;
+				WindowWheelLeaf leaf = p % 2 == 1 ? Add<WindowWheelLeaf>("leaf" + row + p, wheels[p / 2].gameObject) : Add<WindowWheelLeaf>("leaf" + row + p, line, 3 - place, 0);
+				leaf.correctPosition = p;
+				leaf.currentPosition = place;
+				leaf.currentRotation = turned ? 180 : 0;
+				(row == 0 ? window.topLeaves : window.bottomLeaves).Add(leaf);
+				if (row == 1 && p < 6)
+				{
+					BlankPiece blank = Add<BlankPiece>("blank", leaf.gameObject);
+					blank.pieceName = Glass[p];
+					blank.correctPosition = p;
+					blank.gameObject.AddComponent<MeshRenderer>();
+				}
+			}
+			if (row == 0)
+			{
+				wheels[0].currentRotation = 180;
+				wheels[0].transform.eulerAngles = new Vector3(0, 0, 180);
+			}
+		}
+		return window;
+	}
+
+	[Fact]
+	public void GlassWindowKeepsItsPiecesAndWheelTurnsOverARelaunchAndOpensWhenEveryLeafIsInPlace()
+	{
+		BootToMenu();
+		Load(Scene.house_GlassWindow, () => BuildWindow());
+		// A wrong wheel turns its leaves out of place; placing the pieces saves them as they are.
+		Tap(GameObject.Find("circle_collider2"), 1f);
+		foreach (string shape in Glass)
+		{
+			Use("in_glass" + char.ToUpper(shape[0]) + shape.Substring(1), GameObject.Find(Scene.house_GlassWindow.ToString()));
+		}
+		Engine.Run(2f);
+		Assert.Null(GameObject.Find("blank"));
+		Assert.Equal("True", Saved(Scene.house_GlassWindow).getValue("OCTAGON_PLACED"));
+		Assert.Equal("180", Saved(Scene.house_GlassWindow).getValue("WHEEL_ROTATION1"));
+		Assert.False(Saved("CHAPTER3").hasKey("COMPLETED_WINDOW"));
+
+		Relaunch();
+		Load(Scene.house_GlassWindow, () => BuildWindow());
+		Tap(GameObject.Find("circle_collider2"), 1f);
+		Tap(GameObject.Find("circle_collider1"), 1f);
+
+		Assert.Equal("true", Saved("CHAPTER3").getValue("COMPLETED_WINDOW"));
+		Assert.True(Saved(Scene.house_GlassWindow).hasKey(SceneRoot.COMPLETED_KEY));
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDhouse_GlassWindow"));
+		Engine.Run(3f);
+		Assert.Equal("house_Hallway", Engine.LoadedScenes.Last());
+	}
+}
