@@ -193,4 +193,106 @@ public class Chapter3PuzzleTests : PuzzleTest
 		Engine.Run(3f);
 		Assert.Equal("house_Hallway", Engine.LoadedScenes.Last());
 	}
+
+	/// <summary>
+	/// Mona: four display circles, five groups of five hidden items (two shown a group), four dials
+	/// at the bottom and two orbs.
+	/// </summary>
+	static house_Mona BuildMona()
+	{
+		house_Mona mona = Root<house_Mona>(Scene.house_Mona);
+		GameObject root = mona.gameObject;
+		mona.glowMat = Add<MeshRenderer>("glow", root).material;
+		mona.orbsRollIn = Anim(Go("orbs", root), 0.5f);
+		mona.collectibleOrbs = new[] { Add<CollectibleInventoryItem>("orb0", mona.orbsRollIn.gameObject), Add<CollectibleInventoryItem>("orb1", mona.orbsRollIn.gameObject) };
+		mona.circles = new mona_Circle[4];
+		mona.dials = new mona_Dial[4];
+		mona.attentionDirectors = new ParticleSystem[4];
+		for (int i = 0; i < 4; i++)
+		{
+			mona_Circle circle = mona.circles[i] = Add<mona_Circle>("circle" + i, root);
+			circle.cover = Add<mona_Cover>("cover", circle.gameObject);
+			circle.cover.blades = new[] { Anim(Go("blade", circle.cover.gameObject), 0.3f) };
+			circle.icons = Add<mona_ObjectToggler>("icons", circle.gameObject);
+			circle.icons.gameObjects = Enumerable.Range(0, 6).Select(k => Go("icon" + k, circle.icons.gameObject)).ToArray();
+			circle.progressBar = Add<mona_ProgressBar>("bar", circle.gameObject);
+			circle.progressBar.balls = new[] { Go("ball0", circle.progressBar.gameObject), Go("ball1", circle.progressBar.gameObject) };
+			mona.dials[i] = Touchable<mona_Dial>("dial" + i, root, 2 * i - 3, -3.6f);
+			mona.dials[i].correctSection = i + 1;
+			mona.attentionDirectors[i] = Add<ParticleSystem>("attention" + i, root);
+		}
+		mona.groups = new mona_CollectibleGroup[5];
+		for (int g = 0; g < 5; g++)
+		{
+			mona_CollectibleGroup group = mona.groups[g] = Add<mona_CollectibleGroup>("group" + g, root);
+			group.trimSize = 2;
+			group.fadeSound = Sound();
+			group.items = Enumerable.Range(0, 5).Select(k => Touchable<mona_CollectibleObject>("item" + g + k, group.gameObject, 2 * k - 4, 3 - 1.4f * g)).ToArray();
+			foreach (mona_CollectibleObject item in group.items)
+			{
+				item.gameObject.AddComponent<MeshRenderer>();
+			}
+		}
+		return mona;
+	}
+
+	static string GroupFlags(house_Mona mona)
+	{
+		return string.Join(" ", mona.groups.Select(g => g.CreateFlags()).ToArray());
+	}
+
+	/// <summary>Taps the shown items of the group whose items can be picked, then waits out its fade.</summary>
+	static void CollectGroup(house_Mona mona)
+	{
+		mona_CollectibleGroup group = mona.groups.Single(g => g.gameObject.activeInHierarchy && !g.items[0].disabled);
+		foreach (mona_CollectibleObject item in group.items.Where(i => i.gameObject.activeInHierarchy))
+		{
+			Tap(item.gameObject);
+		}
+		Engine.Run(4f);
+	}
+
+	[Fact]
+	public void MonaGroupsComeBackAsTheyWereAfterARelaunchAndTheDialsAndOrbsFinishThePuzzle()
+	{
+		BootToMenu();
+		house_Mona mona = null;
+		Load(Scene.house_Mona, () => mona = BuildMona());
+		// An item of a group that is not being collected yet cannot be picked.
+		mona_CollectibleObject waiting = mona.groups.SelectMany(g => g.items).First(i => i.gameObject.activeInHierarchy && i.disabled);
+		Tap(waiting.gameObject);
+		Assert.False(waiting.IsSelected);
+		CollectGroup(mona);
+		Assert.Equal("GroupTwo", Saved(Scene.house_Mona).getValue("puzzleStateKey"));
+		string groups = GroupFlags(mona);
+
+		Relaunch();
+		Load(Scene.house_Mona, () => mona = BuildMona());
+		Assert.Equal(groups, GroupFlags(mona));
+		for (int g = 1; g < 4; g++)
+		{
+			CollectGroup(mona);
+		}
+		Assert.Equal("RotateDials", Saved(Scene.house_Mona).getValue("puzzleStateKey"));
+		foreach (mona_Dial dial in mona.dials)
+		{
+			for (int turn = 0; turn <= dial.correctSection; turn++)
+			{
+				if (!dial.IsCorrect)
+				{
+					Tap(dial.gameObject);
+				}
+			}
+		}
+		Engine.Run(3f);
+		Assert.Equal("PickUpOrbs", Saved(Scene.house_Mona).getValue("puzzleStateKey"));
+		foreach (CollectibleInventoryItem orb in mona.collectibleOrbs)
+		{
+			mona.SendMessage("OnFlyFinished", orb.gameObject);
+		}
+		Engine.Run(2f);
+		Assert.Equal("t", Saved("CHAPTER3").getValue("COMPLETED_MONA"));
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDhouse_Mona"));
+		Assert.Equal("house_Library", Engine.LoadedScenes.Last());
+	}
 }
