@@ -295,4 +295,69 @@ public class Chapter3PuzzleTests : PuzzleTest
 		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDhouse_Mona"));
 		Assert.Equal("house_Library", Engine.LoadedScenes.Last());
 	}
+
+	/// <summary>The potion book close-up: the fruit area, the fruit in its stages, the mortar, knife, pestle and pours.</summary>
+	static void BuildBook()
+	{
+		house_Book book = Closeup<house_Book>("house_Book");
+		GameObject root = book.gameObject;
+		book.sceneObjectMagnifierPrefab = MagnifierPrefab;
+		book.fruitAreaCollider = Box("fruitArea", root, -4, 0);
+		book.mortarAreaCollider = Box("mortar", root, 0, -2);
+		book.mortarAreaColliderB = Box("mortarB", root, 0, -2);
+		foreach (string part in new[] { "WholeFruit", "CutFruitA", "CutFruitB", "Seeds", "CrushedPowder", "Goo", "Mush", "VialX", "VialXPour", "WaterPour", "MeasuringCup" })
+		{
+			typeof(house_Book).GetField(part).SetValue(book, Go(part, root));
+		}
+		book.CutFruitC = Touchable<MeshRenderer>("CutFruitC", root, -2, 1).gameObject;
+		book.CutFruitC.AddComponent<GUIButton>();
+		book.PestleBehindBowl = Touchable<GUIButton>("pestleBehindBowl", root, 3, -2).gameObject;
+		book.movablePestle = Add<MeshRenderer>("movablePestle", root, 3, -2).gameObject;
+		book.Knife = Anim(Go("knife", root), 0.5f);
+		book.Pestle = Anim(Go("pestle", root), 0.5f);
+	}
+
+	[Fact]
+	public void PotionBookTakesTheFruitThroughCuttingGrindingBothLiquidsAndStirringIntoTheFlask()
+	{
+		BootToMenu();
+		Engine.RegisterScene("house_Book", BuildBook);
+		Load(Scene.house_Lab, () => Root<SceneRoot>(Scene.house_Lab, Vignette.house_Book), Vignette.house_Book);
+		house_Book book = (house_Book)VignetteRoot.CurrentlyOpen;
+		GameObject mortar = book.mortarAreaCollider;
+		Use("in_berries", book.gameObject);
+		for (int cut = 0; cut < 3; cut++)
+		{
+			Use("in_knife", book.gameObject);
+			Engine.Run(1f);
+		}
+		Drag(At(book.CutFruitC), At(mortar));
+		Assert.Equal("FruitPlacedInMortar", Saved(Scene.house_Lab).getValue("SCENE_STEP"));
+
+		// The pestle let go away from the mortar goes back behind the bowl and grinds nothing.
+		Drag(At(book.PestleBehindBowl), At(book.fruitAreaCollider));
+		Engine.Run(1f);
+		Assert.True(book.PestleBehindBowl.activeSelf);
+		Assert.False(book.movablePestle.activeSelf);
+		Assert.Equal("FruitPlacedInMortar", Saved(Scene.house_Lab).getValue("SCENE_STEP"));
+
+		for (int grind = 0; grind < 3; grind++)
+		{
+			Drag(At(book.PestleBehindBowl), At(mortar));
+			Engine.Run(1f);
+		}
+		Assert.Equal("SeedsGround3", Saved(Scene.house_Lab).getValue("SCENE_STEP"));
+		Use("in_chemicalX", book.gameObject);
+		Use("in_cup_full", book.gameObject);
+		Engine.Run(1f);
+		Drag(At(book.PestleBehindBowl), At(mortar));
+		Engine.Run(1f);
+		Assert.Equal("MixtureStirred", Saved(Scene.house_Lab).getValue("SCENE_STEP"));
+		Use("in_vial_empty", book.gameObject);
+		Engine.Run(1f);
+
+		Assert.True(Saved(Scene.house_Lab).hasKey("house_BookCompleted"));
+		Assert.False(VignetteRoot.IsVignetteOpen);
+		Assert.True(InJournal(40));
+	}
 }

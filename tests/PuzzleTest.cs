@@ -171,6 +171,12 @@ public abstract class PuzzleTest : GameTest
 		Engine.Run(0.3f);
 	}
 
+	/// <summary>The drag-and-drop ring that close-ups and puzzles take scene objects up with.</summary>
+	protected static GameObject MagnifierPrefab
+	{
+		get { return (GameObject)Resources.Load("TestPrefabs/SceneObjectMagnifier"); }
+	}
+
 	/// <summary>An inventory item dropped on something, as the item magnifier reports it.</summary>
 	protected static void Use(string item, GameObject on, string colliderName = null)
 	{
