@@ -360,4 +360,63 @@ public class Chapter3PuzzleTests : PuzzleTest
 		Assert.False(VignetteRoot.IsVignetteOpen);
 		Assert.True(InJournal(40));
 	}
+
+	/// <summary>The lever close-up: a key dial of three places, the lever (pulled down), the key hole, the drain.</summary>
+	static void BuildLever()
+	{
+		house_Lever lever = Closeup<house_Lever>("house_Lever");
+		GameObject root = lever.gameObject;
+		GUITumbler dial = Touchable<GUITumbler>("dial", root, -2, 0);
+		dial.minNumber = 0;
+		dial.maxNumber = 2;
+		dial.currentNumber = 0;
+		dial.rollType = GUITumbler.TumblerRollTypes.BOUND_BOTH_NO_WRAP;
+		lever.dial = dial.gameObject;
+		GUITumbler pull = Touchable<GUITumbler>("leverIdle", root, 2, 0);
+		pull.minNumber = 0;
+		pull.maxNumber = 1;
+		pull.currentNumber = 0;
+		pull.rollType = GUITumbler.TumblerRollTypes.BOUND_BOTH_NO_WRAP;
+		pull.ourScrollDirection = GUITumbler.ScrollDirection.VERTICAL_DOWN_POSITIVE;
+		pull.resetType = GUITumbler.ResetType.RESET_TO_INITIAL;
+		lever.leverIdle = pull.gameObject;
+		lever.leverPulled = Go("leverPulled", root);
+		lever.keyStates = Enumerable.Range(0, 3).Select(i => Go("key" + i, root)).ToArray();
+		lever.lightStates = Enumerable.Range(0, 3).Select(i => Go("light" + i, root)).ToArray();
+		lever.keyHole = Touchable<TextPopupButton>("keyHole", root, -2, -2);
+		lever.drainWater = Add<ImageAnimator>("drain", root);
+		lever.drainWater.gameObject.AddComponent<MeshRenderer>();
+		lever.drainWater.animations = new[] { new ImageAnimator.ImageAnimation { name = "water", frameCount = 18 } };
+	}
+
+	[Fact]
+	public void LeverDrainsTheWaterOnlyWithTheKeyTurnedToTheSecondPlace()
+	{
+		BootToMenu();
+		Engine.RegisterScene("house_Lever", BuildLever);
+		Load(Scene.house_Walkway, () => Root<SceneRoot>(Scene.house_Walkway, Vignette.house_Lever), Vignette.house_Lever);
+		house_Lever lever = (house_Lever)VignetteRoot.CurrentlyOpen;
+		Use("in_walkwayKey", lever.gameObject);
+		Assert.True(lever.keyHole == null);
+		Assert.Equal("0", Saved(Scene.house_Walkway).getValue("KEY_INDEX"));
+
+		// Pulled with the key in the first place, the lever springs back and nothing drains.
+		Vector2 handle = At(lever.leverIdle);
+		Drag(handle, handle - new Vector2(0, 45), 0.1f, 0.4f);
+		Engine.Run(1f);
+		Assert.True(lever.leverIdle.activeSelf);
+		Assert.False(Saved("CHAPTER3").hasKey("WATER_DRAINED"));
+
+		Vector2 dial = At(lever.dial);
+		Drag(dial, dial + new Vector2(0, 45), 0.1f, 0.4f);
+		Assert.Equal("1", Saved(Scene.house_Walkway).getValue("KEY_INDEX"));
+		Assert.True(lever.lightStates[1].activeSelf);
+		Drag(handle, handle - new Vector2(0, 45), 0.1f, 0.4f);
+		Engine.Run(2f);
+
+		Assert.Equal("y", Saved("CHAPTER3").getValue("WATER_DRAINED"));
+		Assert.True(Saved(Scene.house_Walkway).hasKey("house_LeverCompleted"));
+		Assert.False(VignetteRoot.IsVignetteOpen);
+		Assert.True(InJournal(36));
+	}
 }

@@ -156,7 +156,7 @@ public abstract class PuzzleTest : GameTest
 	}
 
 	/// <summary>A finger put down, held, moved in steps to another point and lifted there.</summary>
-	protected static void Drag(Vector2 from, Vector2 to, float hold = 0.4f)
+	protected static void Drag(Vector2 from, Vector2 to, float hold = 0.4f, float holdAtEnd = 0f)
 	{
 		Input.SetTouches(new Touch(0, from, TouchPhase.Began));
 		Engine.Frame();
@@ -166,6 +166,7 @@ public abstract class PuzzleTest : GameTest
 			Input.SetTouches(new Touch(0, (Vector2)Vector3.Lerp(from, to, i / 6f), TouchPhase.Moved));
 			Engine.Frame();
 		}
+		Engine.Run(holdAtEnd);
 		Input.SetTouches(new Touch(0, to, TouchPhase.Ended));
 		Engine.Frame();
 		Engine.Run(0.3f);
