@@ -419,4 +419,53 @@ public class Chapter3PuzzleTests : PuzzleTest
 		Assert.False(VignetteRoot.IsVignetteOpen);
 		Assert.True(InJournal(36));
 	}
+
+	/// <summary>The desk: a related-pairs round (its pairs all found) with the closed letter and the letter to open.</summary>
+	static void BuildDesk()
+	{
+		MatchPairsScene round = Root<MatchPairsScene>(Scene.house_Desk);
+		round.PairAHeirarchy = Go("PairA", round.gameObject).transform;
+		round.PairBHeirarchy = Go("PairB", round.gameObject).transform;
+		house_Desk desk = round.gameObject.AddComponent<house_Desk>();
+		desk.closedLetter = Touchable<HintObject>("closed_letter", round.gameObject, -2, 0);
+		desk.letter = Go("letter", round.gameObject);
+		Anim(desk.letter, 0.5f);
+		desk.code = Add<TextMesh>("code", desk.letter);
+		Touchable<GUIButton>("open_letter", desk.letter, 2, 0);
+	}
+
+	[Fact]
+	public void DeskLetterMakesOneExitTubeCodeOfFourDistinctDigitsWithoutOneOrSevenAndTheTubeShowsIt()
+	{
+		BootToMenu();
+		StateManager.Instance.GetScene(Scene.house_Desk.ToString()).AddObject("REMAINING_MATCH_PAIR_OBJECTS", "[]");
+		Load(Scene.house_Desk, BuildDesk);
+		house_Desk desk = GameObject.Find("house_Desk").GetComponent<house_Desk>();
+		Assert.False(desk.letter.activeSelf);
+		Tap(desk.closedLetter.gameObject);
+		string code = desk.code.text;
+		Assert.Equal(4, code.Distinct().Count());
+		Assert.True(code.All(c => char.IsDigit(c) && c != '1' && c != '7'), code);
+		Assert.Equal(code, Saved("CHAPTER3").getValue("EXIT_TUBE_CODE"));
+
+		// Opening the letter again shows the code already made.
+		desk.code.text = string.Empty;
+		Tap(desk.closedLetter.gameObject);
+		Assert.Equal(code, desk.code.text);
+
+		Engine.RegisterScene("house_MadLab", () => Root<SceneRoot>(Scene.house_MadLab));
+		Tap(GameObject.Find("open_letter"), 1f);
+		Assert.True(InJournal(52) && InJournal(54));
+		Assert.True(Saved(Scene.house_Desk).hasKey(SceneRoot.COMPLETED_KEY));
+		Engine.Run(6f);
+		Assert.Equal("house_MadLab", Engine.LoadedScenes.Last());
+
+		TextMesh tube = null;
+		Load(Scene.house_ExitTube, () =>
+		{
+			tube = Add<TextMesh>("code", Root<SceneRoot>(Scene.house_ExitTube).gameObject);
+			tube.gameObject.AddComponent<ExitTubeCode>().codeTextMesh = tube;
+		});
+		Assert.Equal(code, tube.text);
+	}
 }

@@ -223,6 +223,7 @@ public abstract class PuzzleTest : GameTest
 			typeof(HUD).GetField(mount).SetValue(hud, Go(mount, root).transform);
 		}
 		hud.BadObjectNotice = Go("BadObjectNotice", root);
+		hud.matchPairHUD = (GameObject)Resources.Load("TestPrefabs/MatchPairHUD");
 		hud.logBookButton = Go("btn_logbook", root);
 		LogIndicator log = Add<LogIndicator>("logIndicator", hud.logBookButton);
 		log.entryAnimator = Add<ImageAnimator>("entry", log.gameObject);
