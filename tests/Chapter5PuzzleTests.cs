@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class Chapter5PuzzleTests : PuzzleTest
+{
+	static GameObject Button(string name, GameObject parent, float x, float y)
+	{
+		GameObject go = Box(name, parent, x, y);
+		go.AddComponent<GUIButton>();
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	static GameObject[] Several(string name, int count, Func<int, GameObject> make = null)
+	{
+		return Enumerable.Range(0, count).Select(i => make != null ? make(i) : new GameObject(name + i)).ToArray();
+	}
+
+	/// <summary>The bomb: two screws on the front plate, two timing dials of three lights with their sliders, three wires, the television.</summary>
+	static city_Bomb BuildBomb()
+	{
+		city_Bomb bomb = Root<city_Bomb>(Scene.city_Bomb);
+		GameObject root = bomb.gameObject;
+		bomb.Screws.AddRange(Several("screw", 2, i => Box("screw" + i, root, 2 * i - 1, 3)));
+		bomb.FrontPlate = Go("frontPlate", root);
+		bomb.FrontPanelTextPopup = Go("frontPanelText", root);
+		bomb.DoorOpen = Go("doorOpen", root);
+		bomb.Dials = Anim(Go("dials", root), 1.5f, "dials", "dials_success").gameObject;
+		bomb.BigDialSlider = Anim(Go("bigSlider", root), 1.5f).gameObject;
+		for (int c = 0; c < 2; c++)
+		{
+			GameObject circle = Go("circle" + c, root);
+			Several("light", 3, i => Button("light" + i, circle, 6 * c + 2 * i - 5, 1));
+			bomb.circleObjects.Add(circle);
+			bomb.sliderObjects.Add(Anim(Go("slider", circle), 1.5f).gameObject);
+		}
+		foreach (int w in Enumerable.Range(0, 3))
+		{
+			GameObject wire = Box("wire" + w, root, 2 * w - 2, -2);
+			wire.AddComponent<InteractiveObject>().interactsWith = "in_multitool_open";
+			bomb.UncutWires.Add(wire);
+			bomb.UncutWireGlows.Add(Go("glow" + w, root));
+			bomb.CutWires.Add(Go("cut" + w, root));
+		}
+		bomb.tv = Anim(Go("tv", root), 0.2f, "tv_staticloop", "tv_fadein", "tv_fadeout").gameObject;
+		bomb.tv.AddComponent<AudioSource>();
+		bomb.sliderMovingSound = root.AddComponent<AudioSource>();
+		bomb.dialsLoopSound = root.AddComponent<AudioSource>();
+		bomb.firstUndertowTaunt = bomb.dontCutWireTaunt = Sound();
+		bomb.UndertowTauntList.Add(Sound());
+		bomb.UndertowTauntString.Add("taunt");
+		bomb.wireTextPopUp = Add<TextPopupButton>("wireText", root);
+		bomb.couldBeYouTextPopUp = Add<TextPopupButton>("couldBeYou", root);
+		bomb.wireDiagramTextPopUp = Add<TextPopupButton>("diagram", root);
+		return bomb;
+	}
+
+	[Fact]
+	public void BombIsDefusedByScrewsAlignedDialsAndTheWiresInOrderWhileAWrongWirePlaysTheFailure()
+	{
+		BootToMenu();
+		StateManager.Instance.GetInventory().AddItem("in_armor");
+		StateManager.Instance.GetInventory().AddItem("in_multitool_open");
+		city_Bomb bomb = null;
+		Load(Scene.city_Bomb, () => bomb = BuildBomb());
+		Use("in_multitool_open", bomb.gameObject, "screw0");
+		Use("in_multitool_open", bomb.gameObject, "screw1");
+		Engine.Run(1f);
+		Assert.Equal("TIMING_SLIDERS", Saved(Scene.city_Bomb).getValue("CURRENT_STAGE"));
+		foreach (GameObject circle in bomb.circleObjects)
+		{
+			Tap(circle.transform.Find("light0").gameObject);
+		}
+		Engine.Run(5f);
+		Assert.Equal("CUTTING_WIRES", Saved(Scene.city_Bomb).getValue("CURRENT_STAGE"));
+
+		// The last wire first: the failure video plays and the wire comes back uncut.
+		Use("in_multitool_open", bomb.gameObject, "wire2");
+		Engine.Run(3f);
+		Assert.Contains(Device.Calls, call => call.Method == "playPrecachedVideo");
+		Assert.True(bomb.UncutWires[2].activeSelf);
+		Assert.False(Saved(Scene.city_Bomb).hasKey("LAST_CUT_WIERE"));
+
+		for (int w = 0; w < 3; w++)
+		{
+			Use("in_multitool_open", bomb.gameObject, "wire" + w);
+		}
+		Assert.Equal("Y", Saved("CHAPTER5").getValue("DEFUSED_BOMB"));
+		Assert.True(Saved(Scene.city_Bomb).hasKey(SceneRoot.COMPLETED_KEY));
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDcity_Bomb"));
+		Assert.True(InJournal(37, "objectives"));
+		Assert.False(InventoryManager.Instance.HasItem("in_armor"));
+		Engine.Run(6f);
+		Assert.Equal("city_ShedExterior", Engine.LoadedScenes.Last());
+	}
+}
