@@ -95,4 +95,66 @@ public class Chapter5PuzzleTests : PuzzleTest
 		Engine.Run(6f);
 		Assert.Equal("city_ShedExterior", Engine.LoadedScenes.Last());
 	}
+
+	/// <summary>
+	/// The forgotten tiles: a stack that deals two tiles onto two mounts, two targets. A tile is a
+	/// frame holding the turning face of the same name, which is what is touched.
+	/// </summary>
+	static city_Forgotten BuildForgotten()
+	{
+		city_Forgotten game = Root<city_Forgotten>(Scene.city_Forgotten);
+		GameObject root = game.gameObject;
+		game.sceneObjectMagnifierPrefab = MagnifierPrefab;
+		game.watcher = Add<ItemTargetCompletionTracker>("watcher", root);
+		game.tileStack = Button("stack", root, 0, 3);
+		game.coupon = Anim(Go("in_coupon", root), 0.5f).gameObject;
+		game.tileMounts = Several("mount", 2, i => Go("mount" + (i + 1), root, 2 * i - 4, -2));
+		game.targets = Several("target", 2, i => Box("target" + (i + 1), root, 2 * i + 2, 1)).Select(t => t.AddComponent<GamePieceTarget>()).ToArray();
+		game.watcher.targetArray = game.targets;
+		game.tiles = new MovableGamePiece[2];
+		for (int i = 0; i < 2; i++)
+		{
+			game.targets[i].watcher = game.watcher;
+			game.tiles[i] = Add<MovableGamePiece>("tile" + (i + 1), Go("deck", root, 0, 3));
+			game.tiles[i].gameObject.AddComponent<MeshRenderer>();
+			game.tiles[i].target = game.targets[i].collider;
+			Button("tile" + (i + 1), game.tiles[i].gameObject, 0, 0).AddComponent<RotatingGamePiece>().targetRotation = new Vector3(0, 0, 45);
+		}
+		return game;
+	}
+
+	[Fact]
+	public void ForgottenTilesDealtPlacedAndTurnedRightGiveTheCoupon()
+	{
+		BootToMenu();
+		city_Forgotten game = null;
+		Load(Scene.city_Forgotten, () => game = BuildForgotten());
+		Tap(game.tileStack, 2f);
+		Assert.True(game.tileStack == null);
+		Assert.Equal(2, Saved(Scene.city_Forgotten).getValue("TILE_MOUNTS").Split(',').Length);
+
+		// A tile on the other's target counts for nothing; taken up again it goes to its own.
+		GameObject[] faces = game.tiles.Select(t => t.transform.GetChild(0).gameObject).ToArray();
+		Drag(At(faces[0]), At(game.targets[1].gameObject));
+		Assert.EndsWith("|2", Saved(Scene.city_Forgotten).getValue("TILE_MOUNTS").Split(',')[0]);
+		Assert.False(game.watcher.CheckState());
+		Drag(At(faces[0]), At(game.targets[0].gameObject));
+		Drag(At(faces[1]), At(game.targets[1].gameObject));
+		Assert.True(game.watcher.CheckState());
+		foreach (GameObject face in faces)
+		{
+			for (int turn = 0; turn < 4 && !face.GetComponent<RotatingGamePiece>().IsAtTargetRotation(); turn++)
+			{
+				Tap(face, 0.5f);
+			}
+		}
+		string[] mounts = Saved(Scene.city_Forgotten).getValue("TILE_MOUNTS").Split(',');
+		Assert.True(mounts[0].EndsWith("|1") && mounts[1].EndsWith("|2"));
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDcity_Forgotten"));
+		Engine.RegisterScene("city_MainSt", () => Root<SceneRoot>(Scene.city_MainSt));
+		Engine.Run(6f);
+		Assert.True(InventoryManager.Instance.HasItem("in_coupon"));
+		Assert.True(Saved(Scene.city_Forgotten).hasKey(SceneRoot.COMPLETED_KEY));
+		Assert.Equal("city_MainSt", Engine.LoadedScenes.Last());
+	}
 }
