@@ -157,4 +157,66 @@ public class Chapter5PuzzleTests : PuzzleTest
 		Assert.True(Saved(Scene.city_Forgotten).hasKey(SceneRoot.COMPLETED_KEY));
 		Assert.Equal("city_MainSt", Engine.LoadedScenes.Last());
 	}
+
+	/// <summary>The museum around the monkey: its coconuts, the glass case and the armor inside.</summary>
+	static void BuildMuseum()
+	{
+		city_Museum museum = Root<city_Museum>(Scene.city_Museum, Vignette.city_Monkey);
+		GameObject root = museum.gameObject;
+		foreach (string part in new[] { "Coconut1", "Coconut2", "Monkey_face", "Monkey_hand" })
+		{
+			typeof(city_Museum).GetField(part).SetValue(museum, Anim(Go(part, root), 0.5f).gameObject);
+		}
+		museum.BrokenGlassFullCase = Anim(Add<MeshRenderer>("fullCase", root).gameObject, 0.5f).gameObject;
+		museum.BrokenGlassEmptyCase = Add<MeshRenderer>("emptyCase", root).gameObject;
+		museum.CollectibleArmor = Add<CollectibleInventoryItem>("in_armor", root).gameObject;
+		museum.StaticArmor = Go("staticArmor", root);
+		museum.birdShadow = Go("birdShadow", root);
+	}
+
+	/// <summary>The monkey's close-up: the three move buttons, its hands, eyes and head, the result slider, three win lamps.</summary>
+	static void BuildMonkey()
+	{
+		city_Monkey monkey = Closeup<city_Monkey>("city_Monkey");
+		GameObject root = monkey.gameObject;
+		monkey.coconutButton = Button("coconut", root, -2, -2).GetComponent<GUIButton>();
+		monkey.paperButton = Button("paper", root, 0, -2).GetComponent<GUIButton>();
+		monkey.scissorsButton = Button("scissors", root, 2, -2).GetComponent<GUIButton>();
+		foreach (string part in new[] { "HandEmpty", "HandCoconut", "HandPaper", "HandScissors", "EyesGreen", "EyesYellow", "EyesRed", "slider" })
+		{
+			typeof(city_Monkey).GetField(part).SetValue(monkey, Anim(Go(part, root), 0.5f).gameObject);
+		}
+		monkey.NormalHead = Go("head", root);
+		monkey.sliderPieces.AddRange(Several("piece", 8, i => Go("piece" + i, monkey.slider)));
+		monkey.UnlitCount.AddRange(Several("unlit", 3, i => Go("unlit" + i, root)));
+		monkey.LitCount.AddRange(Several("lit", 3, i => Go("lit" + i, root)));
+		monkey.puzzleVictorySound = Sound();
+	}
+
+	[Fact]
+	public void MonkeyGameEndsAtThreeWinsRecordedUnderOneNameAndTheMonkeyBreaksTheCase()
+	{
+		BootToMenu();
+		Engine.RegisterScene("city_Monkey", BuildMonkey);
+		Load(Scene.city_Museum, BuildMuseum, Vignette.city_Monkey);
+		city_Monkey monkey = (city_Monkey)VignetteRoot.CurrentlyOpen;
+		for (int round = 0; round < 60 && VignetteRoot.IsVignetteOpen; round++)
+		{
+			Tap(monkey.coconutButton.gameObject);
+			// A move chosen while the round is being played is not taken.
+			Tap(monkey.paperButton.gameObject);
+			Assert.True(monkey.paperButton.disabled);
+			Engine.Run(2.5f);
+		}
+		Assert.Equal("3", Saved(Scene.city_Museum).getValue(city_Monkey.WIN_COUNT));
+		Assert.True(Saved(Scene.city_Museum).hasKey("city_MonkeyCompleted"));
+
+		SceneState games = Saved("MINIGAME");
+		Assert.True(games.hasKey("STARTEDcity_Monkey") && games.hasKey("COMPLETEDcity_Monkey"));
+		string[] events = Device.Calls.Where(c => c.Method == "miniGameStartedEvent" || c.Method == "miniGameCompletedEvent").Select(c => (string)c.Args[0]).ToArray();
+		Assert.Equal(new[] { "506-city_Monkey", "506-city_Monkey" }, events);
+
+		Engine.Run(2f);
+		Assert.False(GameObject.Find("in_armor").GetComponent<CollectibleInventoryItem>().disabled);
+	}
 }
