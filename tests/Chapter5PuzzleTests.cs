@@ -219,4 +219,85 @@ public class Chapter5PuzzleTests : PuzzleTest
 		Engine.Run(2f);
 		Assert.False(GameObject.Find("in_armor").GetComponent<CollectibleInventoryItem>().disabled);
 	}
+
+	static readonly string[] Colours = { "Purple", "Blue", "Green", "Red", "Yellow" };
+
+	/// <summary>
+	/// The instruments: five instrument buttons (only the purple one, the clarinet's, at hand), the
+	/// clarinet's six stoppers and ball spot, and the five coloured keys of the memory game.
+	/// </summary>
+	static power_Instruments BuildInstruments()
+	{
+		power_Instruments power = Root<power_Instruments>(Scene.power_Instruments);
+		GameObject root = power.gameObject;
+		for (int c = 0; c < 5; c++)
+		{
+			GameObject button = Anim(Box(Colours[c].ToLower(), root, c == 0 ? 0 : 5, c == 0 ? 0 : -3.5f), 0.3f, power_InstrumentsButton.BUTTON_GO_DOWN, power_InstrumentsButton.BUTTON_GO_UP).gameObject;
+			Go("btn_glow", button);
+			typeof(power_Instruments).GetField(Colours[c] + "Button").SetValue(power, button.AddComponent<power_InstrumentsButton>());
+			typeof(power_Instruments).GetField(Colours[c] + "Key").SetValue(power, Button(Colours[c] + "Key", root, 2 * c - 4, -2).GetComponent<GUIButton>());
+			typeof(power_Instruments).GetField(Colours[c] + "KeyGlow").SetValue(power, Go(Colours[c] + "KeyGlow", root));
+			typeof(power_Instruments).GetField(Colours[c] + "ButtonGlow").SetValue(power, Go(Colours[c] + "ButtonGlow", root));
+			power.SoundForKeys.Add(Sound(1.2f));
+		}
+		power.ClairinetButtons.AddRange(Several("stopper", 6, i => Box("stopper" + i, root, 2 * i - 5, 2)));
+		power.ClairinetButtons.ForEach(b => b.AddComponent<GUIToggleButton>());
+		power.SoccerBallSpot = Add<MeshRenderer>("ballSpot", root).gameObject;
+		Go("mesh", power.SoccerBallSpot);
+		foreach (string part in new[] { "LeftVignetteButton", "RightVignetteButton", "LeftVignette", "RightVignette", "CannonBall", "BucketTipping", "BucketUpright", "WaterHoriz", "WaterPour", "LeftFillingParticle", "RightFillingParticle" })
+		{
+			typeof(power_Instruments).GetField(part).SetValue(power, Go(part, root));
+		}
+		foreach (string part in new[] { "WaterVert", "LeftFillingPlane", "RightFillingPlane", "LeftPurpleRing", "RightPurpleRing", "Sparkles" })
+		{
+			typeof(power_Instruments).GetField(part).SetValue(power, Anim(Go(part, root), 0.5f, part, "purple_ring_pulse").gameObject);
+		}
+		foreach (string part in new[] { "LeftPipeLeftButton", "LeftPipeRightButton", "RightPipeLeftButton", "RightPipeRightButton", "TopPipeUpButton", "TopPipeDownButton" })
+		{
+			typeof(power_Instruments).GetField(part).SetValue(power, Add<GUIButton>(part, root));
+		}
+		power.IncorrectClairinetStates.Add(Sound(0.3f));
+		power.CorrectClairinetState = power.MemoryGameMistakeSound = power.MemoryGameCompletionSound = Sound(0.3f);
+		return power;
+	}
+
+	[Fact]
+	public void PowerInstrumentsLockTheClarinetOnItsStopperPatternAndTheColourMemoryGameTurnsThePowerOn()
+	{
+		BootToMenu();
+		foreach (string done in new[] { "red", "yellow", "blue", "green" })
+		{
+			StateManager.Instance.GetScene(Scene.power_Instruments.ToString()).AddObject(done + "_locked", "Y");
+		}
+		power_Instruments power = null;
+		Load(Scene.power_Instruments, () => power = BuildInstruments());
+		// Without the ball and the right stoppers the clarinet plays wrong and its button comes back up.
+		Tap(power.PurpleButton.gameObject, 1f);
+		Assert.False(power.PurpleButton.IsLocked);
+		foreach (int open in new[] { 1, 2, 5 })
+		{
+			Tap(power.ClairinetButtons[open]);
+		}
+		Assert.Equal("Y", Saved(Scene.power_Instruments).getValue("STOPPER_IS_OPEN5"));
+		Use("in_soccerball", power.gameObject, "mesh");
+		Tap(power.PurpleButton.gameObject, 1f);
+		Assert.Equal("Y", Saved(Scene.power_Instruments).getValue("purple_locked"));
+
+		GUIButton[] keys = { power.RedKey, power.GreenKey, power.YellowKey, power.PurpleKey, power.BlueKey };
+		Tap(power.RedKey.gameObject, 2f);
+		// A wrong colour sends the game back to its first round.
+		Tap(power.BlueKey.gameObject, 3f);
+		for (int round = 1; round <= 5; round++)
+		{
+			for (int k = 0; k < round; k++)
+			{
+				Tap(keys[k].gameObject, 1f);
+			}
+			Engine.Run(3f);
+		}
+		Assert.Equal("Y", Saved("CHAPTER5").getValue("POWER_ON"));
+		Assert.True(InJournal(87));
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDpower_Instruments"));
+		Assert.Equal("power_Enter", Engine.LoadedScenes.Last());
+	}
 }
