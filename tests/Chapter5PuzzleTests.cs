@@ -300,4 +300,49 @@ public class Chapter5PuzzleTests : PuzzleTest
 		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDpower_Instruments"));
 		Assert.Equal("power_Enter", Engine.LoadedScenes.Last());
 	}
+
+	/// <summary>The power control close-up: five buttons worth 2, 3, 5, 4 and 3, their lamps and a meter of twelve lights.</summary>
+	static void BuildControl()
+	{
+		power_Control control = Closeup<power_Control>("power_Control");
+		GameObject root = control.gameObject;
+		control.buttons = Several("button", 5, i => Button("button" + (i + 1), root, 2 * i - 4, -2)).Select(b => b.GetComponent<MeshRenderer>()).ToArray();
+		control.buttonLights = Several("lamp", 5, i => Add<MeshRenderer>("lamp" + i, root).gameObject).Select(l => l.GetComponent<MeshRenderer>()).ToArray();
+		control.lights = Several("light", 12, i => Add<MeshRenderer>("light" + i, root).gameObject).Select(l => l.GetComponent<MeshRenderer>()).ToArray();
+		control.buttonValues = new[] { 2, 3, 5, 4, 3 };
+		control.lightRoot = Anim(Go("lightRoot", root), 0.5f).gameObject;
+		control.noPowerTexts = new[] { "No power." };
+	}
+
+	[Fact]
+	public void PowerControlStartsTheTramOnButtonsAddingUpToExactlyTenAndResetsOnAnOvershoot()
+	{
+		BootToMenu();
+		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
+		Engine.RegisterScene("power_Control", BuildControl);
+		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		power_Control control = (power_Control)VignetteRoot.CurrentlyOpen;
+		Func<int, GameObject> button = n => control.buttons[n - 1].gameObject;
+		// 4 + 5 + 3 overshoots: the lamps flash, the buttons come back up, the meter empties.
+		foreach (int n in new[] { 4, 3, 2 })
+		{
+			Tap(button(n), 0.5f);
+		}
+		Engine.Run(3f);
+		Assert.True(control.buttons.All(b => !b.GetComponent<GUIButton>().disabled));
+		Assert.True(control.lights.All(l => !l.enabled));
+		Assert.False(Saved("MINIGAME").hasKey("COMPLETEDpower_Control"));
+
+		foreach (int n in new[] { 1, 3, 5 })
+		{
+			Tap(button(n), 0.5f);
+		}
+		Engine.Run(2f);
+		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDpower_Control"));
+		Assert.True(InJournal(39, "objectives"));
+		Assert.Contains(Device.Calls, call => call.Method == "precacheVideo" && (string)call.Args[0] == "power_tram_HD.mp4");
+		Assert.Contains(Device.Calls, call => call.Method == "playPrecachedVideo");
+		Engine.Run(6f);
+		Assert.Equal("power_Ramp", Engine.LoadedScenes.Last());
+	}
 }
