@@ -47,15 +47,14 @@ public class Chapter3PuzzleTests : PuzzleTest
 			door.stepAnimations.Add(Anim(step, 0.5f));
 		}
 		Go("moonAniPegs", root);
-		Anim(Box("upper_stone", root, -5, 3), 0.5f, "rockWiggle_ani", "rockFall_ani").gameObject.AddComponent<GUIButton>();
+		Anim(Button("upper_stone", root, -5, 3), 0.5f, "rockWiggle_ani", "rockFall_ani");
 		Anim(Go("intercom_string", root), 0.5f);
 		Add<MeshRenderer>("bulb", root);
 		Add<MeshRenderer>("ani_crank", root).enabled = false;
 		Go("in_crank", Go("complete_moon", Go("crank", Go("_dynamic", root))));
 		door.knob = Go("knob", root, 5, 3);
 		door.knob.AddComponent<GUIKnobControl>().knob = door.knob;
-		door.openDoor = Box("open_door", root, 0, 3);
-		door.openDoor.AddComponent<GUIButton>();
+		door.openDoor = Button("open_door", root, 0, 3);
 		door.navArrow = Go("navArrow", root);
 		Anim(Go("arrow", door.navArrow), 0.5f);
 		return door;
@@ -305,13 +304,9 @@ public class Chapter3PuzzleTests : PuzzleTest
 		book.fruitAreaCollider = Box("fruitArea", root, -4, 0);
 		book.mortarAreaCollider = Box("mortar", root, 0, -2);
 		book.mortarAreaColliderB = Box("mortarB", root, 0, -2);
-		foreach (string part in new[] { "WholeFruit", "CutFruitA", "CutFruitB", "Seeds", "CrushedPowder", "Goo", "Mush", "VialX", "VialXPour", "WaterPour", "MeasuringCup" })
-		{
-			typeof(house_Book).GetField(part).SetValue(book, Go(part, root));
-		}
-		book.CutFruitC = Touchable<MeshRenderer>("CutFruitC", root, -2, 1).gameObject;
-		book.CutFruitC.AddComponent<GUIButton>();
-		book.PestleBehindBowl = Touchable<GUIButton>("pestleBehindBowl", root, 3, -2).gameObject;
+		Wire(book, n => Go(n, root), "WholeFruit", "CutFruitA", "CutFruitB", "Seeds", "CrushedPowder", "Goo", "Mush", "VialX", "VialXPour", "WaterPour", "MeasuringCup");
+		book.CutFruitC = Button("CutFruitC", root, -2, 1);
+		book.PestleBehindBowl = Button("pestleBehindBowl", root, 3, -2);
 		book.movablePestle = Add<MeshRenderer>("movablePestle", root, 3, -2).gameObject;
 		book.Knife = Anim(Go("knife", root), 0.5f);
 		book.Pestle = Anim(Go("pestle", root), 0.5f);
@@ -431,7 +426,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 		desk.letter = Go("letter", round.gameObject);
 		Anim(desk.letter, 0.5f);
 		desk.code = Add<TextMesh>("code", desk.letter);
-		Touchable<GUIButton>("open_letter", desk.letter, 2, 0);
+		Button("open_letter", desk.letter, 2, 0);
 	}
 
 	[Fact]

@@ -59,18 +59,10 @@ public class Chapter4PuzzleTests : PuzzleTest
 		Assert.True(InJournal(64));
 	}
 
-	static GameObject Button(string name, GameObject parent, float x, float y)
-	{
-		GameObject go = Box(name, parent, x, y);
-		go.AddComponent<GUIButton>();
-		return go;
-	}
-
 	/// <summary>A piece that can be taken up and dropped on its target, seen from where it sits.</summary>
 	static MovableGamePiece Piece(string name, GameObject parent, float x, float y, GamePieceTarget target)
 	{
 		GameObject go = Button(name, Go("mount_" + name, parent, x, y), 0, 0);
-		go.AddComponent<MeshRenderer>();
 		MovableGamePiece piece = go.AddComponent<MovableGamePiece>();
 		piece.target = target.collider;
 		return piece;

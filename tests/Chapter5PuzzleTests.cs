@@ -5,25 +5,12 @@ using Xunit;
 
 public class Chapter5PuzzleTests : PuzzleTest
 {
-	static GameObject Button(string name, GameObject parent, float x, float y)
-	{
-		GameObject go = Box(name, parent, x, y);
-		go.AddComponent<GUIButton>();
-		go.AddComponent<MeshRenderer>();
-		return go;
-	}
-
-	static GameObject[] Several(string name, int count, Func<int, GameObject> make = null)
-	{
-		return Enumerable.Range(0, count).Select(i => make != null ? make(i) : new GameObject(name + i)).ToArray();
-	}
-
 	/// <summary>The bomb: two screws on the front plate, two timing dials of three lights with their sliders, three wires, the television.</summary>
 	static city_Bomb BuildBomb()
 	{
 		city_Bomb bomb = Root<city_Bomb>(Scene.city_Bomb);
 		GameObject root = bomb.gameObject;
-		bomb.Screws.AddRange(Several("screw", 2, i => Box("screw" + i, root, 2 * i - 1, 3)));
+		bomb.Screws.AddRange(Several(2, i => Box("screw" + i, root, 2 * i - 1, 3)));
 		bomb.FrontPlate = Go("frontPlate", root);
 		bomb.FrontPanelTextPopup = Go("frontPanelText", root);
 		bomb.DoorOpen = Go("doorOpen", root);
@@ -32,7 +19,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 		for (int c = 0; c < 2; c++)
 		{
 			GameObject circle = Go("circle" + c, root);
-			Several("light", 3, i => Button("light" + i, circle, 6 * c + 2 * i - 5, 1));
+			Several(3, i => Button("light" + i, circle, 6 * c + 2 * i - 5, 1));
 			bomb.circleObjects.Add(circle);
 			bomb.sliderObjects.Add(Anim(Go("slider", circle), 1.5f).gameObject);
 		}
@@ -108,8 +95,8 @@ public class Chapter5PuzzleTests : PuzzleTest
 		game.watcher = Add<ItemTargetCompletionTracker>("watcher", root);
 		game.tileStack = Button("stack", root, 0, 3);
 		game.coupon = Anim(Go("in_coupon", root), 0.5f).gameObject;
-		game.tileMounts = Several("mount", 2, i => Go("mount" + (i + 1), root, 2 * i - 4, -2));
-		game.targets = Several("target", 2, i => Box("target" + (i + 1), root, 2 * i + 2, 1)).Select(t => t.AddComponent<GamePieceTarget>()).ToArray();
+		game.tileMounts = Several(2, i => Go("mount" + (i + 1), root, 2 * i - 4, -2));
+		game.targets = Several(2, i => Box("target" + (i + 1), root, 2 * i + 2, 1)).Select(t => t.AddComponent<GamePieceTarget>()).ToArray();
 		game.watcher.targetArray = game.targets;
 		game.tiles = new MovableGamePiece[2];
 		for (int i = 0; i < 2; i++)
@@ -163,10 +150,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 	{
 		city_Museum museum = Root<city_Museum>(Scene.city_Museum, Vignette.city_Monkey);
 		GameObject root = museum.gameObject;
-		foreach (string part in new[] { "Coconut1", "Coconut2", "Monkey_face", "Monkey_hand" })
-		{
-			typeof(city_Museum).GetField(part).SetValue(museum, Anim(Go(part, root), 0.5f).gameObject);
-		}
+		Wire(museum, n => Anim(Go(n, root), 0.5f).gameObject, "Coconut1", "Coconut2", "Monkey_face", "Monkey_hand");
 		museum.BrokenGlassFullCase = Anim(Add<MeshRenderer>("fullCase", root).gameObject, 0.5f).gameObject;
 		museum.BrokenGlassEmptyCase = Add<MeshRenderer>("emptyCase", root).gameObject;
 		museum.CollectibleArmor = Add<CollectibleInventoryItem>("in_armor", root).gameObject;
@@ -182,14 +166,11 @@ public class Chapter5PuzzleTests : PuzzleTest
 		monkey.coconutButton = Button("coconut", root, -2, -2).GetComponent<GUIButton>();
 		monkey.paperButton = Button("paper", root, 0, -2).GetComponent<GUIButton>();
 		monkey.scissorsButton = Button("scissors", root, 2, -2).GetComponent<GUIButton>();
-		foreach (string part in new[] { "HandEmpty", "HandCoconut", "HandPaper", "HandScissors", "EyesGreen", "EyesYellow", "EyesRed", "slider" })
-		{
-			typeof(city_Monkey).GetField(part).SetValue(monkey, Anim(Go(part, root), 0.5f).gameObject);
-		}
+		Wire(monkey, n => Anim(Go(n, root), 0.5f).gameObject, "HandEmpty", "HandCoconut", "HandPaper", "HandScissors", "EyesGreen", "EyesYellow", "EyesRed", "slider");
 		monkey.NormalHead = Go("head", root);
-		monkey.sliderPieces.AddRange(Several("piece", 8, i => Go("piece" + i, monkey.slider)));
-		monkey.UnlitCount.AddRange(Several("unlit", 3, i => Go("unlit" + i, root)));
-		monkey.LitCount.AddRange(Several("lit", 3, i => Go("lit" + i, root)));
+		monkey.sliderPieces.AddRange(Several(8, i => Go("piece" + i, monkey.slider)));
+		monkey.UnlitCount.AddRange(Several(3, i => Go("unlit" + i, root)));
+		monkey.LitCount.AddRange(Several(3, i => Go("lit" + i, root)));
 		monkey.puzzleVictorySound = Sound();
 	}
 
@@ -234,28 +215,18 @@ public class Chapter5PuzzleTests : PuzzleTest
 		{
 			GameObject button = Anim(Box(Colours[c].ToLower(), root, c == 0 ? 0 : 5, c == 0 ? 0 : -3.5f), 0.3f, power_InstrumentsButton.BUTTON_GO_DOWN, power_InstrumentsButton.BUTTON_GO_UP).gameObject;
 			Go("btn_glow", button);
-			typeof(power_Instruments).GetField(Colours[c] + "Button").SetValue(power, button.AddComponent<power_InstrumentsButton>());
-			typeof(power_Instruments).GetField(Colours[c] + "Key").SetValue(power, Button(Colours[c] + "Key", root, 2 * c - 4, -2).GetComponent<GUIButton>());
-			typeof(power_Instruments).GetField(Colours[c] + "KeyGlow").SetValue(power, Go(Colours[c] + "KeyGlow", root));
-			typeof(power_Instruments).GetField(Colours[c] + "ButtonGlow").SetValue(power, Go(Colours[c] + "ButtonGlow", root));
+			Wire(power, n => button.AddComponent<power_InstrumentsButton>(), Colours[c] + "Button");
+			Wire(power, n => Button(n, root, 2 * c - 4, -2).GetComponent<GUIButton>(), Colours[c] + "Key");
+			Wire(power, n => Go(n, root), Colours[c] + "KeyGlow", Colours[c] + "ButtonGlow");
 			power.SoundForKeys.Add(Sound(1.2f));
 		}
-		power.ClairinetButtons.AddRange(Several("stopper", 6, i => Box("stopper" + i, root, 2 * i - 5, 2)));
+		power.ClairinetButtons.AddRange(Several(6, i => Box("stopper" + i, root, 2 * i - 5, 2)));
 		power.ClairinetButtons.ForEach(b => b.AddComponent<GUIToggleButton>());
 		power.SoccerBallSpot = Add<MeshRenderer>("ballSpot", root).gameObject;
 		Go("mesh", power.SoccerBallSpot);
-		foreach (string part in new[] { "LeftVignetteButton", "RightVignetteButton", "LeftVignette", "RightVignette", "CannonBall", "BucketTipping", "BucketUpright", "WaterHoriz", "WaterPour", "LeftFillingParticle", "RightFillingParticle" })
-		{
-			typeof(power_Instruments).GetField(part).SetValue(power, Go(part, root));
-		}
-		foreach (string part in new[] { "WaterVert", "LeftFillingPlane", "RightFillingPlane", "LeftPurpleRing", "RightPurpleRing", "Sparkles" })
-		{
-			typeof(power_Instruments).GetField(part).SetValue(power, Anim(Go(part, root), 0.5f, part, "purple_ring_pulse").gameObject);
-		}
-		foreach (string part in new[] { "LeftPipeLeftButton", "LeftPipeRightButton", "RightPipeLeftButton", "RightPipeRightButton", "TopPipeUpButton", "TopPipeDownButton" })
-		{
-			typeof(power_Instruments).GetField(part).SetValue(power, Add<GUIButton>(part, root));
-		}
+		Wire(power, n => Go(n, root), "LeftVignetteButton", "RightVignetteButton", "LeftVignette", "RightVignette", "CannonBall", "BucketTipping", "BucketUpright", "WaterHoriz", "WaterPour", "LeftFillingParticle", "RightFillingParticle");
+		Wire(power, n => Anim(Go(n, root), 0.5f, n, "purple_ring_pulse").gameObject, "WaterVert", "LeftFillingPlane", "RightFillingPlane", "LeftPurpleRing", "RightPurpleRing", "Sparkles");
+		Wire(power, n => Add<GUIButton>(n, root), "LeftPipeLeftButton", "LeftPipeRightButton", "RightPipeLeftButton", "RightPipeRightButton", "TopPipeUpButton", "TopPipeDownButton");
 		power.IncorrectClairinetStates.Add(Sound(0.3f));
 		power.CorrectClairinetState = power.MemoryGameMistakeSound = power.MemoryGameCompletionSound = Sound(0.3f);
 		return power;
@@ -306,9 +277,9 @@ public class Chapter5PuzzleTests : PuzzleTest
 	{
 		power_Control control = Closeup<power_Control>("power_Control");
 		GameObject root = control.gameObject;
-		control.buttons = Several("button", 5, i => Button("button" + (i + 1), root, 2 * i - 4, -2)).Select(b => b.GetComponent<MeshRenderer>()).ToArray();
-		control.buttonLights = Several("lamp", 5, i => Add<MeshRenderer>("lamp" + i, root).gameObject).Select(l => l.GetComponent<MeshRenderer>()).ToArray();
-		control.lights = Several("light", 12, i => Add<MeshRenderer>("light" + i, root).gameObject).Select(l => l.GetComponent<MeshRenderer>()).ToArray();
+		control.buttons = Several(5, i => Button("button" + (i + 1), root, 2 * i - 4, -2)).Select(b => b.GetComponent<MeshRenderer>()).ToArray();
+		control.buttonLights = Several(5, i => Add<MeshRenderer>("lamp" + i, root).gameObject).Select(l => l.GetComponent<MeshRenderer>()).ToArray();
+		control.lights = Several(12, i => Add<MeshRenderer>("light" + i, root).gameObject).Select(l => l.GetComponent<MeshRenderer>()).ToArray();
 		control.buttonValues = new[] { 2, 3, 5, 4, 3 };
 		control.lightRoot = Anim(Go("lightRoot", root), 0.5f).gameObject;
 		control.noPowerTexts = new[] { "No power." };

@@ -111,6 +111,29 @@ public abstract class PuzzleTest : GameTest
 		return go;
 	}
 
+	/// <summary>A push button that shows: collider, GUIButton and renderer.</summary>
+	protected static GameObject Button(string name, GameObject parent, float x, float y)
+	{
+		GameObject go = Box(name, parent, x, y);
+		go.AddComponent<GUIButton>();
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	protected static GameObject[] Several(int count, Func<int, GameObject> make)
+	{
+		return Enumerable.Range(0, count).Select(make).ToArray();
+	}
+
+	/// <summary>Fills the named fields of a scene script, as the scene's inspector values would.</summary>
+	protected static void Wire(object owner, Func<string, object> make, params string[] fields)
+	{
+		foreach (string field in fields)
+		{
+			owner.GetType().GetField(field).SetValue(owner, make(field));
+		}
+	}
+
 	/// <summary>An animation whose default clip (the first name) and others last the given time.</summary>
 	protected static Animation Anim(GameObject go, float length, params string[] names)
 	{
@@ -218,10 +241,7 @@ public abstract class PuzzleTest : GameTest
 		hud.hintsLeftText = Add<TextMesh>("hintsLeft", root);
 		hud.specialMessage = Add<TextProcessor>("message", root);
 		hud.specialMessage.gameObject.AddComponent<TextMesh>();
-		foreach (string mount in new[] { "middleBar", "middleBarMountOpen", "middleBarMountClosed", "inventory", "inventoryMountOpen", "inventoryMountClosed", "silhouetteMount", "minigameMount" })
-		{
-			typeof(HUD).GetField(mount).SetValue(hud, Go(mount, root).transform);
-		}
+		Wire(hud, n => Go(n, root).transform, "middleBar", "middleBarMountOpen", "middleBarMountClosed", "inventory", "inventoryMountOpen", "inventoryMountClosed", "silhouetteMount", "minigameMount");
 		hud.BadObjectNotice = Go("BadObjectNotice", root);
 		hud.matchPairHUD = (GameObject)Resources.Load("TestPrefabs/MatchPairHUD");
 		hud.logBookButton = Go("btn_logbook", root);
