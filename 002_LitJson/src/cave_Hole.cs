@@ -58,9 +58,8 @@ public class cave_Hole : SceneRoot {
 	}
 	
 	/// <summary>
-	/// The logbook entry and the full jetpack item are granted before the video, then the next
-	/// chapter's scene loads; StartNextChapter and ReloadInventory run after OnLoadScene is
-	/// requested.
+	/// The logbook entry and the full jetpack item are granted before the video; the chapter is
+	/// completed while this scene is still the current one, then the next chapter's scene loads.
 	/// </summary>
 	private IEnumerator handleLeavingSequence() {
 		PersistentLogBook.Instance.Unlock( PersistentLogBook.Tab.Entry, 75 );
@@ -75,8 +74,8 @@ public class cave_Hole : SceneRoot {
 		
 		yield return StartCoroutine(Bootloader.Instance.playPrecachedVideo(true, listOfTimes, listOfDisplayTimes, listOfMessages, colours));
 		yield return new WaitForSeconds(0.1f);
-		SceneManager.Instance.OnLoadScene(Scene.city_WindyCity, false, true, true, Vignette.None, false, false);
 		StateManager.Instance.StartNextChapter();
+		SceneManager.Instance.OnLoadScene(Scene.city_WindyCity, false, true, true, Vignette.None, false, false);
 		InventoryManager.Instance.ReloadInventory();
 		
 	}
