@@ -13,6 +13,8 @@ public class HintTests : GameTest
 	/// <summary>The port with an item to collect, and with the toolkit close-up behind a button.</summary>
 	static SceneRoot Port()
 	{
+		GameObject popup = (GameObject)Resources.Load("prefabs/popupText");
+		popup.GetComponent<TextPopup>().textDisplay = popup.GetComponentInChildren<TextProcessor>();
 		Engine.RegisterScene("sub_toolkit", () =>
 		{
 			GameObject go = new GameObject("sub_toolkit");
@@ -49,7 +51,7 @@ public class HintTests : GameTest
 	static string Popup()
 	{
 		GameObject popup = GameObject.Find("popupText(Clone)");
-		return popup == null ? null : popup.GetComponent<TextMesh>().text;
+		return popup == null ? null : popup.GetComponentInChildren<TextMesh>().text;
 	}
 
 	static string SavedHints()
