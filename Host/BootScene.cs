@@ -34,6 +34,7 @@ public static class BootScene
 		GUIController guiController = Child(root, "GUIController").AddComponent<GUIController>();
 		guiController.layerMask = -1;
 		Child(root, "CheatSystem").AddComponent<CheatSystem>();
+		Child(root, "PersistentLogBook").AddComponent<PersistentLogBook>();
 		Child(root, "TextureChooser").AddComponent<TextureChooser>();
 		Child(root, "LORVOZALibEventListener").AddComponent<LORVOZALibEventListener>();
 		bootloader.AchievementSystem = Child(root, "AchievementSystem");

@@ -83,8 +83,7 @@ public abstract class LevelTest : GameTest
 		dropDown.timeOnscreen = 2f;
 		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_show");
 		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_hide");
-		GameObject boot = BootScene.Build();
-		Child(boot, "PersistentLogBook").AddComponent<PersistentLogBook>();
+		BootScene.Build();
 		Assert.True(Engine.RunUntil(() => AchievementSystem.Instance.isIntialized(), 10f));
 		Bootloader.Instance.StopAllCoroutines();
 		Engine.RegisterScene("HUD_phone", BuildHud);

@@ -65,10 +65,8 @@ public class SaveTests : GameTest
 	[Fact]
 	public void TheNextChapterKeepsTheJournalStatsPremiumAndChapterStatesOnly()
 	{
-		GameObject root = Boot();
-		GameObject logBookObject = new GameObject("PersistentLogBook");
-		logBookObject.transform.parent = root.transform;
-		PersistentLogBook logBook = logBookObject.AddComponent<PersistentLogBook>();
+		Boot();
+		PersistentLogBook logBook = PersistentLogBook.Instance;
 		// A hint was used, so finishing the chapter earns no achievement.
 		SceneManager.CumulativeStats.totalNumberOfHintsUsedInFindAndSeekInChapter = 1;
 		SceneManager.Instance.currentScene = Scene.sub_EngineRoom;

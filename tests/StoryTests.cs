@@ -61,8 +61,7 @@ public abstract class StoryTest : GameTest
 	{
 		// The store's own answer for a bought full version: a test's own call.
 		Device.Answers["isPremiumVersion"] = premium;
-		GameObject boot = BootScene.Build();
-		Child(boot, "PersistentLogBook").AddComponent<PersistentLogBook>();
+		BootScene.Build();
 		Assert.True(Engine.RunUntil(() => AchievementSystem.Instance.isIntialized(), 5f));
 		Bootloader.Instance.StopAllCoroutines();
 		Engine.RegisterScene("HUD_phone", BuildHud);
