@@ -2,9 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Flies a dragged copy back onto a target (the place it was taken from) in FLIGHT_TIME seconds,
-/// following the target if it moves. On arrival the copy is put under the target at its origin and
-/// hidden, as EnginePieceMagnifier does with a copy put back at once, and this component removes
-/// itself.
+/// following the target if it moves. On arrival the copy is put under the target at its origin, where
+/// it stands in for the original (which EngineMiniGameHUD destroyed when the drag began), its parents
+/// get OnFlyFinished with it, and this component removes itself.
 /// </summary>
 public class FlyToTarget : MonoBehaviour
 {
@@ -43,7 +43,7 @@ public class FlyToTarget : MonoBehaviour
 		{
 			transform.parent = target;
 			transform.localPosition = Vector3.zero;
-			gameObject.SetActiveRecursively(false);
+			SendMessageUpwards("OnFlyFinished", gameObject, SendMessageOptions.DontRequireReceiver);
 			Destroy(this);
 		}
 	}
