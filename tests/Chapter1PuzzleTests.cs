@@ -241,9 +241,8 @@ public abstract class PuzzleTest : GameTest
 	/// <summary>The text the HUD's popup shows, if one is up.</summary>
 	protected static string Popup()
 	{
-		TextProcessor popup = UnityEngine.Object.FindObjectsOfType(typeof(TextProcessor)).Cast<TextProcessor>()
-			.FirstOrDefault(t => t.name.StartsWith("popupText"));
-		return popup == null ? null : popup.GetComponent<TextMesh>().text;
+		GameObject popup = GameObject.Find("popupText(Clone)");
+		return popup == null ? null : popup.GetComponentInChildren<TextMesh>().text;
 	}
 
 	/// <summary>What the level's probe heard from its close-up.</summary>

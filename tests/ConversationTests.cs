@@ -194,7 +194,6 @@ public class ConversationTests : LevelTest
 	{
 		StartGame();
 		GameObject template = Template("prefabs/popupText");
-		template.GetComponent<TextPopup>().textDisplay = template.GetComponentInChildren<TextProcessor>();
 		template.animation.clip = new AnimationClip { name = "fade", length = 0.5f };
 		TextPopupButton sign = null;
 		Level(Scene.sub_Lounge, go =>

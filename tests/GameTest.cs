@@ -13,14 +13,28 @@ public abstract class GameTest : IDisposable
 {
 	protected static readonly string RepoRoot = FindRepoRoot();
 
+	static GameTest()
+	{
+		Engine.Resetting += WirePrefabs;
+	}
+
 	protected GameTest()
 	{
-		Engine.Reset();
-		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
-		Engine.Reset();
 		Resources.Root = Path.Combine(RepoRoot, "Assets", "Resources");
 		Resources.ExtraRoots.Clear();
 		Resources.ExtraRoots.Add(Path.Combine(RepoRoot, "tests", "Data"));
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+		Engine.Reset();
+	}
+
+	/// <summary>
+	/// The references that a prefab's asset holds and a placeholder's component list cannot: the
+	/// popup text's display.
+	/// </summary>
+	static void WirePrefabs()
+	{
+		GameObject popup = Resources.Load("prefabs/popupText") as GameObject;
+		popup.GetComponent<TextPopup>().textDisplay = popup.GetComponentInChildren<TextProcessor>();
 	}
 
 	public void Dispose()

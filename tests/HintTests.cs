@@ -13,8 +13,6 @@ public class HintTests : GameTest
 	/// <summary>The port with an item to collect, and with the toolkit close-up behind a button.</summary>
 	static SceneRoot Port()
 	{
-		GameObject popup = (GameObject)Resources.Load("prefabs/popupText");
-		popup.GetComponent<TextPopup>().textDisplay = popup.GetComponentInChildren<TextProcessor>();
 		Engine.RegisterScene("sub_toolkit", () =>
 		{
 			GameObject go = new GameObject("sub_toolkit");
