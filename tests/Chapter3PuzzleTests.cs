@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Chapter3PuzzleTests : PuzzleTest
+public class Chapter3PuzzleTests : LaterPuzzleTest
 {
 	static readonly string[] Shapes = { "eye", "star", "heart", "moon" };
 
@@ -47,14 +47,14 @@ public class Chapter3PuzzleTests : PuzzleTest
 			door.stepAnimations.Add(Anim(step, 0.5f));
 		}
 		Go("moonAniPegs", root);
-		Anim(Button("upper_stone", root, -5, 3), 0.5f, "rockWiggle_ani", "rockFall_ani");
+		Anim(Button("upper_stone", root, -5, 0), 0.5f, "rockWiggle_ani", "rockFall_ani");
 		Anim(Go("intercom_string", root), 0.5f);
 		Add<MeshRenderer>("bulb", root);
 		Add<MeshRenderer>("ani_crank", root).enabled = false;
 		Go("in_crank", Go("complete_moon", Go("crank", Go("_dynamic", root))));
-		door.knob = Go("knob", root, 5, 3);
+		door.knob = Go("knob", root, 5, 0);
 		door.knob.AddComponent<GUIKnobControl>().knob = door.knob;
-		door.openDoor = Button("open_door", root, 0, 3);
+		door.openDoor = Button("open_door", root, 0, 0);
 		door.navArrow = Go("navArrow", root);
 		Anim(Go("arrow", door.navArrow), 0.5f);
 		return door;
@@ -72,7 +72,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 	[Fact]
 	public void ConstellationDoorOpensAfterFourStagesTheCrankAndTheKnob()
 	{
-		BootToMenu();
+		Start();
 		ConstellationPuzzle door = null;
 		Load(Scene.house_Door, () => door = BuildDoor());
 		WheelButton[] wheels = Enumerable.Range(1, 6).Select(i => GameObject.Find("Wheel_btn" + i).GetComponent<WheelButton>()).ToArray();
@@ -167,7 +167,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 	[Fact]
 	public void GlassWindowKeepsItsPiecesAndWheelTurnsOverARelaunchAndOpensWhenEveryLeafIsInPlace()
 	{
-		BootToMenu();
+		Start();
 		Load(Scene.house_GlassWindow, () => BuildWindow());
 		// A wrong wheel turns its leaves out of place; placing the pieces saves them as they are.
 		Tap(GameObject.Find("circle_collider2"), 1f);
@@ -216,7 +216,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 			circle.icons.gameObjects = Enumerable.Range(0, 6).Select(k => Go("icon" + k, circle.icons.gameObject)).ToArray();
 			circle.progressBar = Add<mona_ProgressBar>("bar", circle.gameObject);
 			circle.progressBar.balls = new[] { Go("ball0", circle.progressBar.gameObject), Go("ball1", circle.progressBar.gameObject) };
-			mona.dials[i] = Touchable<mona_Dial>("dial" + i, root, 2 * i - 3, -3.6f);
+			mona.dials[i] = Touchable<mona_Dial>("dial" + i, root, 2 * i - 3, -2.5f);
 			mona.dials[i].correctSection = i + 1;
 			mona.attentionDirectors[i] = Add<ParticleSystem>("attention" + i, root);
 		}
@@ -226,7 +226,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 			mona_CollectibleGroup group = mona.groups[g] = Add<mona_CollectibleGroup>("group" + g, root);
 			group.trimSize = 2;
 			group.fadeSound = Sound();
-			group.items = Enumerable.Range(0, 5).Select(k => Touchable<mona_CollectibleObject>("item" + g + k, group.gameObject, 2 * k - 4, 3 - 1.4f * g)).ToArray();
+			group.items = Enumerable.Range(0, 5).Select(k => Touchable<mona_CollectibleObject>("item" + g + k, group.gameObject, 2 * k - 4, 2.5f - g)).ToArray();
 			foreach (mona_CollectibleObject item in group.items)
 			{
 				item.gameObject.AddComponent<MeshRenderer>();
@@ -254,7 +254,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 	[Fact]
 	public void MonaGroupsComeBackAsTheyWereAfterARelaunchAndTheDialsAndOrbsFinishThePuzzle()
 	{
-		BootToMenu();
+		Start();
 		house_Mona mona = null;
 		Load(Scene.house_Mona, () => mona = BuildMona());
 		// An item of a group that is not being collected yet cannot be picked.
@@ -315,7 +315,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 	[Fact]
 	public void PotionBookTakesTheFruitThroughCuttingGrindingBothLiquidsAndStirringIntoTheFlask()
 	{
-		BootToMenu();
+		Start();
 		Engine.RegisterScene("house_Book", BuildBook);
 		Load(Scene.house_Lab, () => Root<SceneRoot>(Scene.house_Lab, Vignette.house_Book), Vignette.house_Book);
 		house_Book book = (house_Book)VignetteRoot.CurrentlyOpen;
@@ -387,7 +387,7 @@ public class Chapter3PuzzleTests : PuzzleTest
 	[Fact]
 	public void LeverDrainsTheWaterOnlyWithTheKeyTurnedToTheSecondPlace()
 	{
-		BootToMenu();
+		Start();
 		Engine.RegisterScene("house_Lever", BuildLever);
 		Load(Scene.house_Walkway, () => Root<SceneRoot>(Scene.house_Walkway, Vignette.house_Lever), Vignette.house_Lever);
 		house_Lever lever = (house_Lever)VignetteRoot.CurrentlyOpen;
@@ -432,7 +432,9 @@ public class Chapter3PuzzleTests : PuzzleTest
 	[Fact]
 	public void DeskLetterMakesOneExitTubeCodeOfFourDistinctDigitsWithoutOneOrSevenAndTheTubeShowsIt()
 	{
-		BootToMenu();
+		Start();
+		Load(Scene.house_Hallway, () => Root<SceneRoot>(Scene.house_Hallway));
+		HUD.Instance.matchPairHUD = (GameObject)Resources.Load("Prefabs/MatchPairHUD");
 		StateManager.Instance.GetScene(Scene.house_Desk.ToString()).AddObject("REMAINING_MATCH_PAIR_OBJECTS", "[]");
 		Load(Scene.house_Desk, BuildDesk);
 		house_Desk desk = GameObject.Find("house_Desk").GetComponent<house_Desk>();

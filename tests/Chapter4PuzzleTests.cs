@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Chapter4PuzzleTests : PuzzleTest
+public class Chapter4PuzzleTests : LaterPuzzleTest
 {
 	static readonly string[] Blocks = { "circle", "pentagon", "square", "triangle", "triangleSquare", "twoTriangle" };
 
@@ -31,7 +31,7 @@ public class Chapter4PuzzleTests : PuzzleTest
 	[Fact]
 	public void TombstoneOpensWhenEverySlotHoldsItsBlockAndFinishesWithTheGlove()
 	{
-		BootToMenu();
+		Start();
 		Engine.RegisterScene("cave_Tombstone", BuildTombstone);
 		Load(Scene.cave_Tomb, () => Root<SceneRoot>(Scene.cave_Tomb, Vignette.cave_Tombstone), Vignette.cave_Tombstone);
 		cave_Tombstone tomb = (cave_Tombstone)VignetteRoot.CurrentlyOpen;
@@ -92,9 +92,9 @@ public class Chapter4PuzzleTests : PuzzleTest
 		delia.pieces = new[] { Piece("piece0", root, -5, -1, delia.targets[0]), Piece("piece1", root, -3, -1, delia.targets[1]) };
 		Button("door_knob", root, -1, 2);
 		delia.doors = Anim(Go("doors", root), 0.5f, "doors_open", "doors_cantOpen").gameObject;
-		delia.dayNightWheel = Anim(Button("day_night_wheel", root, 1, 3), 0.5f, "dayNight_toDay", "dayNight_toNight").gameObject;
-		delia.bearButton = Anim(Button("bear_lever", root, 3, 3), 0.5f, "bear_night", "bear_rise", "bear_key").gameObject;
-		delia.lightningButton = Button("storm_button", root, 5, 3).GetComponent<GUIButton>();
+		delia.dayNightWheel = Anim(Button("day_night_wheel", root, 1, 2.5f), 0.5f, "dayNight_toDay", "dayNight_toNight").gameObject;
+		delia.bearButton = Anim(Button("bear_lever", root, 3, 2.5f), 0.5f, "bear_night", "bear_rise", "bear_key").gameObject;
+		delia.lightningButton = Button("storm_button", root, 5, 2.5f).GetComponent<GUIButton>();
 		delia.fishing = Anim(Button("fishing_reel", root, -1, 0), 0.5f, "fishing_raise", "fishing_lower").gameObject;
 		delia.cloudMachine = Anim(Go("cloudMachine", root), 0.5f, "cloud_cycle", "cloud_rain", "cloud_rainFail").gameObject;
 		delia.cloudMachineAnimation = delia.cloudMachine.animation;
@@ -129,7 +129,7 @@ public class Chapter4PuzzleTests : PuzzleTest
 	[Fact]
 	public void DeliasMachineOpensOnItsTilesThenTheBearTradesTheKeyForTheFishAndThePaintingRises()
 	{
-		BootToMenu();
+		Start();
 		cave_Delia delia = null;
 		Load(Scene.cave_Delia, () => delia = BuildDelia());
 		// The knob with the tiles not in place only rattles the doors.

@@ -3,14 +3,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Chapter5PuzzleTests : PuzzleTest
+public class Chapter5PuzzleTests : LaterPuzzleTest
 {
 	/// <summary>The bomb: two screws on the front plate, two timing dials of three lights with their sliders, three wires, the television.</summary>
 	static city_Bomb BuildBomb()
 	{
 		city_Bomb bomb = Root<city_Bomb>(Scene.city_Bomb);
 		GameObject root = bomb.gameObject;
-		bomb.Screws.AddRange(Several(2, i => Box("screw" + i, root, 2 * i - 1, 3)));
+		bomb.Screws.AddRange(Several(2, i => Box("screw" + i, root, 2 * i - 1, 2.5f)));
 		bomb.FrontPlate = Go("frontPlate", root);
 		bomb.FrontPanelTextPopup = Go("frontPanelText", root);
 		bomb.DoorOpen = Go("doorOpen", root);
@@ -47,7 +47,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 	[Fact]
 	public void BombIsDefusedByScrewsAlignedDialsAndTheWiresInOrderWhileAWrongWirePlaysTheFailure()
 	{
-		BootToMenu();
+		Start();
 		StateManager.Instance.GetInventory().AddItem("in_armor");
 		StateManager.Instance.GetInventory().AddItem("in_multitool_open");
 		city_Bomb bomb = null;
@@ -77,7 +77,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 		Assert.Equal("Y", Saved("CHAPTER5").getValue("DEFUSED_BOMB"));
 		Assert.True(Saved(Scene.city_Bomb).hasKey(SceneRoot.COMPLETED_KEY));
 		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDcity_Bomb"));
-		Assert.True(InJournal(37, "objectives"));
+		Assert.True(InJournal(PersistentLogBook.Tab.Objectives, 37));
 		Assert.False(InventoryManager.Instance.HasItem("in_armor"));
 		Engine.Run(6f);
 		Assert.Equal("city_ShedExterior", Engine.LoadedScenes.Last());
@@ -93,7 +93,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 		GameObject root = game.gameObject;
 		game.sceneObjectMagnifierPrefab = MagnifierPrefab;
 		game.watcher = Add<ItemTargetCompletionTracker>("watcher", root);
-		game.tileStack = Button("stack", root, 0, 3);
+		game.tileStack = Button("stack", root, 0, 2.5f);
 		game.coupon = Anim(Go("in_coupon", root), 0.5f).gameObject;
 		game.tileMounts = Several(2, i => Go("mount" + (i + 1), root, 2 * i - 4, -2));
 		game.targets = Several(2, i => Box("target" + (i + 1), root, 2 * i + 2, 1)).Select(t => t.AddComponent<GamePieceTarget>()).ToArray();
@@ -102,7 +102,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 		for (int i = 0; i < 2; i++)
 		{
 			game.targets[i].watcher = game.watcher;
-			game.tiles[i] = Add<MovableGamePiece>("tile" + (i + 1), Go("deck", root, 0, 3));
+			game.tiles[i] = Add<MovableGamePiece>("tile" + (i + 1), Go("deck", root, 0, 2.5f));
 			game.tiles[i].gameObject.AddComponent<MeshRenderer>();
 			game.tiles[i].target = game.targets[i].collider;
 			Button("tile" + (i + 1), game.tiles[i].gameObject, 0, 0).AddComponent<RotatingGamePiece>().targetRotation = new Vector3(0, 0, 45);
@@ -113,7 +113,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 	[Fact]
 	public void ForgottenTilesDealtPlacedAndTurnedRightGiveTheCoupon()
 	{
-		BootToMenu();
+		Start();
 		city_Forgotten game = null;
 		Load(Scene.city_Forgotten, () => game = BuildForgotten());
 		Tap(game.tileStack, 2f);
@@ -177,7 +177,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 	[Fact]
 	public void MonkeyGameEndsAtThreeWinsRecordedUnderOneNameAndTheMonkeyBreaksTheCase()
 	{
-		BootToMenu();
+		Start();
 		Engine.RegisterScene("city_Monkey", BuildMonkey);
 		Load(Scene.city_Museum, BuildMuseum, Vignette.city_Monkey);
 		city_Monkey monkey = (city_Monkey)VignetteRoot.CurrentlyOpen;
@@ -213,7 +213,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 		GameObject root = power.gameObject;
 		for (int c = 0; c < 5; c++)
 		{
-			GameObject button = Anim(Box(Colours[c].ToLower(), root, c == 0 ? 0 : 5, c == 0 ? 0 : -3.5f), 0.3f, power_InstrumentsButton.BUTTON_GO_DOWN, power_InstrumentsButton.BUTTON_GO_UP).gameObject;
+			GameObject button = Anim(Box(Colours[c].ToLower(), root, c == 0 ? 0 : 5, c == 0 ? 0 : -2.5f), 0.3f, power_InstrumentsButton.BUTTON_GO_DOWN, power_InstrumentsButton.BUTTON_GO_UP).gameObject;
 			Go("btn_glow", button);
 			Wire(power, n => button.AddComponent<power_InstrumentsButton>(), Colours[c] + "Button");
 			Wire(power, n => Button(n, root, 2 * c - 4, -2).GetComponent<GUIButton>(), Colours[c] + "Key");
@@ -235,7 +235,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 	[Fact]
 	public void PowerInstrumentsLockTheClarinetOnItsStopperPatternAndTheColourMemoryGameTurnsThePowerOn()
 	{
-		BootToMenu();
+		Start();
 		foreach (string done in new[] { "red", "yellow", "blue", "green" })
 		{
 			StateManager.Instance.GetScene(Scene.power_Instruments.ToString()).AddObject(done + "_locked", "Y");
@@ -288,7 +288,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 	[Fact]
 	public void PowerControlStartsTheTramOnButtonsAddingUpToExactlyTenAndResetsOnAnOvershoot()
 	{
-		BootToMenu();
+		Start();
 		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
 		Engine.RegisterScene("power_Control", BuildControl);
 		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
@@ -310,7 +310,7 @@ public class Chapter5PuzzleTests : PuzzleTest
 		}
 		Engine.Run(2f);
 		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDpower_Control"));
-		Assert.True(InJournal(39, "objectives"));
+		Assert.True(InJournal(PersistentLogBook.Tab.Objectives, 39));
 		Assert.Contains(Device.Calls, call => call.Method == "precacheVideo" && (string)call.Args[0] == "power_tram_HD.mp4");
 		Assert.Contains(Device.Calls, call => call.Method == "playPrecachedVideo");
 		Engine.Run(6f);
