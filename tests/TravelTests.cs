@@ -223,7 +223,7 @@ public class TravelTests : GameTest
 		TapOn(button, camera);
 		Engine.Run(2f);
 		Assert.Equal(Scene.NY_port, Current().OurSceneName);
-		Assert.Equal(SceneObject.GetCurrentCantLeaveMessage(), GameObject.Find("popupText(Clone)").GetComponent<TextMesh>().text);
+		Assert.Equal(SceneObject.GetCurrentCantLeaveMessage(), GameObject.Find("popupText(Clone)").GetComponentInChildren<TextMesh>().text);
 
 		// Once the item has landed, the same touch leaves.
 		SceneObject.ObjectFlyFinished();
