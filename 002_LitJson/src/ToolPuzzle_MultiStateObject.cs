@@ -13,9 +13,17 @@ public class ToolPuzzle_MultiStateObject : MonoBehaviour
 
 	private int currentStateIndex;
 
-	void Start()
+	void Awake()
 	{
 		currentStateIndex = GetSceneState().getValueAsInt(name + STATE_KEY_SUFFIX, currentStateIndex);
+	}
+
+	/// <summary>
+	/// On every activation: switching the scene or a close-up on recursively, as SceneManager does
+	/// after a load, switches every state on again.
+	/// </summary>
+	void OnEnable()
+	{
 		ShowState();
 	}
 
