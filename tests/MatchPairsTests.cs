@@ -130,25 +130,22 @@ public class MatchPairsTests : HiddenObjectTest
 	}
 
 	[Fact]
-	public void TheNextLaunchRestoresThePairsInPlayWithTheMandatoryOne()
+	public void TheMandatoryPairsAreInPlayAndTheNextLaunchRestoresThem()
 	{
-		Play(Scene.sub_Locker, Locker(2, "bell"));
-		string[] chosen = Chosen();
-		Assert.Contains("bell", chosen);
+		Play(Scene.sub_Locker, Locker(2, "anchor", "bell"));
+		Assert.Equal(new[] { "anchor", "bell" }, Chosen());
 		Match("bell");
 
-		Relaunch(Scene.sub_Locker, Locker(2, "bell"));
+		Relaunch(Scene.sub_Locker, Locker(2, "anchor", "bell"));
 		Assert.True(halves["bell"] == null && halves["bell_rope"] == null);
-		string left = chosen.Single(name => name != "bell");
-		string unchosen = FirstHalves.Except(chosen).Single();
-		Assert.NotNull(halves[left].collider);
-		Assert.True(halves[Other(left)].activeSelf);
+		Assert.NotNull(halves["anchor"].collider);
+		Assert.True(halves["anchor_chain"].activeSelf);
 		// The pair not in play stays, with nothing to touch.
-		Assert.True(halves[unchosen].collider == null);
-		Assert.False(halves[Other(unchosen)].activeSelf);
+		Assert.True(halves["cup"].collider == null);
+		Assert.False(halves["cup_saucer"].activeSelf);
 		Assert.Equal("1 Related Pair Left!", Message());
 
-		Match(left);
+		Match("anchor");
 		Assert.Equal("Collect The WIRE HANGER", Message());
 		AssertNoExceptions();
 	}
