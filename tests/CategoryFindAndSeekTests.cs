@@ -50,11 +50,6 @@ public class CategoryFindAndSeekTests : HiddenObjectTest
 		return Hud.minigameMount.GetComponentInChildren<CategoryFindAndSeekHUD>().findAndSeekGameObjects;
 	}
 
-	static string Message()
-	{
-		return Hud.specialMessage.GetComponent<TextMesh>().text;
-	}
-
 	[Fact]
 	public void CountsPerCategoryGoDownAsObjectsFlyToThemAndTheLastFindFinishes()
 	{

@@ -117,6 +117,12 @@ public abstract class HiddenObjectTest : GameTest
 		return label.GetComponent<TextMesh>().text;
 	}
 
+	/// <summary>What the HUD's message line says.</summary>
+	protected static string Message()
+	{
+		return Hud.specialMessage.GetComponent<TextMesh>().text;
+	}
+
 	protected static bool Unlocked(AchievementSystem.ACHIEVEMENT_TYPE type)
 	{
 		return AchievementSystem.Instance.IsAchievementUnlocked(type);
@@ -265,9 +271,10 @@ public class FindAndSeekTests : HiddenObjectTest
 		return Saved(Scene.sub_bulletinBoard).getValue("REMAININ_SCENE_OBJECTS").Split(':');
 	}
 
-	static string Message()
+	/// <summary>How the list shows an object's name.</summary>
+	static string Display(string name)
 	{
-		return Hud.specialMessage.GetComponent<TextMesh>().text;
+		return name.Substring(3).Replace('_', ' ');
 	}
 
 	static GameObject LabelOf(string name)
@@ -285,7 +292,7 @@ public class FindAndSeekTests : HiddenObjectTest
 		Assert.Equal(7, chosen.Length);
 		Assert.Contains("fs_old_key", chosen);
 		Assert.Equal("old key", Shown()[0]);
-		Assert.Equal(chosen.Take(6).Select(name => name.Substring(3).Replace('_', ' ')), Shown());
+		Assert.Equal(chosen.Take(6).Select(Display), Shown());
 
 		// Touching a name shows that object's silhouette.
 		TapOn(LabelOf(chosen[1]));
@@ -296,7 +303,7 @@ public class FindAndSeekTests : HiddenObjectTest
 		AssertSamePoint(nameOnScreen, Collect(objects["fs_old_key"]));
 		Engine.Run(1.5f);
 		// The seventh takes the freed place; the find is saved.
-		Assert.Equal(chosen[6].Substring(3), TextOf(keyLabel));
+		Assert.Equal(Display(chosen[6]), TextOf(keyLabel));
 		Assert.Equal(chosen.Skip(1), Remaining());
 
 		foreach (string name in chosen.Skip(1))
@@ -336,7 +343,7 @@ public class FindAndSeekTests : HiddenObjectTest
 		Collect(objects[chosen[0]]);
 
 		Relaunch(Scene.sub_bulletinBoard, Board(3));
-		Assert.Equal(chosen.Skip(1).Select(name => name.Substring(3)).Concat(new[] { "", "", "", "" }), Shown());
+		Assert.Equal(chosen.Skip(1).Select(Display).Concat(new[] { "", "", "", "" }), Shown());
 		Assert.True(objects[chosen[0]] == null);
 		Assert.Equal(5, objects.Values.Count(o => o != null && o.GetComponent<FindAndSeekObject>() == null));
 		Collect(objects[chosen[1]]);

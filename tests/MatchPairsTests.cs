@@ -46,7 +46,8 @@ public class MatchPairsTests : HiddenObjectTest
 		};
 	}
 
-	static string Message()
+	/// <summary>What the pairs panel says.</summary>
+	static string PanelMessage()
 	{
 		return Hud.minigameMount.GetComponentInChildren<MatchPairHUD>().GetComponentInChildren<TextMesh>().text;
 	}
@@ -87,13 +88,13 @@ public class MatchPairsTests : HiddenObjectTest
 		string[] chosen = Chosen();
 		Assert.Equal(2, chosen.Length);
 		Assert.Contains("cup", chosen);
-		Assert.Equal("2 Related Pairs To Find.", Message());
+		Assert.Equal("2 Related Pairs To Find.", PanelMessage());
 
 		TapOn(halves["cup"]);
 		Assert.True(Glows(halves["cup"]));
 		Collect(halves["cup_saucer"]);
 		Assert.True(halves["cup"] == null);
-		Assert.Equal("1 Related Pair Left!", Message());
+		Assert.Equal("1 Related Pair Left!", PanelMessage());
 		Assert.Equal(new[] { "cup" }, SavedList("FOUND_MATCH_PAIR_OBJECTS"));
 		Assert.Equal(chosen.Except(new[] { "cup" }), SavedList("REMAINING_MATCH_PAIR_OBJECTS"));
 		Assert.True(hanger.GetComponent<CollectibleInventoryItem>().disabled);
@@ -101,7 +102,7 @@ public class MatchPairsTests : HiddenObjectTest
 		Match(chosen.Single(name => name != "cup"));
 
 		// The scene's own script gets MatchPairFinished.
-		Assert.Equal("Collect The WIRE HANGER", Message());
+		Assert.Equal("Collect The WIRE HANGER", PanelMessage());
 		Assert.False(hanger.GetComponent<CollectibleInventoryItem>().disabled);
 		Assert.Empty(SavedList("REMAINING_MATCH_PAIR_OBJECTS"));
 		Assert.True(Unlocked(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER));
@@ -125,7 +126,7 @@ public class MatchPairsTests : HiddenObjectTest
 		Match("anchor");
 		Match("cup");
 
-		Assert.Equal("Collect The WIRE HANGER", Message());
+		Assert.Equal("Collect The WIRE HANGER", PanelMessage());
 		Assert.False(Unlocked(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER));
 	}
 
@@ -143,10 +144,10 @@ public class MatchPairsTests : HiddenObjectTest
 		// The pair not in play stays, with nothing to touch.
 		Assert.True(halves["cup"].collider == null);
 		Assert.False(halves["cup_saucer"].activeSelf);
-		Assert.Equal("1 Related Pair Left!", Message());
+		Assert.Equal("1 Related Pair Left!", PanelMessage());
 
 		Match("anchor");
-		Assert.Equal("Collect The WIRE HANGER", Message());
+		Assert.Equal("Collect The WIRE HANGER", PanelMessage());
 		AssertNoExceptions();
 	}
 }
