@@ -100,9 +100,10 @@ public class SoundManager : MonoBehaviour {
 			musicVolume = 0.0f;
 		}
 
+		// The A side of each pair starts at music volume and the B side silent, and the fades aim
+		// for the same, so the first scene's ambience keeps the saved level.
+		musicAudioATargetVolume = sweetenerAudioSourceATargetVolume = ambientSoundSourceATargetVolume = musicVolume;
 		musicAudioA = this.gameObject.AddComponent<AudioSource>();
-		// The A side of each pair starts at music volume and the B side silent, matching the
-		// initial targets of 1 and 0.
 		musicAudioA.ignoreListenerVolume = true;
 		musicAudioA.volume = musicVolume;
 
