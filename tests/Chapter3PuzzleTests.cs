@@ -94,7 +94,6 @@ public class Chapter3PuzzleTests : LaterPuzzleTest
 		Assert.Equal("4", Saved(Scene.house_Door).getValue("CurrentStep"));
 
 		// The knob does nothing until the crank is in its slot.
-		GUIKnobControl knob = door.knob.GetComponent<GUIKnobControl>();
 		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 90, door.knob));
 		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 0, door.knob));
 		Engine.Run(1f);
