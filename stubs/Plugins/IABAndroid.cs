@@ -1,4 +1,4 @@
-// Stand-in for the Google Play billing plug-in's IABAndroid: records calls; purchases are cancelled, restores find nothing.
+// Stand-in for the Google Play billing plug-in's IABAndroid: records calls; purchases are cancelled (unless a test raised a success meanwhile), restores find nothing.
 using UnityEngine;
 
 public static class IABAndroid
@@ -17,7 +17,14 @@ public static class IABAndroid
 	public static void purchaseProduct(string productId)
 	{
 		Device.Record("IABAndroid", "purchaseProduct", new object[] { productId });
-		Engine.After(0f, () => IABAndroidManager.OnPurchaseCancelled(productId, string.Empty));
+		int successesBefore = IABAndroidManager.raisedSuccesses;
+		Engine.After(0f, () =>
+		{
+			if (IABAndroidManager.raisedSuccesses == successesBefore)
+			{
+				IABAndroidManager.OnPurchaseCancelled(productId, string.Empty);
+			}
+		});
 	}
 
 	public static void restoreTransactions()

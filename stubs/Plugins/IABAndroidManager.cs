@@ -15,9 +15,13 @@ public static class IABAndroidManager
 	public static event Action transactionsRestoredEvent;
 	public static event Action<string> transactionRestoreFailedEvent;
 
+	// How many successes a test has raised (a purchase that succeeded is not also cancelled).
+	internal static int raisedSuccesses;
+
 	// Test hook: the store reports a successful purchase. Nothing in the game or host calls it.
 	public static void RaisePurchaseSucceeded(string productId)
 	{
+		raisedSuccesses++;
 		if (purchaseSucceededEvent != null)
 		{
 			purchaseSucceededEvent(productId, string.Empty);
