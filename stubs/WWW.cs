@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.WWW (engine): a real HTTP GET (HttpClient, which honours http_proxy) run in the background.
+// Stand-in for UnityEngine.WWW (engine): a real HTTP GET (HttpClient, through the http_proxy setting) run in the background.
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -9,7 +10,8 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		private static readonly HttpClient client = new HttpClient();
+		private static HttpClient client;
+		private static string clientProxy;
 
 		private readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		private volatile bool done;
@@ -19,11 +21,12 @@ namespace UnityEngine
 		/// <summary>Starts the download at once.</summary>
 		public WWW(string url)
 		{
+			HttpClient http = Client();
 			Task.Run(async () =>
 			{
 				try
 				{
-					using (HttpResponseMessage response = await client.GetAsync(url, cancel.Token))
+					using (HttpResponseMessage response = await http.GetAsync(url, cancel.Token))
 					{
 						data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
 						if (!response.IsSuccessStatusCode)
@@ -38,6 +41,24 @@ namespace UnityEngine
 				}
 				done = true;
 			});
+		}
+
+		/// <summary>
+		/// A client for the http_proxy setting as it is now (read on each request, so a later change
+		/// takes effect; HttpClient's default proxy reads it only once).
+		/// </summary>
+		private static HttpClient Client()
+		{
+			string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? string.Empty;
+			lock (typeof(WWW))
+			{
+				if (client == null || proxy != clientProxy)
+				{
+					clientProxy = proxy;
+					client = new HttpClient(new HttpClientHandler { UseProxy = proxy.Length > 0, Proxy = proxy.Length > 0 ? new WebProxy(proxy) : null });
+				}
+				return client;
+			}
 		}
 
 		public bool isDone
