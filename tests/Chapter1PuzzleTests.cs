@@ -29,7 +29,6 @@ public abstract class PuzzleTest : GameTest
 	/// <summary>Boot, stopped once the achievements are set up, as it stands before the menu.</summary>
 	protected static void StartGame(bool premium = false)
 	{
-		SceneManager.CumulativeStats = null;
 		Device.Answers["isPremiumVersion"] = premium;
 		GameObject boot = BootScene.Build();
 		Child(boot, "PersistentLogBook").AddComponent<PersistentLogBook>();

@@ -23,8 +23,6 @@ public abstract class HiddenObjectTest : GameTest
 	/// <summary>Boots to the main menu, then changes to the round's scene with the HUD.</summary>
 	protected static void Play(Scene scene, Action build)
 	{
-		// Statics start over with each launch, as in a new process.
-		SceneManager.CumulativeStats = null;
 		// The banner that shows each unlocked achievement.
 		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
 		banner.GetComponent<AchievementDropDown>().achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +18,7 @@ public abstract class GameTest : IDisposable
 	static GameTest()
 	{
 		Engine.Resetting += WirePrefabs;
+		Engine.Resetting += ForgetStatics;
 	}
 
 	protected GameTest()
@@ -35,6 +38,29 @@ public abstract class GameTest : IDisposable
 	{
 		GameObject popup = Resources.Load("prefabs/popupText") as GameObject;
 		popup.GetComponent<TextPopup>().textDisplay = popup.GetComponentInChildren<TextProcessor>();
+	}
+
+	/// <summary>
+	/// The game's statics that outlive Engine.Reset, as a new process has them: the cumulative
+	/// stats, the flying-object count, the mini-games' and chapters' cached state, and the platform
+	/// layer (no adapter yet, so the next one reads the build and is unpaid; no billing or purchase
+	/// listeners).
+	/// </summary>
+	static void ForgetStatics()
+	{
+		SceneManager.CumulativeStats = null;
+		SceneObject.ResetFlyingObjects();
+		typeof(MiniGame).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(Chapter).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(LORVOZALib).GetField("lorvozaLibAdapter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		LORVOZALibAndroidAdapter.isFirstTimeitemDataRequestFinishedEvent_ResponderWasCalled = true;
+		foreach (Type type in new[] { typeof(IABAndroidManager), typeof(AmazonIAPManager), typeof(LORVOZALibEventListener) })
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+			{
+				field.SetValue(null, null);
+			}
+		}
 	}
 
 	public void Dispose()

@@ -75,7 +75,6 @@ public abstract class LevelTest : GameTest
 	protected static void StartGame(bool premium = false)
 	{
 		Engine.Echo = Environment.GetEnvironmentVariable("ECHO") != null;
-		SceneManager.CumulativeStats = null;
 		Device.Answers["isPremiumVersion"] = premium;
 		GameObject banner = Template("Prefabs/dropdown_achievement");
 		AchievementDropDown dropDown = banner.GetComponent<AchievementDropDown>();

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -11,10 +10,9 @@ using UnityEngine;
 /// </summary>
 public abstract class LaterPuzzleTest : PuzzleTest
 {
-	/// <summary>The full version started; the mini-game record forgets the state of any earlier game.</summary>
+	/// <summary>The full version started.</summary>
 	protected static void Start()
 	{
-		typeof(MiniGame).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		StartGame(true);
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,10 +13,6 @@ public abstract class PlayTest : GameTest
 {
 	protected PlayTest()
 	{
-		// A new process: nothing left in the game's statics from an earlier one.
-		SceneManager.CumulativeStats = null;
-		SceneObject.ResetFlyingObjects();
-		typeof(MiniGame).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Engine.RegisterScene("HUD_phone", BuildHud);
 		// What the popup and banner prefabs hold beyond their component lists.
 		(Resources.Load("prefabs/popupText") as GameObject).animation.clip = Motion("fade");

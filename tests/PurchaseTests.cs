@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,38 +8,10 @@ using Xunit;
 /// Buying or restoring the full version in the up-sell menu, through LORVOZALib's adapter and the
 /// build's store stand-in, which answers unpaid: only the test's own call makes a purchase succeed.
 /// </summary>
-public class PurchaseTests : LevelTest, IDisposable
+public class PurchaseTests : LevelTest
 {
 	const string GoogleProduct = LORVOZALibAndroidAdapter.GOOGLE_PLAY_GAME_UNLOCK_CODE;
 	const string AmazonProduct = LORVOZALibAndroidAdapter.AMAZON_GAME_UNLOCK_CODE;
-
-	public PurchaseTests()
-	{
-		NewLaunchOfThePlatformLayer();
-	}
-
-	void IDisposable.Dispose()
-	{
-		NewLaunchOfThePlatformLayer();
-		Dispose();
-	}
-
-	/// <summary>
-	/// The platform layer as a new launch has it (its statics outlive a test): no adapter yet, so the
-	/// next one reads the build and is unpaid, and no billing or purchase listeners.
-	/// </summary>
-	internal static void NewLaunchOfThePlatformLayer()
-	{
-		typeof(LORVOZALib).GetField("lorvozaLibAdapter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		LORVOZALibAndroidAdapter.isFirstTimeitemDataRequestFinishedEvent_ResponderWasCalled = true;
-		foreach (Type type in new[] { typeof(IABAndroidManager), typeof(AmazonIAPManager), typeof(LORVOZALibEventListener) })
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-			{
-				field.SetValue(null, null);
-			}
-		}
-	}
 
 	/// <summary>The up-sell scene: title, two sliders with gears and screenshots, the three buttons.</summary>
 	static void RegisterUpSell()

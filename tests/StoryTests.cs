@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -13,13 +12,6 @@ using Xunit;
 /// </summary>
 public abstract class StoryTest : GameTest
 {
-	protected StoryTest()
-	{
-		// A new game process: nothing cached from another test's profile.
-		typeof(Chapter).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		SceneManager.CumulativeStats = null;
-	}
-
 	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
 	{
 		GameObject go = new GameObject(name);
