@@ -10,7 +10,7 @@ using Xunit;
 /// through SceneManager. Scenes sit in front of the main camera (one world unit about one pixel);
 /// a close-up carries its own camera, as it is parked far behind the scene.
 /// </summary>
-public abstract class PuzzleTest : GameTest
+public abstract class PuzzleTest : HudTest
 {
 	/// <summary>Records the messages a close-up sends its level.</summary>
 	public class Heard : MonoBehaviour
@@ -24,68 +24,6 @@ public abstract class PuzzleTest : GameTest
 		void OnWireCollected() { Messages.Add("OnWireCollected"); }
 
 		void OnPuzzleSolved() { Messages.Add("OnPuzzleSolved"); }
-	}
-
-	/// <summary>Boot, stopped once the achievements are set up, as it stands before the menu.</summary>
-	protected static void StartGame(bool premium = false)
-	{
-		Device.Answers["isPremiumVersion"] = premium;
-		GameObject boot = BootScene.Build();
-		Child(boot, "PersistentLogBook").AddComponent<PersistentLogBook>();
-		Assert.True(Engine.RunUntil(() => AchievementSystem.Instance.isIntialized(), 5f));
-		Bootloader.Instance.StopAllCoroutines();
-		Engine.RegisterScene("HUD_phone", BuildHud);
-	}
-
-	static void BuildHud()
-	{
-		GameObject go = new GameObject("HUD_phone");
-		go.layer = LayerMask.NameToLayer("HUD");
-		go.transform.position = new Vector3(5000, 0, 0);
-		Camera hudCamera = Child(go, "HUDCamera").AddComponent<Camera>();
-		hudCamera.transform.localPosition = new Vector3(0, 0, -10);
-		hudCamera.tag = "HUDCamera";
-		hudCamera.cullingMask = 1 << go.layer;
-		hudCamera.depth = 1;
-		hudCamera.orthographicSize = 384;
-		Child(go, "FlyCamera").AddComponent<Camera>().cullingMask = 0;
-		HUD hud = go.AddComponent<HUD>();
-		hud.inGameOptionsMenu = Child(go, "options").AddComponent<InGameOptions>();
-		GameObject message = Child(go, "message");
-		message.AddComponent<TextMesh>();
-		hud.specialMessage = message.AddComponent<TextProcessor>();
-		hud.hintsLeftText = Child(go, "hintsLeft").AddComponent<TextMesh>();
-		hud.hintCharger = Child(go, "hintCharger");
-		hud.hintChargeBar = Child(hud.hintCharger, "bar").AddComponent<MeshRenderer>();
-		hud.hintButton = Button<GUIButton>(go, "btn_hint", 500, 300);
-		hud.lookCloserButton = Button<GUIButton>(go, "btn_lookclose", 400, 300);
-		hud.backButton = Button<GUIButton>(go, "btn_back", -500, 300).gameObject;
-		hud.logBookButton = Button<GUIButton>(go, "btn_logbook", 300, 300).gameObject;
-		hud.hideToggle = Button<GUIToggleButton>(go, "btn_Show", 0, -300);
-		hud.inventoryToggle = Button<GUIToggleButton>(go, "btn_inventory", -400, -300);
-		hud.miniGameToggle = Button<GUIToggleButton>(go, "btn_minigame", -300, -300);
-		hud.bottomSectionAnimator = Anim(go, "bottomSection");
-		hud.middleBar = Child(go, "middleBar").transform;
-		hud.middleBarMountOpen = Child(go, "middleOpen", 0, -300).transform;
-		hud.middleBarMountClosed = Child(go, "middleClosed", 0, -400).transform;
-		GameObject inventory = Child(hud.middleBar.gameObject, "inventory");
-		hud.inventory = inventory.transform;
-		hud.inventoryMountOpen = Child(go, "inventoryOpen", 0, -300).transform;
-		hud.inventoryMountClosed = Child(go, "inventoryClosed", 0, -400).transform;
-		InventoryManager items = inventory.AddComponent<InventoryManager>();
-		items.leftEdge = Child(inventory, "leftEdge", -300, 0).transform;
-		items.rightEdge = Child(inventory, "rightEdge", 300, 0).transform;
-		items.objectRootMount = Child(inventory, "items").transform;
-		items.leftArrow = Touchable(inventory, "leftArrow", -350, 0);
-		items.rightArrow = Touchable(inventory, "rightArrow", 350, 0);
-		items.leftArrowUp = Child(items.leftArrow, "up");
-		items.leftArrowPress = Child(items.leftArrow, "press");
-		items.rightArrowUp = Child(items.rightArrow, "up");
-		items.rightArrowPress = Child(items.rightArrow, "press");
-		LogIndicator log = Child(go, "logIndicator").AddComponent<LogIndicator>();
-		log.entryAnimator = Child(log.gameObject, "entry").AddComponent<ImageAnimator>();
-		log.bookmarkAnimation = Anim(log.gameObject, "bookmark");
-		log.endState = Child(log.gameObject, "end");
 	}
 
 	/// <summary>Registers the level and travels there with the HUD, as a scene-change button does.</summary>
@@ -143,38 +81,9 @@ public abstract class PuzzleTest : GameTest
 		return go.AddComponent<T>();
 	}
 
-	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 0);
-		go.layer = parent.layer;
-		return go;
-	}
-
-	/// <summary>A touchable object, 60 units square unless told.</summary>
-	protected static GameObject Touchable(GameObject parent, string name, float x, float y, float size = 60)
-	{
-		GameObject go = Child(parent, name, x, y);
-		go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1);
-		return go;
-	}
-
 	protected static T Button<T>(GameObject parent, string name, float x, float y) where T : Component
 	{
 		return Touchable(parent, name, x, y).AddComponent<T>();
-	}
-
-	/// <summary>An Animation holding clips of half a second; the first is its default clip.</summary>
-	protected static Animation Anim(GameObject parent, string name, params string[] clips)
-	{
-		Animation anim = Child(parent, name).AddComponent<Animation>();
-		foreach (string clip in clips.DefaultIfEmpty(name))
-		{
-			anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-		}
-		anim.clip = anim.GetClip(clips.DefaultIfEmpty(name).First());
-		return anim;
 	}
 
 	/// <summary>The screen point of an object, seen by the camera that draws it.</summary>
@@ -219,22 +128,9 @@ public abstract class PuzzleTest : GameTest
 		Assert.True(Engine.RunUntil(() => Engine.LoadedScenes.Contains(scene.ToString()), seconds), "no load of " + scene);
 	}
 
-	/// <summary>A scene's state as the game reads it back from PlayerPrefs (the live state is left alone).</summary>
-	protected static SceneState Saved(string scene)
-	{
-		string json = PlayerPrefs.GetString(StateManager.Instance.CurrentUsername + "Scene");
-		SceneState state;
-		return LitJson.JsonMapper.ToObject<Dictionary<string, SceneState>>(json).TryGetValue(scene, out state) ? state : new SceneState();
-	}
-
 	protected static bool Unlocked(AchievementSystem.ACHIEVEMENT_TYPE type)
 	{
 		return new LocalInterface().IsAchievementUnlocked(type);
-	}
-
-	protected static bool InJournal(PersistentLogBook.Tab tab, int id)
-	{
-		return PersistentLogBook.Instance.IsUnlocked(tab, "_" + id);
 	}
 
 	/// <summary>The text the HUD's popup shows, if one is up.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -75,6 +76,19 @@ public abstract class GameTest : IDisposable
 		GameObject root = BootScene.Build();
 		Engine.Frame();
 		return root;
+	}
+
+	/// <summary>A scene's state as StateManager reads it back from PlayerPrefs (the live state left alone).</summary>
+	protected static SceneState Saved(string scene)
+	{
+		string json = PlayerPrefs.GetString(StateManager.Instance.CurrentUsername + "Scene");
+		SceneState state;
+		return LitJson.JsonMapper.ToObject<Dictionary<string, SceneState>>(json).TryGetValue(scene, out state) ? state : new SceneState();
+	}
+
+	protected static bool InJournal(PersistentLogBook.Tab tab, int id)
+	{
+		return PersistentLogBook.Instance.IsUnlocked(tab, "_" + id);
 	}
 
 	/// <summary>One finger down on a screen point, held for a frame, then lifted.</summary>

@@ -1,21 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The game as it stands in a level: the boot scene's objects (with the journal) once the
 /// achievements are set up, the phone HUD scene and a level root, loaded through SceneManager.
-/// Scenes sit in front of the main camera, one world unit to a pixel; the HUD's buttons keep to
-/// the top row (y 370) and its bars to the bottom, so a scene's buttons stay between them.
-/// Shared with ConversationTests, AchievementTests and GestureTutorialTests.
+/// Scenes sit in front of the main camera, one world unit to a pixel, their buttons between the
+/// HUD's top row and its bars. Shared with ConversationTests, AchievementTests and GestureTutorialTests.
 /// </summary>
-public abstract class LevelTest : GameTest
+public abstract class LevelTest : HudTest
 {
-	protected const float Z = 10f;
-
 	/// <summary>Records the messages that reach a level's root.</summary>
 	public class Heard : MonoBehaviour
 	{
@@ -35,20 +31,9 @@ public abstract class LevelTest : GameTest
 		}
 	}
 
-	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = parent.layer;
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 0);
-		return go;
-	}
-
 	protected static T Button<T>(GameObject parent, string name, float x, float y) where T : Component
 	{
-		GameObject go = Child(parent, name, x, y);
-		go.AddComponent<BoxCollider>().size = new Vector3(40, 40, 1);
-		return go.AddComponent<T>();
+		return Touchable(parent, name, x, y, 40).AddComponent<T>();
 	}
 
 	/// <summary>An Animation with clips of five seconds (long enough to watch); the first is its default clip.</summary>
@@ -69,76 +54,19 @@ public abstract class LevelTest : GameTest
 	}
 
 	/// <summary>
-	/// Boot with the journal among the persistent objects, stopped once the achievements are set
-	/// up. The banner prefab gets the name field and clips that its scene file holds.
+	/// Boot, stopped once the achievements are set up. The banner prefab gets the name field and
+	/// clips that its scene file holds.
 	/// </summary>
-	protected static void StartGame(bool premium = false)
+	protected new static void StartGame(bool premium = false)
 	{
 		Engine.Echo = Environment.GetEnvironmentVariable("ECHO") != null;
-		Device.Answers["isPremiumVersion"] = premium;
 		GameObject banner = Template("Prefabs/dropdown_achievement");
 		AchievementDropDown dropDown = banner.GetComponent<AchievementDropDown>();
 		dropDown.achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();
 		dropDown.timeOnscreen = 2f;
 		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_show");
 		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_hide");
-		BootScene.Build();
-		Assert.True(Engine.RunUntil(() => AchievementSystem.Instance.isIntialized(), 10f));
-		Bootloader.Instance.StopAllCoroutines();
-		Engine.RegisterScene("HUD_phone", BuildHud);
-	}
-
-	static void BuildHud()
-	{
-		GameObject go = new GameObject("HUD_phone");
-		go.layer = LayerMask.NameToLayer("HUD");
-		go.transform.position = new Vector3(5000, 0, 0);
-		Camera hudCamera = Child(go, "HUDCamera").AddComponent<Camera>();
-		hudCamera.transform.localPosition = new Vector3(0, 0, -Z);
-		hudCamera.tag = "HUDCamera";
-		hudCamera.cullingMask = 1 << go.layer;
-		hudCamera.depth = 1;
-		hudCamera.orthographicSize = 384;
-		Child(go, "FlyCamera").AddComponent<Camera>().cullingMask = 0;
-		HUD hud = go.AddComponent<HUD>();
-		hud.inGameOptionsMenu = Child(go, "options").AddComponent<InGameOptions>();
-		GameObject message = Child(go, "message");
-		message.AddComponent<TextMesh>();
-		hud.specialMessage = message.AddComponent<TextProcessor>();
-		hud.hintsLeftText = Child(go, "hintsLeft").AddComponent<TextMesh>();
-		hud.hintCharger = Child(go, "hintCharger");
-		hud.hintChargeBar = Child(hud.hintCharger, "bar").AddComponent<MeshRenderer>();
-		hud.hintButton = Button<GUIButton>(go, "btn_hint", 500, 370);
-		hud.lookCloserButton = Button<GUIButton>(go, "btn_lookclose", 400, 370);
-		hud.backButton = Button<GUIButton>(go, "btn_back", -500, 370).gameObject;
-		hud.logBookButton = Button<GUIButton>(go, "btn_logbook", 300, 370).gameObject;
-		hud.hideToggle = Button<GUIToggleButton>(go, "btn_Show", 0, -370);
-		hud.inventoryToggle = Button<GUIToggleButton>(go, "btn_inventory", -400, -370);
-		hud.miniGameToggle = Button<GUIToggleButton>(go, "btn_minigame", -300, -370);
-		hud.middleBar = Child(go, "middleBar").transform;
-		hud.middleBarMountOpen = Child(go, "middleOpen", 0, -300).transform;
-		hud.middleBarMountClosed = Child(go, "middleClosed", 0, -400).transform;
-		GameObject inventory = Child(hud.middleBar.gameObject, "inventory");
-		hud.inventory = inventory.transform;
-		hud.inventoryMountOpen = Child(go, "inventoryOpen", 0, -300).transform;
-		hud.inventoryMountClosed = Child(go, "inventoryClosed", 0, -400).transform;
-		InventoryManager items = inventory.AddComponent<InventoryManager>();
-		items.leftEdge = Child(inventory, "leftEdge", -300, 0).transform;
-		items.rightEdge = Child(inventory, "rightEdge", 300, 0).transform;
-		items.objectRootMount = Child(inventory, "items").transform;
-		items.leftArrow = Button<BoxCollider>(inventory, "leftArrow", -350, 0).gameObject;
-		items.rightArrow = Button<BoxCollider>(inventory, "rightArrow", 350, 0).gameObject;
-		items.leftArrowUp = Child(items.leftArrow, "up");
-		items.leftArrowPress = Child(items.leftArrow, "press");
-		items.rightArrowUp = Child(items.rightArrow, "up");
-		items.rightArrowPress = Child(items.rightArrow, "press");
-		LogIndicator log = Child(go, "logIndicator", 300, 370).AddComponent<LogIndicator>();
-		GameObject entry = Child(log.gameObject, "entry");
-		entry.AddComponent<MeshRenderer>();
-		log.entryAnimator = entry.AddComponent<ImageAnimator>();
-		log.entryAnimator.animations = new[] { new ImageAnimator.ImageAnimation { name = "logbook", frameCount = 15 } };
-		log.bookmarkAnimation = Anim(Child(log.gameObject, "bookmark"), "bookmark");
-		log.endState = Child(log.gameObject, "end");
+		HudTest.StartGame(premium);
 	}
 
 	/// <summary>Registers a level (a plain root that hears its messages) and travels there with the HUD.</summary>
@@ -182,14 +110,6 @@ public abstract class LevelTest : GameTest
 	{
 		Camera camera = go.layer == LayerMask.NameToLayer("HUD") ? HUD.Instance.HUDCamera : Camera.main;
 		Tap(camera.WorldToScreenPoint(go.transform.position));
-	}
-
-	/// <summary>A scene's state as the game reads it back from the saved player file.</summary>
-	protected static SceneState Saved(string sceneName)
-	{
-		string json = PlayerPrefs.GetString(StateManager.Instance.CurrentUsername + "Scene");
-		Dictionary<string, SceneState> scenes = JsonMapper.ToObject<Dictionary<string, SceneState>>(json);
-		return scenes.ContainsKey(sceneName) ? scenes[sceneName] : new SceneState();
 	}
 }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -10,25 +9,8 @@ using Xunit;
 /// stopped, the journal, the phone HUD scene, and the level built as its scene holds it, loaded
 /// through SceneManager. Levels sit in front of the main camera (a world unit about a pixel).
 /// </summary>
-public abstract class StoryTest : GameTest
+public abstract class StoryTest : HudTest
 {
-	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 0);
-		go.layer = parent.layer;
-		return go;
-	}
-
-	/// <summary>A touchable object, 60 units square.</summary>
-	protected static GameObject Touchable(GameObject parent, string name, float x, float y)
-	{
-		GameObject go = Child(parent, name, x, y);
-		go.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
-		return go;
-	}
-
 	/// <summary>A level's root, named after its scene, 10 units in front of the main camera.</summary>
 	protected static T Root<T>(Scene scene) where T : SceneRoot
 	{
@@ -37,75 +19,6 @@ public abstract class StoryTest : GameTest
 		T root = go.AddComponent<T>();
 		root.OurSceneName = scene;
 		return root;
-	}
-
-	/// <summary>An Animation with one clip of half a second, its default.</summary>
-	protected static Animation Anim(GameObject parent, string name)
-	{
-		Animation anim = Child(parent, name).AddComponent<Animation>();
-		anim.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
-		anim.clip = anim.GetClip(name);
-		return anim;
-	}
-
-	/// <summary>Boot until the achievements are set up (as it stands before the menu), then stopped.</summary>
-	protected static void StartGame(bool premium)
-	{
-		// The store's own answer for a bought full version: a test's own call.
-		Device.Answers["isPremiumVersion"] = premium;
-		BootScene.Build();
-		Assert.True(Engine.RunUntil(() => AchievementSystem.Instance.isIntialized(), 5f));
-		Bootloader.Instance.StopAllCoroutines();
-		Engine.RegisterScene("HUD_phone", BuildHud);
-	}
-
-	static void BuildHud()
-	{
-		GameObject go = new GameObject("HUD_phone");
-		go.layer = LayerMask.NameToLayer("HUD");
-		go.transform.position = new Vector3(5000, 0, 0);
-		Camera hudCamera = Child(go, "HUDCamera").AddComponent<Camera>();
-		hudCamera.tag = "HUDCamera";
-		hudCamera.cullingMask = 1 << go.layer;
-		hudCamera.depth = 1;
-		hudCamera.orthographicSize = 384;
-		Child(go, "FlyCamera").AddComponent<Camera>().cullingMask = 0;
-		HUD hud = go.AddComponent<HUD>();
-		hud.inGameOptionsMenu = Child(go, "options").AddComponent<InGameOptions>();
-		GameObject message = Child(go, "message");
-		message.AddComponent<TextMesh>();
-		hud.specialMessage = message.AddComponent<TextProcessor>();
-		hud.hintsLeftText = Child(go, "hintsLeft").AddComponent<TextMesh>();
-		hud.hintCharger = Child(go, "hintCharger");
-		hud.hintChargeBar = Child(hud.hintCharger, "bar").AddComponent<MeshRenderer>();
-		hud.hintButton = Touchable(go, "btn_hint", 500, 300).AddComponent<GUIButton>();
-		hud.lookCloserButton = Touchable(go, "btn_lookclose", 400, 300).AddComponent<GUIButton>();
-		hud.backButton = Touchable(go, "btn_back", -500, 300).AddComponent<GUIButton>().gameObject;
-		hud.logBookButton = Touchable(go, "btn_logbook", 300, 300).AddComponent<GUIButton>().gameObject;
-		hud.hideToggle = Touchable(go, "btn_Show", 0, -300).AddComponent<GUIToggleButton>();
-		hud.inventoryToggle = Touchable(go, "btn_inventory", -400, -300).AddComponent<GUIToggleButton>();
-		hud.miniGameToggle = Touchable(go, "btn_minigame", -300, -300).AddComponent<GUIToggleButton>();
-		hud.middleBar = Child(go, "middleBar").transform;
-		hud.middleBarMountOpen = Child(go, "middleOpen", 0, -300).transform;
-		hud.middleBarMountClosed = Child(go, "middleClosed", 0, -400).transform;
-		GameObject inventory = Child(hud.middleBar.gameObject, "inventory");
-		hud.inventory = inventory.transform;
-		hud.inventoryMountOpen = Child(go, "inventoryOpen", 0, -300).transform;
-		hud.inventoryMountClosed = Child(go, "inventoryClosed", 0, -400).transform;
-		InventoryManager items = inventory.AddComponent<InventoryManager>();
-		items.leftEdge = Child(inventory, "leftEdge", -300, 0).transform;
-		items.rightEdge = Child(inventory, "rightEdge", 300, 0).transform;
-		items.objectRootMount = Child(inventory, "items").transform;
-		items.leftArrow = Touchable(inventory, "leftArrow", -350, 0);
-		items.rightArrow = Touchable(inventory, "rightArrow", 350, 0);
-		items.leftArrowUp = Child(items.leftArrow, "up");
-		items.leftArrowPress = Child(items.leftArrow, "press");
-		items.rightArrowUp = Child(items.rightArrow, "up");
-		items.rightArrowPress = Child(items.rightArrow, "press");
-		LogIndicator log = Child(go, "logIndicator").AddComponent<LogIndicator>();
-		log.entryAnimator = Child(log.gameObject, "entry").AddComponent<ImageAnimator>();
-		log.bookmarkAnimation = Child(log.gameObject, "bookmark").AddComponent<Animation>();
-		log.endState = Child(log.gameObject, "end");
 	}
 
 	/// <summary>Registers the level and travels there with the HUD, as a scene-change button does.</summary>
@@ -153,19 +66,6 @@ public abstract class StoryTest : GameTest
 		hit.item = new GameObject(item).AddComponent<InventoryItem>();
 		hit.colliderName = colliderName;
 		level.SendMessage("OnItemMagnifierHit", hit);
-	}
-
-	/// <summary>A scene's state as StateManager reads it back from PlayerPrefs (the live state left alone).</summary>
-	protected static SceneState Saved(string scene)
-	{
-		string json = PlayerPrefs.GetString(StateManager.Instance.CurrentUsername + "Scene");
-		Dictionary<string, SceneState> scenes = JsonMapper.ToObject<Dictionary<string, SceneState>>(json);
-		return scenes.ContainsKey(scene) ? scenes[scene] : new SceneState();
-	}
-
-	protected static bool InJournal(PersistentLogBook.Tab tab, int id)
-	{
-		return PersistentLogBook.Instance.IsUnlocked(tab, "_" + id);
 	}
 
 	/// <summary>Whether the game asked the device for that, with those arguments (arrays by their items).</summary>
