@@ -78,6 +78,23 @@ public abstract class GameTest : IDisposable
 		return root;
 	}
 
+	protected static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
+	{
+		GameObject child = new GameObject(name);
+		child.layer = parent.layer;
+		child.transform.parent = parent.transform;
+		child.transform.localPosition = localPosition;
+		return child;
+	}
+
+	/// <summary>A touchable control: the component on an object with a box collider of that size.</summary>
+	protected static T Button<T>(GameObject parent, string name, Vector3 localPosition, float size = 1f) where T : Component
+	{
+		GameObject go = Child(parent, name, localPosition);
+		go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1);
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
 	/// <summary>A scene's state as StateManager reads it back from PlayerPrefs (the live state left alone).</summary>
 	protected static SceneState Saved(string scene)
 	{

@@ -7,7 +7,8 @@ using Xunit;
 /// <summary>
 /// The inventory: a touched item flies into the bar and is saved; an item dragged from the bar onto
 /// the object that takes it is used up, onto its partner it combines, anywhere else it flies back.
-/// The scene and HUD builders here are shared with TouchControlTests and HintTests.
+/// The scene and HUD builders here are shared with TouchControlTests and HintTests; the HUD also
+/// with TravelTests, VignetteTests and MainMenuTests.
 /// </summary>
 public class InventoryTests : GameTest
 {
@@ -37,23 +38,6 @@ public class InventoryTests : GameTest
 
 	/// <summary>Where the HUD scene sits, out of the scene camera's sight.</summary>
 	static readonly Vector3 HudOrigin = new Vector3(5000, 0, 0);
-
-	internal static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
-	{
-		GameObject child = new GameObject(name);
-		child.layer = parent.layer;
-		child.transform.parent = parent.transform;
-		child.transform.localPosition = localPosition;
-		return child;
-	}
-
-	/// <summary>A touchable control: the component on an object with a box collider of that size.</summary>
-	internal static T Button<T>(GameObject parent, string name, Vector3 localPosition, float size = 1f) where T : Component
-	{
-		GameObject go = Child(parent, name, localPosition);
-		go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1);
-		return go.GetComponent<T>() ?? go.AddComponent<T>();
-	}
 
 	/// <summary>The on, off and grey looks that buttons and toggles find among their children.</summary>
 	internal static void Looks(GameObject control)

@@ -17,21 +17,21 @@ public class MainMenuTests : GameTest
 			MainMenu menu = TravelTests.Root<MainMenu>(Scene.MainMenu);
 			GameObject go = menu.gameObject;
 			menu.vignettes.Add(Vignette.SneakPeek);
-			GameObject welcome = TravelTests.Child(go, "welcome");
+			GameObject welcome = Child(go, "welcome");
 			welcome.AddComponent<TextMesh>();
 			menu.lastUserNameText = welcome.AddComponent<TextProcessor>();
-			menu.titleRenderer = TravelTests.Child(go, "title").AddComponent<MeshRenderer>();
+			menu.titleRenderer = Child(go, "title").AddComponent<MeshRenderer>();
 			Button(go, "btn_play", 0);
 			menu.buyButton = Button(go, "btn_buy", 1);
-			menu.buyButtonFoam = TravelTests.Child(go, "buyFoam");
+			menu.buyButtonFoam = Child(go, "buyFoam");
 			GameObject coupon = Button(go, "btn_coupon", 2);
 			menu.saveButtonCollider = coupon;
-			menu.saveButtonArt = TravelTests.Child(coupon, "saveArt");
-			menu.conceptArtButton = TravelTests.Child(coupon, "conceptArt");
+			menu.saveButtonArt = Child(coupon, "saveArt");
+			menu.conceptArtButton = Child(coupon, "conceptArt");
 			Button(go, "btn_strategy_guide", 3);
 			Button(go, "btn_sneakpeek", 4);
 			menu.FreeGamesItesm.Add(Button(go, "btn_moreGames", 5));
-			menu.RateButtonItems.Add(TravelTests.Child(go, "rate"));
+			menu.RateButtonItems.Add(Child(go, "rate"));
 			menu.resetDataButton = Button(go, "btn_resetdata", 6).GetComponent<GUIButton>();
 			menu.cheatModeButton = Button(go, "btn_cheatmode", 7).GetComponent<GUIButton>();
 		});
@@ -41,12 +41,12 @@ public class MainMenuTests : GameTest
 			Engine.RegisterScene(other.ToString(), () => TravelTests.Root<SceneRoot>(other));
 		}
 		Engine.RegisterScene("NY_port", () => TravelTests.Root<SceneRoot>(Scene.NY_port));
-		TravelTests.RegisterHud();
+		InventoryTests.RegisterHud();
 	}
 
 	static GameObject Button(GameObject menu, string name, int slot)
 	{
-		return TravelTests.Button<GUIButton>(menu, name, new Vector3(slot - 4, 2, 10)).gameObject;
+		return Button<GUIButton>(menu, name, new Vector3(slot - 4, 2, 10)).gameObject;
 	}
 
 	/// <summary>A launch: the boot runs through its logos and videos until the menu is up.</summary>

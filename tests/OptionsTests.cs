@@ -74,22 +74,6 @@ public abstract class PlayTest : GameTest
 		return new AudioClip { name = name, length = length };
 	}
 
-	protected static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject child = new GameObject(name);
-		child.layer = parent.layer;
-		child.transform.parent = parent.transform;
-		child.transform.localPosition = localPosition;
-		return child;
-	}
-
-	protected static T Button<T>(GameObject parent, string name, Vector3 localPosition) where T : Component
-	{
-		GameObject button = Child(parent, name, localPosition);
-		button.AddComponent<BoxCollider>();
-		return button.AddComponent<T>();
-	}
-
 	protected static TextProcessor Label(GameObject parent, string name, Vector3 localPosition)
 	{
 		GameObject label = Child(parent, name, localPosition);

@@ -20,15 +20,6 @@ public class TravelTests : GameTest
 		void OnSceneFadeInComplete() { Heard.Add("OnSceneFadeInComplete"); }
 	}
 
-	internal static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
-	{
-		GameObject child = new GameObject(name);
-		child.layer = parent.layer;
-		child.transform.parent = parent.transform;
-		child.transform.localPosition = localPosition;
-		return child;
-	}
-
 	/// <summary>A scene's root as the scene holds it: named after the scene, with a probe child.</summary>
 	internal static T Root<T>(Scene scene) where T : SceneRoot
 	{
@@ -37,14 +28,6 @@ public class TravelTests : GameTest
 		root.OurSceneName = scene;
 		Child(go, "probe").AddComponent<Probe>();
 		return root;
-	}
-
-	/// <summary>A touchable button: the component and a unit box collider.</summary>
-	internal static T Button<T>(GameObject parent, string name, Vector3 localPosition) where T : Component
-	{
-		GameObject go = Child(parent, name, localPosition);
-		go.AddComponent<BoxCollider>();
-		return go.AddComponent<T>();
 	}
 
 	/// <summary>An exit in the root's _nav group, in front of the main camera.</summary>
@@ -60,60 +43,6 @@ public class TravelTests : GameTest
 	internal static void BackTo(SceneRoot root, Scene back)
 	{
 		Child(root.gameObject, "BACK_ENABLED").AddComponent<SceneSpecifier>().sceneToGoBackTo = back;
-	}
-
-	/// <summary>
-	/// The phone HUD scene: its own camera on the HUD layer, off to the side of the scene camera,
-	/// the toggles, buttons, bars and inventory that the HUD wires up.
-	/// </summary>
-	internal static void RegisterHud()
-	{
-		Engine.RegisterScene("HUD_phone", () =>
-		{
-			GameObject go = new GameObject("HUD_phone");
-			go.layer = LayerMask.NameToLayer("HUD");
-			Camera hudCamera = Child(go, "HUDCamera", new Vector3(1000, 0, 0)).AddComponent<Camera>();
-			hudCamera.tag = "HUDCamera";
-			hudCamera.cullingMask = 1 << go.layer;
-			hudCamera.depth = 1;
-			Child(go, "FlyCamera").AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("Fly");
-			HUD hud = go.AddComponent<HUD>();
-			hud.inGameOptionsMenu = Child(go, "InGameOptions").AddComponent<InGameOptions>();
-			GameObject message = Child(go, "specialMessage");
-			message.AddComponent<TextMesh>();
-			hud.specialMessage = message.AddComponent<TextProcessor>();
-			hud.hintsLeftText = Child(go, "hintsLeft").AddComponent<TextMesh>();
-			hud.hintCharger = Child(go, "hintCharger");
-			hud.hintChargeBar = Child(hud.hintCharger, "bar").AddComponent<MeshRenderer>();
-			hud.BadObjectNotice = Child(go, "BadObjectNotice");
-			hud.silhouetteMount = Child(go, "silhouetteMount").transform;
-			hud.minigameMount = Child(go, "minigameMount").transform;
-			hud.hintButton = Button<GUIButton>(go, "btn_hint", new Vector3(1004, 3, 10));
-			hud.lookCloserButton = Button<GUIButton>(go, "btn_lookclose", new Vector3(1002, 3, 10));
-			hud.backButton = Button<GUIButton>(go, "btn_back", new Vector3(1000, 3, 10)).gameObject;
-			hud.logBookButton = Button<GUIButton>(go, "btn_logbook", new Vector3(998, 3, 10)).gameObject;
-			hud.hideToggle = Button<GUIToggleButton>(go, "btn_Show", new Vector3(996, 3, 10));
-			hud.middleBar = Child(go, "middleBar").transform;
-			hud.middleBarMountOpen = Child(go, "middleBarOpen", new Vector3(1000, -3, 10)).transform;
-			hud.middleBarMountClosed = Child(go, "middleBarClosed", new Vector3(1000, -6, 10)).transform;
-			hud.inventoryToggle = Button<GUIToggleButton>(hud.middleBar.gameObject, "btn_inventory", new Vector3(-4, 0, 0));
-			hud.miniGameToggle = Button<GUIToggleButton>(hud.middleBar.gameObject, "btn_minigame", new Vector3(-3, 0, 0));
-			hud.inventoryMountOpen = Child(hud.middleBar.gameObject, "inventoryOpen").transform;
-			hud.inventoryMountClosed = Child(hud.middleBar.gameObject, "inventoryClosed", new Vector3(0, -2, 0)).transform;
-			GameObject inventory = Child(hud.middleBar.gameObject, "inventory");
-			hud.inventory = inventory.transform;
-			InventoryManager inventoryManager = inventory.AddComponent<InventoryManager>();
-			inventoryManager.leftEdge = Child(inventory, "leftEdge", new Vector3(-2, 0, 0)).transform;
-			inventoryManager.rightEdge = Child(inventory, "rightEdge", new Vector3(2, 0, 0)).transform;
-			inventoryManager.objectRootMount = Child(inventory, "items").transform;
-			inventoryManager.leftArrow = Button<BoxCollider>(inventory, "leftArrow", new Vector3(-2.5f, 0, 0)).gameObject;
-			inventoryManager.rightArrow = Button<BoxCollider>(inventory, "rightArrow", new Vector3(2.5f, 0, 0)).gameObject;
-			inventoryManager.leftArrowUp = Child(inventoryManager.leftArrow, "up");
-			inventoryManager.leftArrowPress = Child(inventoryManager.leftArrow, "press");
-			inventoryManager.rightArrowUp = Child(inventoryManager.rightArrow, "up");
-			inventoryManager.rightArrowPress = Child(inventoryManager.rightArrow, "press");
-			Child(go, "logIndicator").AddComponent<LogIndicator>();
-		});
 	}
 
 	/// <summary>The boot scene's objects, as the host builds them, with the boot sequence stopped.</summary>
@@ -157,7 +86,7 @@ public class TravelTests : GameTest
 	/// <summary>The newspaper leads to the port; the port leads back and on to the beach.</summary>
 	static void RegisterChapterOne()
 	{
-		RegisterHud();
+		InventoryTests.RegisterHud();
 		Engine.RegisterScene("NY_newspaper", () => Exit(Root<SceneRoot>(Scene.NY_newspaper), Scene.NY_port, 2));
 		Engine.RegisterScene("NY_port", () =>
 		{

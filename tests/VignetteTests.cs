@@ -15,7 +15,7 @@ public class VignetteTests : GameTest
 	/// </summary>
 	static void RegisterPort(params Vignette[] loadedBefore)
 	{
-		TravelTests.RegisterHud();
+		InventoryTests.RegisterHud();
 		foreach (Vignette other in loadedBefore)
 		{
 			Engine.RegisterScene(other.ToString(), () => new GameObject(other.ToString()).AddComponent<VignetteRoot>());
@@ -25,10 +25,10 @@ public class VignetteTests : GameTest
 			SceneRoot port = TravelTests.Root<SceneRoot>(Scene.NY_port);
 			port.vignettes.AddRange(loadedBefore);
 			port.vignettes.Add(Vignette.NY_portVignette);
-			GameObject nav = TravelTests.Child(port.gameObject, "_nav");
-			VignetteShowButton show = TravelTests.Button<VignetteShowButton>(nav, "vig_NY_portVignette", new Vector3(3, 0, 10));
+			GameObject nav = Child(port.gameObject, "_nav");
+			VignetteShowButton show = Button<VignetteShowButton>(nav, "vig_NY_portVignette", new Vector3(3, 0, 10));
 			show.vignette = Vignette.NY_portVignette;
-			GameObject pulse = TravelTests.Child(show.gameObject, "pulse");
+			GameObject pulse = Child(show.gameObject, "pulse");
 			pulse.AddComponent<MeshRenderer>();
 			pulse.AddComponent<Animation>().clip = new AnimationClip();
 		});
@@ -36,9 +36,9 @@ public class VignetteTests : GameTest
 		{
 			GameObject root = new GameObject("NY_portVignette");
 			root.AddComponent<VignetteRoot>();
-			Camera camera = TravelTests.Child(root, "camera", new Vector3(0, 0, -10)).AddComponent<Camera>();
+			Camera camera = Child(root, "camera", new Vector3(0, 0, -10)).AddComponent<Camera>();
 			camera.depth = 2;
-			TravelTests.Button<GUIButton>(root, "btn_close", Vector3.zero);
+			Button<GUIButton>(root, "btn_close", Vector3.zero);
 		});
 	}
 
