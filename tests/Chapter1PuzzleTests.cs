@@ -113,15 +113,6 @@ public abstract class PuzzleTest : HudTest
 		Drag(on(from), on(to));
 	}
 
-	/// <summary>What the magnifier sends when an inventory item is let go over a collider.</summary>
-	protected static ItemMagnifier.ItemMagnifierHit Hit(string item, string colliderName = "")
-	{
-		ItemMagnifier.ItemMagnifierHit hit = new ItemMagnifier.ItemMagnifierHit();
-		hit.item = new GameObject(item).AddComponent<InventoryItem>();
-		hit.colliderName = colliderName;
-		return hit;
-	}
-
 	/// <summary>The game travels on to that scene (which the test leaves unbuilt).</summary>
 	protected static void AssertGoesTo(Scene scene, float seconds = 15f)
 	{

@@ -23,11 +23,7 @@ public abstract class HiddenObjectTest : GameTest
 	/// <summary>Boots to the main menu, then changes to the round's scene with the HUD.</summary>
 	protected static void Play(Scene scene, Action build)
 	{
-		// The banner that shows each unlocked achievement.
-		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
-		banner.GetComponent<AchievementDropDown>().achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();
-		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_show");
-		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_hide");
+		WireBanner();
 		Engine.RegisterScene("MainMenu", () => new GameObject("MainMenu").AddComponent<SceneRoot>());
 		Engine.RegisterScene("HUD_phone", BuildHud);
 		Engine.RegisterScene(scene.ToString(), build);

@@ -108,6 +108,29 @@ public abstract class GameTest : IDisposable
 		return PersistentLogBook.Instance.IsUnlocked(tab, "_" + id);
 	}
 
+	/// <summary>The boot scene's objects, as the host builds them, with the boot sequence stopped.</summary>
+	protected static void BootStopped()
+	{
+		Boot();
+		Bootloader.Instance.StopAllCoroutines();
+	}
+
+	/// <summary>
+	/// The banner that shows each unlocked achievement, with what its prefab holds beyond its
+	/// component list: the name field and show and hide clips of half a second.
+	/// </summary>
+	protected static AchievementDropDown WireBanner()
+	{
+		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
+		AchievementDropDown dropDown = banner.GetComponent<AchievementDropDown>();
+		dropDown.achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();
+		foreach (string clip in new[] { "achievement_show", "achievement_hide" })
+		{
+			banner.animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+		}
+		return dropDown;
+	}
+
 	/// <summary>One finger down on a screen point, held for a frame, then lifted.</summary>
 	protected static void Tap(Vector2 screenPoint)
 	{

@@ -127,8 +127,7 @@ public class InventoryTests : GameTest
 			go.AddComponent<Probe>();
 			build(root);
 		});
-		Boot();
-		Bootloader.Instance.StopAllCoroutines();
+		BootStopped();
 		foreach (string item in inventory ?? new string[0])
 		{
 			StateManager.Instance.GetInventory().AddItem(item);

@@ -60,12 +60,7 @@ public abstract class LevelTest : HudTest
 	protected new static void StartGame(bool premium = false)
 	{
 		Engine.Echo = Environment.GetEnvironmentVariable("ECHO") != null;
-		GameObject banner = Template("Prefabs/dropdown_achievement");
-		AchievementDropDown dropDown = banner.GetComponent<AchievementDropDown>();
-		dropDown.achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();
-		dropDown.timeOnscreen = 2f;
-		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_show");
-		banner.animation.AddClip(new AnimationClip { length = 0.5f }, "achievement_hide");
+		WireBanner().timeOnscreen = 2f;
 		HudTest.StartGame(premium);
 	}
 
@@ -103,13 +98,6 @@ public abstract class LevelTest : HudTest
 	protected static List<string> MessagesAt(SceneRoot root)
 	{
 		return root.GetComponent<Heard>().Messages;
-	}
-
-	/// <summary>A tap on an object, seen through the HUD's camera for HUD objects.</summary>
-	protected static void TapOn(GameObject go)
-	{
-		Camera camera = go.layer == LayerMask.NameToLayer("HUD") ? HUD.Instance.HUDCamera : Camera.main;
-		Tap(camera.WorldToScreenPoint(go.transform.position));
 	}
 }
 

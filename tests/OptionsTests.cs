@@ -15,16 +15,8 @@ public abstract class PlayTest : GameTest
 	{
 		Engine.RegisterScene("HUD_phone", BuildHud);
 		// What the popup and banner prefabs hold beyond their component lists.
-		(Resources.Load("prefabs/popupText") as GameObject).animation.clip = Motion("fade");
-		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
-		banner.GetComponent<AchievementDropDown>().achievementName = banner.GetComponentInChildren<TextProcessor>();
-		banner.animation.AddClip(Motion("achievement_show"), "achievement_show");
-		banner.animation.AddClip(Motion("achievement_hide"), "achievement_hide");
-	}
-
-	static AnimationClip Motion(string name)
-	{
-		return new AnimationClip { name = name, length = 0.5f };
+		(Resources.Load("prefabs/popupText") as GameObject).animation.clip = new AnimationClip { name = "fade", length = 0.5f };
+		WireBanner();
 	}
 
 	/// <summary>Boots through the logos and videos to the main menu (a bare scene root unless given).</summary>

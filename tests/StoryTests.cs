@@ -54,18 +54,10 @@ public abstract class StoryTest : HudTest
 		Settle();
 	}
 
-	protected static void TapOn(GameObject go)
-	{
-		Tap(Camera.main.WorldToScreenPoint(go.transform.position));
-	}
-
 	/// <summary>What the magnifier sends the level when an inventory item is let go over a collider.</summary>
 	protected static void UseItem(GameObject level, string item, string colliderName)
 	{
-		ItemMagnifier.ItemMagnifierHit hit = new ItemMagnifier.ItemMagnifierHit();
-		hit.item = new GameObject(item).AddComponent<InventoryItem>();
-		hit.colliderName = colliderName;
-		level.SendMessage("OnItemMagnifierHit", hit);
+		level.SendMessage("OnItemMagnifierHit", Hit(item, colliderName));
 	}
 
 	/// <summary>Whether the game asked the device for that, with those arguments (arrays by their items).</summary>

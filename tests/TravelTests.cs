@@ -45,13 +45,6 @@ public class TravelTests : GameTest
 		Child(root.gameObject, "BACK_ENABLED").AddComponent<SceneSpecifier>().sceneToGoBackTo = back;
 	}
 
-	/// <summary>The boot scene's objects, as the host builds them, with the boot sequence stopped.</summary>
-	internal static void BootStopped()
-	{
-		Boot();
-		Bootloader.Instance.StopAllCoroutines();
-	}
-
 	/// <summary>The game as it stands once SceneManager's first load is done.</summary>
 	internal static void StartAt(Scene scene, bool hud = true)
 	{

@@ -97,7 +97,7 @@ public class VignetteTests : GameTest
 	{
 		// Chapter 3's nine close-ups load first, which outlasts the fade-in.
 		RegisterPort(Enum.GetValues(typeof(Vignette)).Cast<Vignette>().Where(v => (int)v > 300 && (int)v < 400).ToArray());
-		TravelTests.BootStopped();
+		BootStopped();
 		SceneManager.Instance.OnLoadScene(Scene.NY_port);
 		Assert.True(Engine.RunUntil(() => GUIController.Instance.IsActive, 20f));
 		SceneRoot port = TravelTests.Current();
@@ -122,7 +122,7 @@ public class VignetteTests : GameTest
 
 		Engine.Reset();
 		RegisterPort();
-		TravelTests.BootStopped();
+		BootStopped();
 		SceneManager.Instance.OnLoadLastSavedScene();
 		TravelTests.Settle();
 		Assert.True(VignetteRoot.IsVignetteOpen);
