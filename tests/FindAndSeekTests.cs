@@ -65,7 +65,7 @@ public abstract class HiddenObjectTest : GameTest
 	}
 
 	/// <summary>A tap on the middle of the object, through the frontmost camera that shows it.</summary>
-	protected static void TapOn(GameObject target)
+	protected new static void TapOn(GameObject target)
 	{
 		Vector3 centre = target.collider.bounds.center;
 		Camera camera = Camera.allCameras.OrderByDescending(cam => cam.depth)

@@ -142,6 +142,18 @@ public abstract class GameTest : IDisposable
 		Engine.Frame();
 	}
 
+	/// <summary>The screen point of an object, seen through the HUD's camera for HUD objects.</summary>
+	protected static Vector2 ScreenPoint(GameObject go)
+	{
+		Camera camera = go.layer == LayerMask.NameToLayer("HUD") ? HUD.Instance.HUDCamera : Camera.main;
+		return camera.WorldToScreenPoint(go.transform.position);
+	}
+
+	protected static void TapOn(GameObject go)
+	{
+		Tap(ScreenPoint(go));
+	}
+
 	static string FindRepoRoot()
 	{
 		string dir = AppContext.BaseDirectory;

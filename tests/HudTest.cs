@@ -41,13 +41,6 @@ public abstract class HudTest : GameTest
 		return go;
 	}
 
-	/// <summary>A tap on an object, seen through the HUD's camera for HUD objects.</summary>
-	protected static void TapOn(GameObject go)
-	{
-		Camera camera = go.layer == LayerMask.NameToLayer("HUD") ? HUD.Instance.HUDCamera : Camera.main;
-		Tap(camera.WorldToScreenPoint(go.transform.position));
-	}
-
 	/// <summary>What the magnifier sends when an inventory item is let go over a collider.</summary>
 	protected static ItemMagnifier.ItemMagnifierHit Hit(string item, string colliderName = "")
 	{

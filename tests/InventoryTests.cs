@@ -139,17 +139,6 @@ public class InventoryTests : GameTest
 		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 	}
 
-	internal static Vector2 ScreenPoint(GameObject go)
-	{
-		Camera camera = go.layer == LayerMask.NameToLayer("HUD") ? HUD.Instance.HUDCamera : Camera.main;
-		return camera.WorldToScreenPoint(go.transform.position);
-	}
-
-	internal static void TapOn(GameObject go)
-	{
-		Tap(ScreenPoint(go));
-	}
-
 	static Vector2 finger;
 
 	/// <summary>One finger down, for a frame.</summary>

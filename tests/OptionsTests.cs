@@ -74,7 +74,7 @@ public abstract class PlayTest : GameTest
 	}
 
 	/// <summary>The screen point of an object, through the deepest camera that draws it.</summary>
-	protected static Vector2 ScreenPoint(GameObject target)
+	protected new static Vector2 ScreenPoint(GameObject target)
 	{
 		Vector3 position = target.transform.position;
 		Camera camera = Camera.allCameras.OrderByDescending(cam => cam.depth).First(cam =>
