@@ -23,7 +23,7 @@ public class CategoryFindAndSeekTests : HiddenObjectTest
 			objects.Clear();
 			for (int c = 0; c < categories.Length; c++)
 			{
-				FindAndSeekCategory category = Part(root, categories[c] + "s").AddComponent<FindAndSeekCategory>();
+				FindAndSeekCategory category = Child(root, categories[c] + "s").AddComponent<FindAndSeekCategory>();
 				category.singularName = "# " + categories[c];
 				category.pluralName = "# " + categories[c] + "s";
 				// One object more in each category than in the one before.
@@ -34,13 +34,13 @@ public class CategoryFindAndSeekTests : HiddenObjectTest
 				}
 			}
 			sub_Fish fish = root.AddComponent<sub_Fish>();
-			fish.MessageInABottleParent = Part(root, "messageInABottle");
-			fish.BottleMessage = Part(Part(fish.MessageInABottleParent, "bottle"), "bottleMessage");
-			fish.BottleEmpty = Part(fish.MessageInABottleParent, "bottleEmpty");
-			fish.Message = Part(fish.MessageInABottleParent, "message");
-			fish.bottleBackground = Part(root, "bottleBackground");
-			fish.BottleToCollect = Part(root, "bottleToCollect");
-			fish.Fuse = Part(root, "fuse", 300f, -200f);
+			fish.MessageInABottleParent = Child(root, "messageInABottle");
+			fish.BottleMessage = Child(Child(fish.MessageInABottleParent, "bottle"), "bottleMessage");
+			fish.BottleEmpty = Child(fish.MessageInABottleParent, "bottleEmpty");
+			fish.Message = Child(fish.MessageInABottleParent, "message");
+			fish.bottleBackground = Child(root, "bottleBackground");
+			fish.BottleToCollect = Child(root, "bottleToCollect");
+			fish.Fuse = Child(root, "fuse", 300f, -200f);
 			fish.Fuse.AddComponent<Animation>();
 		};
 	}

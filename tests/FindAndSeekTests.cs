@@ -42,25 +42,16 @@ public abstract class HiddenObjectTest : GameTest
 		Play(scene, build);
 	}
 
-	protected static GameObject Part(GameObject parent, string name, float x = 0f, float y = 0f)
-	{
-		GameObject part = new GameObject(name);
-		part.transform.parent = parent.transform;
-		part.transform.localPosition = new Vector3(x, y, 0f);
-		part.layer = parent.layer;
-		return part;
-	}
-
 	/// <summary>
 	/// A hidden object in front of the scene's camera: its script on it, its art (what the
 	/// silhouette copies) as its first child.
 	/// </summary>
 	protected static T Item<T>(GameObject parent, string name, float x, float y) where T : Component
 	{
-		GameObject item = Part(parent, name, x, y);
+		GameObject item = Child(parent, name, x, y);
 		item.transform.position += new Vector3(0f, 0f, 10f);
 		item.transform.localScale = new Vector3(60f, 60f, 1f);
-		Part(item, "art").AddComponent<MeshRenderer>();
+		Child(item, "art").AddComponent<MeshRenderer>();
 		return item.AddComponent<T>();
 	}
 
@@ -142,51 +133,51 @@ public abstract class HiddenObjectTest : GameTest
 		root.layer = HudLayer;
 		root.transform.position = new Vector3(HudX, 0f, 10f);
 		HUD hud = root.AddComponent<HUD>();
-		GameObject hudCamera = Part(root, "HUDCamera");
+		GameObject hudCamera = Child(root, "HUDCamera");
 		hudCamera.tag = "HUDCamera";
 		hudCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
 		Camera camera = hudCamera.AddComponent<Camera>();
 		camera.depth = 1f;
 		camera.orthographicSize = 384f;
 		camera.cullingMask = 1 << HudLayer;
-		Camera flyCamera = Part(root, "FlyCamera", 0f, 5000f).AddComponent<Camera>();
+		Camera flyCamera = Child(root, "FlyCamera", 0f, 5000f).AddComponent<Camera>();
 		flyCamera.cullingMask = 1 << LayerMask.NameToLayer("Fly");
 
-		hud.inGameOptionsMenu = Part(root, "InGameOptions").AddComponent<InGameOptions>();
-		hud.specialMessage = Part(root, "specialMessage", 0f, 300f).AddComponent<TextProcessor>();
+		hud.inGameOptionsMenu = Child(root, "InGameOptions").AddComponent<InGameOptions>();
+		hud.specialMessage = Child(root, "specialMessage", 0f, 300f).AddComponent<TextProcessor>();
 		hud.specialMessage.gameObject.AddComponent<TextMesh>();
-		hud.hintsLeftText = Part(root, "hintsLeft", 550f, -250f).AddComponent<TextMesh>();
-		hud.hintButton = Part(root, "btn_hint", 550f, -300f).AddComponent<GUIButton>();
-		hud.hintCharger = Part(root, "hintCharger", 550f, -300f);
+		hud.hintsLeftText = Child(root, "hintsLeft", 550f, -250f).AddComponent<TextMesh>();
+		hud.hintButton = Child(root, "btn_hint", 550f, -300f).AddComponent<GUIButton>();
+		hud.hintCharger = Child(root, "hintCharger", 550f, -300f);
 		hud.hintChargeBar = hud.hintCharger.AddComponent<MeshRenderer>();
-		hud.inventoryToggle = Part(root, "btn_inventory", -550f, -250f).AddComponent<GUIToggleButton>();
-		hud.miniGameToggle = Part(root, "btn_minigame", -550f, -300f).AddComponent<GUIToggleButton>();
-		hud.hideToggle = Part(root, "btn_Show", -550f, -350f).AddComponent<GUIToggleButton>();
-		hud.lookCloserButton = Part(root, "btn_lookclose", 550f, 300f).AddComponent<GUIButton>();
-		hud.backButton = Part(root, "btn_back", -550f, 300f);
-		hud.logBookButton = Part(root, "btn_logbook", 450f, 300f);
-		Part(hud.logBookButton, "LogIndicator").AddComponent<LogIndicator>();
-		hud.BadObjectNotice = Part(root, "BadObjectNotice");
-		hud.middleBar = Part(root, "middleBar").transform;
-		hud.middleBarMountOpen = Part(root, "middleBarOpen").transform;
-		hud.middleBarMountClosed = Part(root, "middleBarClosed", 0f, -200f).transform;
-		hud.inventory = Part(root, "inventory", 0f, -300f).transform;
-		hud.inventoryMountOpen = Part(root, "inventoryOpen", 0f, -300f).transform;
-		hud.inventoryMountClosed = Part(root, "inventoryClosed", 0f, -500f).transform;
-		hud.minigameMount = Part(root, "minigameMount").transform;
-		hud.silhouetteMount = Part(root, "silhouetteMount", 450f, -300f).transform;
+		hud.inventoryToggle = Child(root, "btn_inventory", -550f, -250f).AddComponent<GUIToggleButton>();
+		hud.miniGameToggle = Child(root, "btn_minigame", -550f, -300f).AddComponent<GUIToggleButton>();
+		hud.hideToggle = Child(root, "btn_Show", -550f, -350f).AddComponent<GUIToggleButton>();
+		hud.lookCloserButton = Child(root, "btn_lookclose", 550f, 300f).AddComponent<GUIButton>();
+		hud.backButton = Child(root, "btn_back", -550f, 300f);
+		hud.logBookButton = Child(root, "btn_logbook", 450f, 300f);
+		Child(hud.logBookButton, "LogIndicator").AddComponent<LogIndicator>();
+		hud.BadObjectNotice = Child(root, "BadObjectNotice");
+		hud.middleBar = Child(root, "middleBar").transform;
+		hud.middleBarMountOpen = Child(root, "middleBarOpen").transform;
+		hud.middleBarMountClosed = Child(root, "middleBarClosed", 0f, -200f).transform;
+		hud.inventory = Child(root, "inventory", 0f, -300f).transform;
+		hud.inventoryMountOpen = Child(root, "inventoryOpen", 0f, -300f).transform;
+		hud.inventoryMountClosed = Child(root, "inventoryClosed", 0f, -500f).transform;
+		hud.minigameMount = Child(root, "minigameMount").transform;
+		hud.silhouetteMount = Child(root, "silhouetteMount", 450f, -300f).transform;
 		hud.silhouetteMount.gameObject.AddComponent<SphereCollider>().radius = 40f;
 
 		InventoryManager inventory = hud.inventory.gameObject.AddComponent<InventoryManager>();
-		inventory.leftArrow = Part(hud.inventory.gameObject, "left", -350f);
-		inventory.rightArrow = Part(hud.inventory.gameObject, "right", 350f);
+		inventory.leftArrow = Child(hud.inventory.gameObject, "left", -350f);
+		inventory.rightArrow = Child(hud.inventory.gameObject, "right", 350f);
 		inventory.leftArrow.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
 		inventory.rightArrow.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 1f);
-		inventory.leftArrowUp = Part(inventory.leftArrow, "up");
-		inventory.leftArrowPress = Part(inventory.leftArrow, "press");
-		inventory.rightArrowUp = Part(inventory.rightArrow, "up");
-		inventory.rightArrowPress = Part(inventory.rightArrow, "press");
-		inventory.objectRootMount = Part(hud.inventory.gameObject, "items").transform;
+		inventory.leftArrowUp = Child(inventory.leftArrow, "up");
+		inventory.leftArrowPress = Child(inventory.leftArrow, "press");
+		inventory.rightArrowUp = Child(inventory.rightArrow, "up");
+		inventory.rightArrowPress = Child(inventory.rightArrow, "press");
+		inventory.objectRootMount = Child(hud.inventory.gameObject, "items").transform;
 
 		hud.findAndSeekHUD = Panel("HUD/FindAndSeekHUD", 6);
 		hud.findAndSeekHUD.GetComponent<FindAndSeekHUD>().findAndSeekGameObjects = Labels(hud.findAndSeekHUD, 6);
@@ -242,10 +233,10 @@ public class FindAndSeekTests : HiddenObjectTest
 			}
 			round.MandatoryItems = mandatory.Select(name => objects[name].GetComponent<FindAndSeekObject>()).ToList();
 			sub_bullitinBoard board = root.AddComponent<sub_bullitinBoard>();
-			board.trunkPaper = Part(root, "trunkPaper", 0f, -150f);
-			board.trunkCodeTextMesh = Part(root, "trunkCode", 200f, -150f).AddComponent<TextMesh>();
+			board.trunkPaper = Child(root, "trunkPaper", 0f, -150f);
+			board.trunkCodeTextMesh = Child(root, "trunkCode", 200f, -150f).AddComponent<TextMesh>();
 			board.codeGameObject = board.trunkCodeTextMesh.gameObject;
-			board.codeFader = Part(root, "codeFader", 200f, -150f);
+			board.codeFader = Child(root, "codeFader", 200f, -150f);
 		};
 	}
 

@@ -78,7 +78,16 @@ public abstract class GameTest : IDisposable
 		return root;
 	}
 
-	protected static GameObject Child(GameObject parent, string name, Vector3 localPosition = default(Vector3))
+	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, 0);
+		go.layer = parent.layer;
+		return go;
+	}
+
+	protected static GameObject Child(GameObject parent, string name, Vector3 localPosition)
 	{
 		GameObject child = new GameObject(name);
 		child.layer = parent.layer;
@@ -93,6 +102,13 @@ public abstract class GameTest : IDisposable
 		GameObject go = Child(parent, name, localPosition);
 		go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1);
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	protected static TextProcessor Label(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject label = Child(parent, name, localPosition);
+		label.AddComponent<TextMesh>();
+		return label.AddComponent<TextProcessor>();
 	}
 
 	/// <summary>A scene's state as StateManager reads it back from PlayerPrefs (the live state left alone).</summary>

@@ -24,15 +24,6 @@ public abstract class HudTest : GameTest
 		Engine.RegisterScene("HUD_phone", BuildHud);
 	}
 
-	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 0);
-		go.layer = parent.layer;
-		return go;
-	}
-
 	/// <summary>A touchable object, 60 units square unless told.</summary>
 	protected static GameObject Touchable(GameObject parent, string name, float x, float y, float size = 60)
 	{

@@ -27,8 +27,8 @@ public class MatchPairsTests : HiddenObjectTest
 			round.maxPairsToFind = pairsToFind;
 			round.glowMaterial = Resources.Load("Materials/glow") as Material;
 			round.normalMaterial = Resources.Load("Materials/normal") as Material;
-			round.PairAHeirarchy = Part(root, "pairsA").transform;
-			round.PairBHeirarchy = Part(root, "pairsB").transform;
+			round.PairAHeirarchy = Child(root, "pairsA").transform;
+			round.PairBHeirarchy = Child(root, "pairsB").transform;
 			halves.Clear();
 			for (int i = 0; i < FirstHalves.Length; i++)
 			{

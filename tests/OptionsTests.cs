@@ -66,13 +66,6 @@ public abstract class PlayTest : GameTest
 		return new AudioClip { name = name, length = length };
 	}
 
-	protected static TextProcessor Label(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject label = Child(parent, name, localPosition);
-		label.AddComponent<TextMesh>();
-		return label.AddComponent<TextProcessor>();
-	}
-
 	/// <summary>The screen point of an object, through the deepest camera that draws it.</summary>
 	protected new static Vector2 ScreenPoint(GameObject target)
 	{

@@ -255,27 +255,12 @@ public abstract class MenuTest : GameTest
 		root.LocalizationDirectoryNames = new List<string>();
 	}
 
-	static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		child.transform.localPosition = localPosition;
-		return child;
-	}
-
 	static GameObject Button<T>(GameObject parent, string name, Vector3 localPosition) where T : Component
 	{
 		GameObject button = Child(parent, name, localPosition);
 		button.AddComponent<T>();
 		button.AddComponent<BoxCollider>();
 		return button;
-	}
-
-	static TextProcessor Label(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject label = Child(parent, name, localPosition);
-		label.AddComponent<TextMesh>();
-		return label.AddComponent<TextProcessor>();
 	}
 
 	static void Place(GameObject prefab, string part, Vector3 localPosition)

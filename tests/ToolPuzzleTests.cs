@@ -20,16 +20,16 @@ public class ToolPuzzleTests : HiddenObjectTest
 	{
 		GameObject root = new GameObject("city_ToolPuzzle");
 		root.AddComponent<SceneRoot>().OurSceneName = Scene.city_ToolPuzzle;
-		GameObject parent = Part(root, "tools");
+		GameObject parent = Child(root, "tools");
 		tools.Clear();
 		for (int i = 0; i < Tools.Length; i++)
 		{
 			tools[Tools[i]] = Item<ToolPuzzle_FindObject>(parent, Tools[i], -450f + 300f * i, 150f).gameObject;
 			tools[Tools[i]].AddComponent<BoxCollider>();
 		}
-		toolbox = Part(root, "toolbox", 0f, -150f);
+		toolbox = Child(root, "toolbox", 0f, -150f);
 		ToolPuzzle_MultiStateObject states = toolbox.AddComponent<ToolPuzzle_MultiStateObject>();
-		states.states = new[] { Part(toolbox, "closed"), Part(toolbox, "open") };
+		states.states = new[] { Child(toolbox, "closed"), Child(toolbox, "open") };
 		foreach (string tool in new[] { "fs_wrench", "fs_hammer" })
 		{
 			ToolPuzzle_MSOHint hint = tools[tool].AddComponent<ToolPuzzle_MSOHint>();
