@@ -9,8 +9,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from a clean engine: no objects, an empty PlayerPrefs file of its own, and
-/// the shipped resources plus the tests' own data folder.
+/// Each test starts from a clean engine: no objects, an empty PlayerPrefs file of its own, the
+/// shipped resources plus the tests' own data folder, and the game's statics as a new process has
+/// them (again after every Engine.Reset). Also the builders and touches that all tests share.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
