@@ -1,13 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts from a clean engine: no objects, an empty PlayerPrefs file of its own, and
-/// the shipped resources plus the tests' own data folder.
+/// Each test starts from a clean engine: no objects, an empty PlayerPrefs file of its own, the
+/// shipped resources plus the tests' own data folder, and the game's statics as a new process has
+/// them (again after every Engine.Reset). Also the builders and touches that all tests share.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -16,6 +20,7 @@ public abstract class GameTest : IDisposable
 	static GameTest()
 	{
 		Engine.Resetting += WirePrefabs;
+		Engine.Resetting += ForgetStatics;
 	}
 
 	protected GameTest()
@@ -37,6 +42,29 @@ public abstract class GameTest : IDisposable
 		popup.GetComponent<TextPopup>().textDisplay = popup.GetComponentInChildren<TextProcessor>();
 	}
 
+	/// <summary>
+	/// The game's statics that outlive Engine.Reset, as a new process has them: the cumulative
+	/// stats, the flying-object count, the mini-games' and chapters' cached state, and the platform
+	/// layer (no adapter yet, so the next one reads the build and is unpaid; no billing or purchase
+	/// listeners).
+	/// </summary>
+	static void ForgetStatics()
+	{
+		SceneManager.CumulativeStats = null;
+		SceneObject.ResetFlyingObjects();
+		typeof(MiniGame).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(Chapter).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(LORVOZALib).GetField("lorvozaLibAdapter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		LORVOZALibAndroidAdapter.isFirstTimeitemDataRequestFinishedEvent_ResponderWasCalled = true;
+		foreach (Type type in new[] { typeof(IABAndroidManager), typeof(AmazonIAPManager), typeof(LORVOZALibEventListener) })
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+			{
+				field.SetValue(null, null);
+			}
+		}
+	}
+
 	public void Dispose()
 	{
 		Engine.Reset();
@@ -51,6 +79,75 @@ public abstract class GameTest : IDisposable
 		return root;
 	}
 
+	protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, 0);
+		go.layer = parent.layer;
+		return go;
+	}
+
+	protected static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject child = new GameObject(name);
+		child.layer = parent.layer;
+		child.transform.parent = parent.transform;
+		child.transform.localPosition = localPosition;
+		return child;
+	}
+
+	/// <summary>A touchable control: the component on an object with a box collider of that size.</summary>
+	protected static T Button<T>(GameObject parent, string name, Vector3 localPosition, float size = 1f) where T : Component
+	{
+		GameObject go = Child(parent, name, localPosition);
+		go.AddComponent<BoxCollider>().size = new Vector3(size, size, 1);
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	protected static TextProcessor Label(GameObject parent, string name, Vector3 localPosition)
+	{
+		GameObject label = Child(parent, name, localPosition);
+		label.AddComponent<TextMesh>();
+		return label.AddComponent<TextProcessor>();
+	}
+
+	/// <summary>A scene's state as StateManager reads it back from PlayerPrefs (the live state left alone).</summary>
+	protected static SceneState Saved(string scene)
+	{
+		string json = PlayerPrefs.GetString(StateManager.Instance.CurrentUsername + "Scene");
+		SceneState state;
+		return LitJson.JsonMapper.ToObject<Dictionary<string, SceneState>>(json).TryGetValue(scene, out state) ? state : new SceneState();
+	}
+
+	protected static bool InJournal(PersistentLogBook.Tab tab, int id)
+	{
+		return PersistentLogBook.Instance.IsUnlocked(tab, "_" + id);
+	}
+
+	/// <summary>The boot scene's objects, as the host builds them, with the boot sequence stopped.</summary>
+	protected static void BootStopped()
+	{
+		Boot();
+		Bootloader.Instance.StopAllCoroutines();
+	}
+
+	/// <summary>
+	/// The banner that shows each unlocked achievement, with what its prefab holds beyond its
+	/// component list: the name field and show and hide clips of half a second.
+	/// </summary>
+	protected static AchievementDropDown WireBanner()
+	{
+		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
+		AchievementDropDown dropDown = banner.GetComponent<AchievementDropDown>();
+		dropDown.achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();
+		foreach (string clip in new[] { "achievement_show", "achievement_hide" })
+		{
+			banner.animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+		}
+		return dropDown;
+	}
+
 	/// <summary>One finger down on a screen point, held for a frame, then lifted.</summary>
 	protected static void Tap(Vector2 screenPoint)
 	{
@@ -60,6 +157,18 @@ public abstract class GameTest : IDisposable
 		Input.SetTouches(new Touch(0, screenPoint, TouchPhase.Ended));
 		Engine.Frame();
 		Engine.Frame();
+	}
+
+	/// <summary>The screen point of an object, seen through the HUD's camera for HUD objects.</summary>
+	protected static Vector2 ScreenPoint(GameObject go)
+	{
+		Camera camera = go.layer == LayerMask.NameToLayer("HUD") ? HUD.Instance.HUDCamera : Camera.main;
+		return camera.WorldToScreenPoint(go.transform.position);
+	}
+
+	protected static void TapOn(GameObject go)
+	{
+		Tap(ScreenPoint(go));
 	}
 
 	static string FindRepoRoot()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,22 +13,10 @@ public abstract class PlayTest : GameTest
 {
 	protected PlayTest()
 	{
-		// A new process: nothing left in the game's statics from an earlier one.
-		SceneManager.CumulativeStats = null;
-		SceneObject.ResetFlyingObjects();
-		typeof(MiniGame).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Engine.RegisterScene("HUD_phone", BuildHud);
 		// What the popup and banner prefabs hold beyond their component lists.
-		(Resources.Load("prefabs/popupText") as GameObject).animation.clip = Motion("fade");
-		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
-		banner.GetComponent<AchievementDropDown>().achievementName = banner.GetComponentInChildren<TextProcessor>();
-		banner.animation.AddClip(Motion("achievement_show"), "achievement_show");
-		banner.animation.AddClip(Motion("achievement_hide"), "achievement_hide");
-	}
-
-	static AnimationClip Motion(string name)
-	{
-		return new AnimationClip { name = name, length = 0.5f };
+		(Resources.Load("prefabs/popupText") as GameObject).animation.clip = new AnimationClip { name = "fade", length = 0.5f };
+		WireBanner();
 	}
 
 	/// <summary>Boots through the logos and videos to the main menu (a bare scene root unless given).</summary>
@@ -79,31 +66,8 @@ public abstract class PlayTest : GameTest
 		return new AudioClip { name = name, length = length };
 	}
 
-	protected static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject child = new GameObject(name);
-		child.layer = parent.layer;
-		child.transform.parent = parent.transform;
-		child.transform.localPosition = localPosition;
-		return child;
-	}
-
-	protected static T Button<T>(GameObject parent, string name, Vector3 localPosition) where T : Component
-	{
-		GameObject button = Child(parent, name, localPosition);
-		button.AddComponent<BoxCollider>();
-		return button.AddComponent<T>();
-	}
-
-	protected static TextProcessor Label(GameObject parent, string name, Vector3 localPosition)
-	{
-		GameObject label = Child(parent, name, localPosition);
-		label.AddComponent<TextMesh>();
-		return label.AddComponent<TextProcessor>();
-	}
-
 	/// <summary>The screen point of an object, through the deepest camera that draws it.</summary>
-	protected static Vector2 ScreenPoint(GameObject target)
+	protected new static Vector2 ScreenPoint(GameObject target)
 	{
 		Vector3 position = target.transform.position;
 		Camera camera = Camera.allCameras.OrderByDescending(cam => cam.depth).First(cam =>
