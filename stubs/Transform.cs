@@ -67,11 +67,6 @@ namespace UnityEngine
 			return new Vector3(Divide(d.x, m_LocalScale.x), Divide(d.y, m_LocalScale.y), Divide(d.z, m_LocalScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
 		static float Divide(float a, float b)
 		{
 			return b == 0f ? 0f : a / b;
