@@ -122,12 +122,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
-
 		/// <summary>Writes every value to the file.</summary>
 		public static void Save()
 		{
