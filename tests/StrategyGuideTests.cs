@@ -135,7 +135,7 @@ public class StrategyGuideTests : LevelTest, IDisposable
 	{
 		return Engine.RunUntil(() =>
 		{
-			Thread.Sleep(3);
+			Thread.Sleep(10);
 			return done();
 		}, 20f);
 	}
