@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Resources (engine): loads assets from the files under Assets/Resources (and test folders).
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +14,11 @@ namespace UnityEngine
 	/// extension gives the kind of asset: .prefab a GameObject template, .txt/.json/.bytes a TextAsset,
 	/// .png/.jpg a Texture2D, .wav/.ogg/.mp3 an AudioClip, .mat a Material, .anim an AnimationClip.
 	/// A .prefab lists, one a line, "TypeName" (a component on the root) or "child/path TypeName" (a
-	/// child, made along the path, with that component); an empty one is a bare GameObject.
+	/// child, made along the path, with that component); an empty one is a bare GameObject. A line
+	/// "[child/path] TypeName.member = value" sets a field or property of that component (added if
+	/// missing) to what the real prefab holds: a number, text or enum name, a vector "x y z", an
+	/// AnimationClip "name length" (an Animation's clip is also added as a state), a child's path for
+	/// a GameObject or for that child's component of the member's type, or a list of those, ", " apart.
 	/// Names match exactly first, then ignoring case. Each file is loaded once (until ResetState).
 	/// </summary>
 	public sealed class Resources
@@ -194,12 +200,20 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				int space = line.LastIndexOfAny(new[] { ' ', '\t' });
-				string typeName = line.Substring(space + 1);
+				int equals = line.IndexOf(" = ", StringComparison.Ordinal);
+				string head = equals < 0 ? line : line.Substring(0, equals).TrimEnd();
+				int space = head.LastIndexOfAny(new[] { ' ', '\t' });
+				string typeName = head.Substring(space + 1);
+				string member = null;
+				if (equals >= 0)
+				{
+					member = typeName.Substring(typeName.LastIndexOf('.') + 1);
+					typeName = typeName.Substring(0, typeName.LastIndexOf('.'));
+				}
 				Transform target = root.transform;
 				if (space > 0)
 				{
-					foreach (string part in line.Substring(0, space).Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+					foreach (string part in head.Substring(0, space).Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
 					{
 						Transform child = target.Find(part);
 						if (child == null)
@@ -215,12 +229,80 @@ namespace UnityEngine
 				{
 					Debug.LogError("Resources: prefab " + file + " names an unknown component type " + typeName);
 				}
+				else if (member != null)
+				{
+					Component component = target.GetComponent(type) ?? target.gameObject.AddComponent(type);
+					FieldInfo field = type.GetField(member);
+					PropertyInfo property = type.GetProperty(member);
+					object value = Value(root, field != null ? field.FieldType : property.PropertyType, line.Substring(equals + 3).Trim());
+					if (field != null)
+					{
+						field.SetValue(component, value);
+					}
+					else
+					{
+						property.SetValue(component, value, null);
+					}
+				}
 				else if (type != typeof(Transform))
 				{
 					target.gameObject.AddComponent(type);
 				}
 			}
 			return root;
+		}
+
+		/// <summary>A prefab line's value as the member's type (see the summary above).</summary>
+		private static object Value(GameObject root, Type type, string text)
+		{
+			Type item = type.IsArray ? type.GetElementType()
+				: type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+			if (item != null)
+			{
+				IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+				foreach (string one in text.Split(new[] { ", " }, StringSplitOptions.None))
+				{
+					list.Add(Value(root, item, one.Trim()));
+				}
+				if (!type.IsArray)
+				{
+					return list;
+				}
+				Array array = Array.CreateInstance(item, list.Count);
+				list.CopyTo(array, 0);
+				return array;
+			}
+			string[] words = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (type == typeof(string))
+			{
+				return text;
+			}
+			if (type.IsEnum)
+			{
+				return Enum.Parse(type, text);
+			}
+			if (type == typeof(Vector3))
+			{
+				return new Vector3(Number(words[0]), Number(words[1]), Number(words[2]));
+			}
+			if (type == typeof(AnimationClip))
+			{
+				return new AnimationClip { name = words[0], length = Number(words[1]) };
+			}
+			if (type == typeof(GameObject))
+			{
+				return root.transform.Find(text).gameObject;
+			}
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				return root.transform.Find(text).GetComponent(type);
+			}
+			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		private static float Number(string text)
+		{
+			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>A Component type by full or plain name, from every loaded assembly.</summary>

@@ -12,23 +12,6 @@ public class ConversationTests : LevelTest
 {
 	const string COUNT = "ALL_STATEMENTS_SHOWN";
 
-	/// <summary>The references that the popup's prefab holds, and its place in front of the camera.</summary>
-	static void WirePopup()
-	{
-		GameObject popup = Template("prefabs/Popup_conversation");
-		popup.transform.position = new Vector3(0, 0, Z);
-		Transform t = popup.transform;
-		ConversationSystem talk = popup.GetComponent<ConversationSystem>();
-		talk.buttonClose = t.Find("btn_close").GetComponent<GUIButton>();
-		talk.buttonClose.transform.localPosition = new Vector3(400, 200, 0);
-		talk.buttonSound = t.Find("btn_sound").GetComponent<GUIToggleButton>();
-		talk.buttonSound.transform.localPosition = new Vector3(-400, 200, 0);
-		talk.NameTextFields = new List<TextMesh> { t.Find("name0").GetComponent<TextMesh>(), t.Find("name1").GetComponent<TextMesh>() };
-		talk.MainChatSpaces = new List<TextProcessor> { t.Find("text0").GetComponent<TextProcessor>(), t.Find("text1").GetComponent<TextProcessor>() };
-		talk.SeparationLine = t.Find("separator").gameObject;
-		talk.ChatButtonGameObjects = Enumerable.Range(0, 4).Select(i => t.Find("answer" + i).gameObject).ToList();
-	}
-
 	/// <summary>Opens the engineer's conversation over the level, as a level's script does.</summary>
 	static ConversationSystem Open(SceneRoot level)
 	{
@@ -64,7 +47,6 @@ public class ConversationTests : LevelTest
 	public void AConversationShowsAStepOffersItsAnswersJumpsOnATouchAndClosesOnEnd()
 	{
 		StartGame();
-		WirePopup();
 		SceneRoot level = Level(Scene.sub_Lounge);
 		ConversationSystem talk = Open(level);
 		Assert.Equal("Engineer name:", talk.NameTextFields[0].text);
@@ -87,7 +69,6 @@ public class ConversationTests : LevelTest
 	public void ReopeningResumesAtTheLastStepShownAndAFinishedConversationClosesAtOnce()
 	{
 		StartGame();
-		WirePopup();
 		SceneRoot level = Level(Scene.sub_Lounge);
 		ConversationSystem talk = Open(level);
 		Answer(talk, 0);
@@ -109,7 +90,6 @@ public class ConversationTests : LevelTest
 	public void AFullyReadConversationCountsOnceNotOnEveryOpening()
 	{
 		StartGame();
-		WirePopup();
 		SceneRoot level = Level(Scene.sub_Lounge);
 		ConversationSystem talk = Open(level);
 		Assert.Equal(0, Completed());
@@ -129,7 +109,6 @@ public class ConversationTests : LevelTest
 	public void TheSoundSwitchIsSavedForTheNextConversationAndHoldsBackTheVoices()
 	{
 		StartGame();
-		WirePopup();
 		SceneRoot level = Level(Scene.sub_Lounge);
 		ConversationSystem talk = Open(level);
 		Assert.True(talk.buttonSound.IsOn);
@@ -153,7 +132,6 @@ public class ConversationTests : LevelTest
 	public void TheFifthFullyReadConversationEarnsLongWindedInChapterFiveOnly(Scene scene, bool earned)
 	{
 		StartGame(premium: true);
-		WirePopup();
 		SceneRoot level = Level(scene);
 		AchievementSystem.Instance.achievementSystemState.AddObjectNoSave(COUNT, "4");
 		Answer(Open(level), 0);
@@ -165,10 +143,6 @@ public class ConversationTests : LevelTest
 	public void ASpeakersPopupShowsOnlyTheirIconAndTextThenFadesAwayOrAtOnceWhenTouched()
 	{
 		StartGame();
-		GameObject template = Template("Prefabs/Popup_dialogue");
-		template.transform.position = new Vector3(0, 0, Z);
-		template.GetComponent<DialogPopup>().icons = System.Enum.GetNames(typeof(CharacterState)).Select(n => template.transform.Find(n).gameObject).ToArray();
-
 		GameObject popup = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Popup_dialogue"));
 		popup.GetComponent<DialogPopup>().OnInitialize(CharacterState.GAMEGUY, "Step right up!", 5f);
 		Engine.Frame();
@@ -193,8 +167,6 @@ public class ConversationTests : LevelTest
 	public void ASignShowsItsMessagesInTurnInOnePopupAndCountsAsSeenOnce()
 	{
 		StartGame();
-		GameObject template = Template("prefabs/popupText");
-		template.animation.clip = new AnimationClip { name = "fade", length = 0.5f };
 		TextPopupButton sign = null;
 		Level(Scene.sub_Lounge, go =>
 		{

@@ -164,10 +164,6 @@ public class NewsletterTests : MenuTest
 	[InlineData("fader", false, false)]
 	public void YesOpensTheSignUpAndNoOrTheFaderClosesThePrompt(string button, bool signUpOpened, bool promptStays)
 	{
-		GameObject prompt = Resources.Load("Prefabs/Confirm_Scene") as GameObject;
-		prompt.transform.Find("YesButton").localPosition = new Vector3(-3, -4, 9);
-		prompt.transform.Find("NoButton").localPosition = new Vector3(0, -4, 9);
-		prompt.transform.Find("fader").localPosition = new Vector3(3, -4, 9);
 		MainMenu menu = BootToMainMenu();
 		TravelTests.Button<GUIButton>(menu.gameObject, "btn_coupon", new Vector3(-4, 3, 10));
 		TapOn("btn_coupon");

@@ -23,7 +23,6 @@ public abstract class HiddenObjectTest : GameTest
 	/// <summary>Boots to the main menu, then changes to the round's scene with the HUD.</summary>
 	protected static void Play(Scene scene, Action build)
 	{
-		WireBanner();
 		Engine.RegisterScene("MainMenu", () => new GameObject("MainMenu").AddComponent<SceneRoot>());
 		Engine.RegisterScene("HUD_phone", BuildHud);
 		Engine.RegisterScene(scene.ToString(), build);

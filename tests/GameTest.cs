@@ -19,7 +19,6 @@ public abstract class GameTest : IDisposable
 
 	static GameTest()
 	{
-		Engine.Resetting += WirePrefabs;
 		Engine.Resetting += ForgetStatics;
 	}
 
@@ -30,16 +29,6 @@ public abstract class GameTest : IDisposable
 		Resources.ExtraRoots.Add(Path.Combine(RepoRoot, "tests", "Data"));
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
 		Engine.Reset();
-	}
-
-	/// <summary>
-	/// The references that a prefab's asset holds and a placeholder's component list cannot: the
-	/// popup text's display.
-	/// </summary>
-	static void WirePrefabs()
-	{
-		GameObject popup = Resources.Load("prefabs/popupText") as GameObject;
-		popup.GetComponent<TextPopup>().textDisplay = popup.GetComponentInChildren<TextProcessor>();
 	}
 
 	/// <summary>
@@ -130,22 +119,6 @@ public abstract class GameTest : IDisposable
 	{
 		Boot();
 		Bootloader.Instance.StopAllCoroutines();
-	}
-
-	/// <summary>
-	/// The banner that shows each unlocked achievement, with what its prefab holds beyond its
-	/// component list: the name field and show and hide clips of half a second.
-	/// </summary>
-	protected static AchievementDropDown WireBanner()
-	{
-		GameObject banner = Resources.Load("Prefabs/dropdown_achievement") as GameObject;
-		AchievementDropDown dropDown = banner.GetComponent<AchievementDropDown>();
-		dropDown.achievementName = banner.transform.Find("name").GetComponent<TextProcessor>();
-		foreach (string clip in new[] { "achievement_show", "achievement_hide" })
-		{
-			banner.animation.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-		}
-		return dropDown;
 	}
 
 	/// <summary>One finger down on a screen point, held for a frame, then lifted.</summary>

@@ -53,14 +53,10 @@ public abstract class LevelTest : HudTest
 		return (GameObject)Resources.Load(path);
 	}
 
-	/// <summary>
-	/// Boot, stopped once the achievements are set up. The banner prefab gets the name field and
-	/// clips that its scene file holds.
-	/// </summary>
+	/// <summary>Boot, stopped once the achievements are set up.</summary>
 	protected new static void StartGame(bool premium = false)
 	{
 		Engine.Echo = Environment.GetEnvironmentVariable("ECHO") != null;
-		WireBanner().timeOnscreen = 2f;
 		HudTest.StartGame(premium);
 	}
 

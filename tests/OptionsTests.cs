@@ -14,9 +14,6 @@ public abstract class PlayTest : GameTest
 	protected PlayTest()
 	{
 		Engine.RegisterScene("HUD_phone", BuildHud);
-		// What the popup and banner prefabs hold beyond their component lists.
-		(Resources.Load("prefabs/popupText") as GameObject).animation.clip = new AnimationClip { name = "fade", length = 0.5f };
-		WireBanner();
 	}
 
 	/// <summary>Boots through the logos and videos to the main menu (a bare scene root unless given).</summary>

@@ -20,21 +20,6 @@ public class SharingTests : LevelTest
 	/// </summary>
 	static void StartSharing()
 	{
-		GameObject banner = Template("Prefabs/dropdown_achievement");
-		Button<GUIButton>(banner, "facebook", -300, 300).transform.localPosition += new Vector3(0, 0, Z);
-		Button<GUIButton>(banner, "twitter", -200, 300).transform.localPosition += new Vector3(0, 0, Z);
-		foreach (string composer in new[] { "FacebookComposer", "TwitterComposer" })
-		{
-			Transform parts = Template("Prefabs/SocialComposers/" + composer).transform;
-			parts.Find("field").GetComponent<TextMesh>().text = "I earned %Achievement!";
-			foreach (Transform part in parts)
-			{
-				part.GetComponent<BoxCollider>().size = new Vector3(40, 40, 1);
-			}
-			parts.Find("field").localPosition = new Vector3(0, 0, Z);
-			parts.Find("send_btn").localPosition = new Vector3(-100, -100, Z);
-			parts.Find("cancel_btn").localPosition = new Vector3(100, -100, Z);
-		}
 		StartGame();
 		Child(Bootloader.Instance.gameObject, "SocialNetworkingSystem").AddComponent<SocialNetworkingSystem>();
 		AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER);
