@@ -112,6 +112,38 @@ public class Chapter1StoryTests : StoryTest
 		Enter(Scene.sub_bulletinBoard);
 		Assert.Equal(code, Level<sub_bullitinBoard>().trunkCodeTextMesh.text);
 	}
+
+	/// <summary>The engine room in the electrical storm: the boxes that hold the fuses, the fuses they drop.</summary>
+	static void EngineRoom()
+	{
+		sub_EngineRoom room = Root<sub_EngineRoom>(Scene.sub_EngineRoom);
+		GameObject go = room.gameObject;
+		room.UnderwaterStuff = Child(go, "underwater");
+		room.PirateStuff = Child(go, "pirates");
+		room.EngineDamaged = Child(go, "engineDamaged");
+		room.FallingBoxes = Anim(go, "boxes", "fusesAni_1").gameObject;
+		room.CollectableFuses = Child(go, "fuses");
+		room.underwaterAmbience = go.AddComponent<AmbiencePlayer>();
+		room.lightAnimations = new List<Animation>();
+		room.toMiniGame = Child(go, "toMiniGame").AddComponent<SceneChangeButton>();
+		Child(room.toMiniGame.gameObject, "pulse3").AddComponent<MeshRenderer>();
+	}
+
+	[Fact]
+	public void TheFusesTheEngineRoomsBoxesDropReachTheInventoryBar()
+	{
+		StartGame(false);
+		Chapter1.CurrentState = Chapter1.Chapter1State.ELECTRICAL_STORM;
+		Load(Scene.sub_EngineRoom, EngineRoom);
+		sub_EngineRoom room = Level<sub_EngineRoom>();
+
+		room.SendMessage("OnFlyFinished", room.CollectableFuses);
+		Engine.Run(1f);
+
+		Assert.Equal(Chapter1.Chapter1State.ELECTRICAL_STORM_FISH, Chapter1.CurrentState);
+		Assert.NotNull(InventoryManager.Instance.GetItem("in_fusepurple"));
+		Assert.NotNull(InventoryManager.Instance.GetItem("in_fusered"));
+	}
 }
 
 public class Chapter2StoryTests : StoryTest
