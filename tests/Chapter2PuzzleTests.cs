@@ -176,6 +176,21 @@ public class ElevatorKnobsTests : PuzzleTest
 		Assert.True(Engine.RunUntil(() => !VignetteRoot.IsVignetteOpen, 5f));
 		Assert.True(Saved("beach_Elevator").hasKey("beach_Elevator_Knobs" + SceneRoot.COMPLETED_KEY));
 	}
+
+	[Fact]
+	public void TheDialsHandLeadsOnToTheSlidersHand()
+	{
+		StartGame(premium: true);
+		RegisterVignette(Vignette.beach_Elevator_Knobs, BuildKnobs);
+		Load(Scene.beach_Elevator, Level(Scene.beach_Elevator, Vignette.beach_Elevator_Knobs));
+		OpenVignette<beach_Elevator_Knobs>();
+		Assert.NotNull(GameObject.Find("Beach_Elevator_Dial(Clone)"));
+
+		Tap(new Vector2(640, 400));
+		Engine.Run(1f);
+		Assert.Null(GameObject.Find("Beach_Elevator_Dial(Clone)"));
+		Assert.NotNull(GameObject.Find("Beach_Elevator_Slider(Clone)"));
+	}
 }
 
 public class CratePuzzleTests : PuzzleTest
