@@ -37,6 +37,7 @@ public static class BootScene
 		Child(root, "PersistentLogBook").AddComponent<PersistentLogBook>();
 		Child(root, "TextureChooser").AddComponent<TextureChooser>();
 		Child(root, "LORVOZALibEventListener").AddComponent<LORVOZALibEventListener>();
+		Child(root, "SocialNetworkingSystem").AddComponent<SocialNetworkingSystem>();
 		bootloader.AchievementSystem = Child(root, "AchievementSystem");
 		bootloader.AchievementSystem.AddComponent<AchievementSystem>();
 

@@ -36,7 +36,6 @@ public class SharingTests : LevelTest
 			parts.Find("cancel_btn").localPosition = new Vector3(100, -100, Z);
 		}
 		StartGame();
-		Child(Bootloader.Instance.gameObject, "SocialNetworkingSystem").AddComponent<SocialNetworkingSystem>();
 		AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER);
 		Engine.Run(1f);
 	}
