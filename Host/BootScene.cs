@@ -16,7 +16,8 @@ public static class BootScene
 
 		GameObject mainCamera = Child(root, "MainCamera");
 		mainCamera.tag = "MainCamera";
-		mainCamera.AddComponent<Camera>();
+		// Far enough to reach the close-ups that SceneRoot parks at z 1500.
+		mainCamera.AddComponent<Camera>().farClipPlane = 2000f;
 		mainCamera.AddComponent<CameraZoomer>();
 		mainCamera.AddComponent<CameraManager>();
 

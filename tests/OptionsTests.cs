@@ -270,7 +270,8 @@ public class OptionsMenuTests : PlayTest
 		menu.cheatModeButton = Button<GUIButton>(go, "btn_cheatmode", new Vector3(-300, 0, 10));
 		menu.resetDataButton = Button<GUIButton>(go, "btn_resetdata", new Vector3(-200, 0, 10));
 		Button<GUIButton>(go, "btn_sneakpeek", new Vector3(200, 0, 10));
-		Button<VignetteShowButton>(Child(go, "_nav", Vector3.zero), "btn_options", new Vector3(0, 0, 10)).vignette = Vignette.Options;
+		Button<VignetteShowButton>(Child(go, "_nav", Vector3.zero), "btn_options", new Vector3(-200, 200, 10)).vignette = Vignette.Options;
+		Child(go, "ambience", Vector3.zero).AddComponent<AmbiencePlayer>().backgroundMusic = Clip("music_MainMenu");
 	}
 
 	/// <summary>A close-up's root with its own camera and a row of buttons.</summary>
@@ -349,6 +350,18 @@ public class OptionsMenuTests : PlayTest
 		TapOn("btn_close");
 		Assert.False(Open("About"));
 		Assert.True(Open("Options"));
+	}
+
+	[Fact]
+	public void TheMusicSliderSetsTheMusicVolume()
+	{
+		BootToMainMenu();
+		TapOn("btn_options");
+
+		TapOn("music");
+
+		Assert.Equal(0.5f, SoundManager.Instance.getMusicVolume(), 3);
+		Assert.Equal(0f, GameObject.Find("musicKnob").transform.position.x, 3);
 	}
 
 	[Fact]
