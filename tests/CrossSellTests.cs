@@ -22,6 +22,7 @@ public class CrossSellTests : LevelTest
 			preview.heEverestButton = Button<GUIButton>(go, "heEverest", -150, 0).gameObject;
 			preview.heAmazonButton = Button<GUIButton>(go, "heAmazon", 0, 0).gameObject;
 			preview.he6Button = Button<GUIButton>(go, "heSneakPeek", 150, 0).gameObject;
+			preview.heDevilsTriangleButton = Button<GUIButton>(go, "heDevilsTriangle", 300, 0).gameObject;
 		});
 		return (PreviewScene)Travel(() => SceneManager.Instance.OnLoadScene(Scene.preview_scene, true, false, false, Vignette.None, false, false));
 	}
@@ -59,6 +60,17 @@ public class CrossSellTests : LevelTest
 
 		Assert.Contains("everest", Engine.OpenedUrls.Single());
 		Assert.Equal("HE6teaser_HD.mp4", Device.Calls.Last(c => c.Method == "precacheVideo").Args[0]);
+	}
+
+	[Fact]
+	public void TheOwnAppLinkOpensTheStorePageOfThisGame()
+	{
+		StartGame();
+		PreviewScene preview = OpenPreview();
+
+		TapOn(preview.heDevilsTriangleButton);
+
+		Assert.Equal(Device.Answers["getURLForOurApp"], Engine.OpenedUrls.Single());
 	}
 
 	/// <summary>A book of three pages with its arrows (and the newsletter book's quit button), travelled to.</summary>

@@ -64,7 +64,7 @@ public static class LORVOZALib {
   public static bool hasSentNewsletter() { return LORVOZALibAdapter.hasSentNewsletter(); }
   public static bool hasRatedGame() { return LORVOZALibAdapter.hasRatedGame(); }
   public static void openedCrossSaleURL(string gameViewed) { }
-  public static string getURLForOurApp() { return null; }
+  public static string getURLForOurApp() { return LORVOZALibAdapter.getURLForOurApp(); }
   public static string getPlatformString() { return "Android Device"; }
   public static void printXCodeLog(string message) { Debug.Log(message); }
   public static void setSkipNextResumeMessage() { LORVOZALibAdapter.setSkipNextResumeMessage(); }
