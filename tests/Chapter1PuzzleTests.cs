@@ -330,6 +330,25 @@ public class RadioPuzzleTests : PuzzleTest
 		Assert.Equal("True", saved.getValue(sub_radio.RADIO_ON_STATE));
 		Assert.True(saved.hasKey("sub_radio" + SceneRoot.COMPLETED_KEY));
 	}
+
+	[Fact]
+	public void TheTuningKnobGrabbedAwayFromItsMarkMovesTheNeedleByTheTurnOnly()
+	{
+		StartGame();
+		RegisterVignette(Vignette.sub_radio, BuildRadio);
+		Load(Scene.sub_Lounge, Level(Scene.sub_Lounge, Vignette.sub_radio));
+		sub_radio radio = OpenVignette<sub_radio>();
+		foreach (string item in new[] { "in_wire", "in_hanger", "in_knob" })
+		{
+			radio.SendMessage("OnItemMagnifierHit", Hit(item));
+		}
+		Tap(At(radio.turnOnKnob));
+
+		// Grabbed at the top and turned 30 degrees.
+		Turn(radio.tuningKnob, 90, 120);
+
+		Assert.Equal(-75f, radio.tuningLine.localPosition.x, 3);
+	}
 }
 
 public class TrunkCodeTests : PuzzleTest

@@ -185,10 +185,9 @@ public class GUIKnobControl : MonoBehaviour
 		// The knob centre in screen space; every pointer angle in the drag is measured around this
 		// fixed point.
 		Vector3 origin = Camera.mainCamera.WorldToScreenPoint(cachedKnobTransform.position);
-		currentAngle = MathfExtension.AngleFromPoint(origin,Input.mousePosition,false,0);
 		// Keeps the knob's current rotation relative to where the finger first landed, so the knob
 		// does not jump under the finger.
-		float offset = cachedKnobTransform.localEulerAngles.z - currentAngle;
+		float offset = cachedKnobTransform.localEulerAngles.z - MathfExtension.AngleFromPoint(origin,Input.mousePosition,false,0);
 		while (Input.GetMouseButton(0) && isBeingManipulated) {
 			float newAngle = forceAngle0To360(MathfExtension.AngleFromPoint(origin,Input.mousePosition,true,offset));
 			newAngle = boundAngle(newAngle);
