@@ -94,6 +94,24 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
+	public void AChapterStartedAfterTheHandOverDoesNotStartAgainAfterARelaunch()
+	{
+		Boot();
+		SceneManager.CumulativeStats.totalNumberOfHintsUsedInFindAndSeekInChapter = 1;
+		SceneManager.Instance.currentScene = Scene.cave_Hole;
+		StateManager.Instance.StartNextChapter();
+		SceneManager.Instance.currentScene = Scene.city_WindyCity;
+		Chapter.Start();
+
+		Relaunch();
+		Engine.Frame();
+		SceneManager.Instance.currentScene = Scene.city_WindyCity;
+		Chapter.Start();
+
+		Assert.DoesNotContain(Device.Calls, call => call.Method == "chapterStartEvent");
+	}
+
+	[Fact]
 	public void StateJsonCarriesOnePlayersProgressToAnother()
 	{
 		Boot();

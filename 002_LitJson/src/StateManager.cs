@@ -192,8 +192,8 @@ public class StateManager : MonoBehaviour {
   }
   
   /// <summary>
-  /// Only the log book, gesture tutorial, stats, premium and five chapter states carry over;
-  /// inventory and every other scene state are dropped.
+  /// Only the log book, gesture tutorial, stats, premium, chapter flags and five chapter states
+  /// carry over; inventory and every other scene state are dropped.
   /// </summary>
   public void StartNextChapter() {
     Chapter.Complete();
@@ -205,6 +205,7 @@ public class StateManager : MonoBehaviour {
     SceneState gestureTutorialState = GetScene("GESTURE_TUTORIAL_SCENE");
     SceneState cumulativeStatsState = GetScene("CUMULATIVE_STATS");
     SceneState premiumState = GetScene("PREMIUM");
+    SceneState chaptersState = GetScene("CHAPTERS");
     List<SceneState> chapters = new List<SceneState>(5);
     for (int x = 1; x <= 5; x++) {
       chapters.Add(GetScene("CHAPTER" + x));
@@ -216,6 +217,7 @@ public class StateManager : MonoBehaviour {
     sceneStates.Add("GESTURE_TUTORIAL_SCENE", gestureTutorialState);
     sceneStates.Add("CUMULATIVE_STATS", cumulativeStatsState);
     sceneStates.Add("PREMIUM", premiumState);
+    sceneStates.Add("CHAPTERS", chaptersState);
     for (int x = 1; x <= 5; x++){
       sceneStates.Add("CHAPTER" + x, chapters[x-1]);
     }
