@@ -127,6 +127,21 @@ public class Chapter4PuzzleTests : LaterPuzzleTest
 	}
 
 	[Fact]
+	public void AfterAFailedPullASlotLeftByAWrongTileTakesItsOwnTile()
+	{
+		Start();
+		cave_Delia delia = null;
+		Load(Scene.cave_Delia, () => delia = BuildDelia());
+		DragOnto(delia.pieces[1].gameObject, delia.targets[0].gameObject);
+		Tap(GameObject.Find("door_knob"), 1f);
+
+		DragOnto(delia.pieces[1].gameObject, delia.targets[1].gameObject);
+		DragOnto(delia.pieces[0].gameObject, delia.targets[0].gameObject);
+
+		Assert.Equal("0-0,1-1", Saved(Scene.cave_Delia).getValue("FRONT_PAIRS"));
+	}
+
+	[Fact]
 	public void DeliasMachineOpensOnItsTilesThenTheBearTradesTheKeyForTheFishAndThePaintingRises()
 	{
 		Start();

@@ -22,8 +22,10 @@ public class MovableGamePiece : MonoBehaviour {
 	{
 		if(currPair != null)
 		{
-			// The target object is reactivated before Unpair so the slot can accept a piece again.
+			// The target object and its collider are switched back on before Unpair so the slot can
+			// accept a piece again.
 			currPair.active = true;
+			currPair.collider.enabled = true;
 			GamePieceTarget g = currPair.GetComponent(typeof(GamePieceTarget)) as GamePieceTarget;
 			if(g != null)
 			{
