@@ -78,6 +78,8 @@ namespace UnityEngine
 		static float Wrap(double radians)
 		{
 			double d = radians * 180.0 / Math.PI;
+			// An angle set in whole degrees reads back as that whole number, without float drift.
+			d = Math.Abs(d - Math.Round(d)) < 1e-3 ? Math.Round(d) : d;
 			d %= 360.0;
 			if (d < 0)
 			{

@@ -145,6 +145,20 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 		Assert.Equal("city_MainSt", Engine.LoadedScenes.Last());
 	}
 
+	[Fact]
+	public void ForgottenTilesDealtBeforeARelaunchAreDealtStill()
+	{
+		Start();
+		Load(Scene.city_Forgotten, () => BuildForgotten());
+		Tap(GameObject.Find("stack"), 2f);
+
+		Relaunch();
+		city_Forgotten game = null;
+		Load(Scene.city_Forgotten, () => game = BuildForgotten());
+
+		Assert.True(game.tileStack == null);
+	}
+
 	/// <summary>The museum around the monkey: its coconuts, the glass case and the armor inside.</summary>
 	static void BuildMuseum()
 	{
