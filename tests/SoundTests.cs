@@ -80,6 +80,19 @@ public class SoundTests : PlayTest
 	}
 
 	[Fact]
+	public void TheMusicLevelSetHoldsInTheNextSceneWithTheSameMusic()
+	{
+		BootToMenu();
+		GoTo(Scene.NY_port, Harbour);
+		SoundManager.Instance.setMusicVolume(0.2f);
+
+		GoTo(Scene.sub_Lounge, () => Level(Scene.sub_Lounge, Clip("harbour")));
+		Engine.Run(2f);
+
+		Assert.Equal(0.2f, SoundManager.Instance.musicAudio.volume, 3);
+	}
+
+	[Fact]
 	public void OneShotsPlayAtTheirVolumeAndFadeOutOnTheNextSceneChange()
 	{
 		BootToMenu();

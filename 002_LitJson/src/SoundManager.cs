@@ -278,9 +278,17 @@ public class SoundManager : MonoBehaviour {
 		musicAudio.volume = v;
 		sweetenerAudioSource.volume = v;
 		ambientSoundSource.volume = v;
-		// Needs currentAmbientPlayer set; only the current side of each pair changes, so a fade in
-		// progress keeps its old targets.
+		// Needs currentAmbientPlayer set; the current side of each pair changes, and the fades aim
+		// for it at the new level.
 		loopingAudioSource.volume = v * currentAmbientPlayer.instantLooperVolumeMod;
+		musicAudioATargetVolume = aIsCurrentMusicAudioSource ? v : 0f;
+		musicAudioBTargetVolume = aIsCurrentMusicAudioSource ? 0f : v;
+		sweetenerAudioSourceATargetVolume = aIsCurrentSweetenerAudioSource ? v : 0f;
+		sweetenerAudioSourceBTargetVolume = aIsCurrentSweetenerAudioSource ? 0f : v;
+		ambientSoundSourceATargetVolume = aIsCurrentAmbientSoundSource ? v : 0f;
+		ambientSoundSourceBTargetVolume = aIsCurrentAmbientSoundSource ? 0f : v;
+		loopingAudioSourceATargetVolume = aIsCurrentLoopingAudioSource ? loopingAudioSource.volume : 0f;
+		loopingAudioSourceBTargetVolume = aIsCurrentLoopingAudioSource ? 0f : loopingAudioSource.volume;
 
 		PlayerPrefs.SetFloat("musicVolume", musicVolume);
 	}
