@@ -93,6 +93,21 @@ public class SoundTests : PlayTest
 	}
 
 	[Fact]
+	public void MusicFadedOutByASceneWithoutMusicComesBackInTheNextSceneWithIt()
+	{
+		BootToMenu();
+		GoTo(Scene.NY_port, Harbour);
+		GoTo(Scene.sub_Lounge, () => Level(Scene.sub_Lounge).GetComponentInChildren<AmbiencePlayer>().backgroundMusic = null);
+		Engine.Run(2f);
+
+		GoTo(Scene.NY_port, Harbour);
+		Engine.Run(2f);
+
+		Assert.True(SoundManager.Instance.musicAudio.isPlaying);
+		Assert.Equal(0.7f, SoundManager.Instance.musicAudio.volume, 3);
+	}
+
+	[Fact]
 	public void OneShotsPlayAtTheirVolumeAndFadeOutOnTheNextSceneChange()
 	{
 		BootToMenu();

@@ -333,8 +333,8 @@ public class SoundManager : MonoBehaviour {
 	
 	public void playMusic (AudioClip c, bool loopMode = true)
 	{
-		//if a clip is already set, cross-fade over to the other music source
-		if(musicAudio.clip != null) {
+		//if a clip is set or the source was faded to silence, cross-fade over to the other music source
+		if(musicAudio.clip != null || musicAudio.volume < 0.01f) {
 			swapAudioSource(ref aIsCurrentMusicAudioSource, ref musicAudioATargetVolume, ref musicAudioBTargetVolume);
 		}
 
@@ -505,7 +505,7 @@ public class SoundManager : MonoBehaviour {
 				//Decrease Volume
 				sourceToModify.volume -= stepSize;
 				
-				if(sourceToModify.volume <= targetVolume) {
+				if(compareFloats(sourceToModify.volume, targetVolume) <= 0) {
 					sourceToModify.volume = targetVolume;
 
 					// A source faded below 0.01 is stopped and its clip cleared;
