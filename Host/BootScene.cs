@@ -16,7 +16,8 @@ public static class BootScene
 
 		GameObject mainCamera = Child(root, "MainCamera");
 		mainCamera.tag = "MainCamera";
-		mainCamera.AddComponent<Camera>();
+		// Far enough to reach the close-ups that SceneRoot parks at z 1500.
+		mainCamera.AddComponent<Camera>().farClipPlane = 2000f;
 		mainCamera.AddComponent<CameraZoomer>();
 		mainCamera.AddComponent<CameraManager>();
 
@@ -37,6 +38,7 @@ public static class BootScene
 		Child(root, "PersistentLogBook").AddComponent<PersistentLogBook>();
 		Child(root, "TextureChooser").AddComponent<TextureChooser>();
 		Child(root, "LORVOZALibEventListener").AddComponent<LORVOZALibEventListener>();
+		Child(root, "SocialNetworkingSystem").AddComponent<SocialNetworkingSystem>();
 		bootloader.AchievementSystem = Child(root, "AchievementSystem");
 		bootloader.AchievementSystem.AddComponent<AchievementSystem>();
 

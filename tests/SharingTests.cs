@@ -21,7 +21,6 @@ public class SharingTests : LevelTest
 	static void StartSharing()
 	{
 		StartGame();
-		Child(Bootloader.Instance.gameObject, "SocialNetworkingSystem").AddComponent<SocialNetworkingSystem>();
 		AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER);
 		Engine.Run(1f);
 	}

@@ -278,9 +278,17 @@ public class SoundManager : MonoBehaviour {
 		musicAudio.volume = v;
 		sweetenerAudioSource.volume = v;
 		ambientSoundSource.volume = v;
-		// Needs currentAmbientPlayer set; only the current side of each pair changes, so a fade in
-		// progress keeps its old targets.
+		// Needs currentAmbientPlayer set; the current side of each pair changes, and the fades aim
+		// for it at the new level.
 		loopingAudioSource.volume = v * currentAmbientPlayer.instantLooperVolumeMod;
+		musicAudioATargetVolume = aIsCurrentMusicAudioSource ? v : 0f;
+		musicAudioBTargetVolume = aIsCurrentMusicAudioSource ? 0f : v;
+		sweetenerAudioSourceATargetVolume = aIsCurrentSweetenerAudioSource ? v : 0f;
+		sweetenerAudioSourceBTargetVolume = aIsCurrentSweetenerAudioSource ? 0f : v;
+		ambientSoundSourceATargetVolume = aIsCurrentAmbientSoundSource ? v : 0f;
+		ambientSoundSourceBTargetVolume = aIsCurrentAmbientSoundSource ? 0f : v;
+		loopingAudioSourceATargetVolume = aIsCurrentLoopingAudioSource ? loopingAudioSource.volume : 0f;
+		loopingAudioSourceBTargetVolume = aIsCurrentLoopingAudioSource ? 0f : loopingAudioSource.volume;
 
 		PlayerPrefs.SetFloat("musicVolume", musicVolume);
 	}
@@ -325,8 +333,8 @@ public class SoundManager : MonoBehaviour {
 	
 	public void playMusic (AudioClip c, bool loopMode = true)
 	{
-		//if a clip is already set, cross-fade over to the other music source
-		if(musicAudio.clip != null) {
+		//if a clip is set or the source was faded to silence, cross-fade over to the other music source
+		if(musicAudio.clip != null || musicAudio.volume < 0.01f) {
 			swapAudioSource(ref aIsCurrentMusicAudioSource, ref musicAudioATargetVolume, ref musicAudioBTargetVolume);
 		}
 
@@ -497,7 +505,7 @@ public class SoundManager : MonoBehaviour {
 				//Decrease Volume
 				sourceToModify.volume -= stepSize;
 				
-				if(sourceToModify.volume <= targetVolume) {
+				if(compareFloats(sourceToModify.volume, targetVolume) <= 0) {
 					sourceToModify.volume = targetVolume;
 
 					// A source faded below 0.01 is stopped and its clip cleared;
