@@ -33,16 +33,13 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// The game's statics that outlive Engine.Reset, as a new process has them: the cumulative
-	/// stats, the flying-object count, the mini-games' and chapters' cached state, and the platform
-	/// layer (no adapter yet, so the next one reads the build and is unpaid; no billing or purchase
-	/// listeners).
+	/// stats, the flying-object count, and the platform layer (no adapter yet, so the next one reads
+	/// the build and is unpaid; no billing or purchase listeners).
 	/// </summary>
 	static void ForgetStatics()
 	{
 		SceneManager.CumulativeStats = null;
 		SceneObject.ResetFlyingObjects();
-		typeof(MiniGame).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(Chapter).GetField("state", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(LORVOZALib).GetField("lorvozaLibAdapter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		LORVOZALibAndroidAdapter.isFirstTimeitemDataRequestFinishedEvent_ResponderWasCalled = true;
 		foreach (Type type in new[] { typeof(IABAndroidManager), typeof(AmazonIAPManager), typeof(LORVOZALibEventListener) })

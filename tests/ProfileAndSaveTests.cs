@@ -112,6 +112,24 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
+	public void MiniGameAndChapterRecordsGoToTheProfileInPlay()
+	{
+		Boot();
+		SceneManager.Instance.currentScene = Scene.sub_engine_minigame;
+		MiniGame.Start("engine");
+		Chapter.Start();
+		SceneManager.CumulativeStats.totalNumberOfHintsUsedInFindAndSeekInChapter = 1;
+
+		StateManager.Instance.CurrentUsername = "Anna";
+		MiniGame.Complete("engine");
+		Chapter.Complete();
+
+		StateManager state = Relaunch();
+		Assert.Equal("True", state.GetScene("MINIGAME").getValue("COMPLETEDengine"));
+		Assert.Equal("True", state.GetScene("CHAPTERS").getValue("COMPLETED1"));
+	}
+
+	[Fact]
 	public void StateJsonCarriesOnePlayersProgressToAnother()
 	{
 		Boot();
@@ -339,6 +357,21 @@ public class ProfileTests : MenuTest
 		// An empty name leaves the popup open with OK greyed out.
 		Assert.Equal(name.Length == 0, GameObject.Find("btn_ok") != null);
 		Assert.Equal(string.Empty, TextOf("txt_profile1"));
+	}
+
+	[Fact]
+	public void AchievementsEarnedAfterTheProfilesOpenLastAfterARelaunch()
+	{
+		BootToMainMenu();
+		OpenProfiles();
+
+		AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.STARS_ALIGNED);
+		AchievementSystem.Instance.UsePlayerPrefs();
+
+		Engine.Reset();
+		BootScene.Build();
+		Assert.Equal("100", StateManager.Instance.GetAchievementState().getValue(((int)AchievementSystem.ACHIEVEMENT_TYPE.STARS_ALIGNED).ToString()));
+		Assert.Equal("True", StateManager.Instance.GetAchievementSystemState().getValue("USED_PLAYER_PREFS"));
 	}
 
 	[Fact]

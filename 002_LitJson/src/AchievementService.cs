@@ -75,7 +75,13 @@ using UnityEngine;
 	/// </summary>
 	public class LocalInterface : AchievementService
 	{
-		private SceneState achievementStates;
+		private SceneState achievementStates
+		{
+			get
+			{
+				return StateManager.Instance.GetAchievementState();
+			}
+		}
 		
 		private Dictionary<AchievementSystem.ACHIEVEMENT_TYPE, LocalAchievement> achievements = new Dictionary<AchievementSystem.ACHIEVEMENT_TYPE, LocalAchievement>();
 		private string lastError = string.Empty;
@@ -99,7 +105,6 @@ using UnityEngine;
 		
 		public LocalInterface()
 		{
-			achievementStates = StateManager.Instance.GetAchievementState();
 			LoadAchievements();
 		}
 		

@@ -84,7 +84,14 @@ public class AchievementSystem : MonoBehaviour
 		}
 	}
 	
-	public SceneState achievementSystemState;
+	public SceneState achievementSystemState
+	{
+		get
+		{
+			return StateManager.Instance.GetAchievementSystemState();
+		}
+	}
+	
 	private bool usedLocalLastLoad = false;
 	
 	public bool UsingLocal
@@ -136,7 +143,6 @@ public class AchievementSystem : MonoBehaviour
     {
 		_isInitialized = true;	
 		
-		achievementSystemState = StateManager.Instance.GetAchievementSystemState();	
 		// Defaults to false when the key is absent; bool.Parse throws on any other stored text.
 		usedLocalLastLoad = achievementSystemState.hasKey("USED_PLAYER_PREFS") ? bool.Parse(achievementSystemState.getValue("USED_PLAYER_PREFS")) : false;
 		

@@ -10,22 +10,11 @@ public class Chapter
         AddedToInventory
     }
 
-    private static SceneState state = null;
-
-    /// <summary>
-    /// The value is cached after the first lookup, so every later access reuses the same SceneState
-    /// object.
-    /// </summary>
     public static SceneState State
     {
         get
         {
-            if ( state == null )
-            {
-                state = StateManager.Instance.GetScene( "CHAPTERS" );
-            }
-
-            return state;
+            return StateManager.Instance.GetScene( "CHAPTERS" );
         }
     }
 

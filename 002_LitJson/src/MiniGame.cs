@@ -7,19 +7,11 @@ using UnityEngine;
 public static class MiniGame
 {
     #region State Data
-    private static SceneState state;
     private static SceneState State
     {
         get
         {
-            // Fetched on first use and kept; after a state reset the field may still hold the
-            // older object.
-            if(state == null)
-            {
-                state = StateManager.Instance.GetScene("MINIGAME");
-            }
-            
-            return state;
+            return StateManager.Instance.GetScene("MINIGAME");
         }
     }
     #endregion
