@@ -261,6 +261,27 @@ public class EnginePuzzleTests : PuzzleTest
 		Assert.False(scene.TrannyArm.Open);
 		Assert.False(scene.RedSwitch.IsOn);
 	}
+
+	[Fact]
+	public void APieceTakenBackByATapIsStillOutAfterARelaunch()
+	{
+		StartGame();
+		Load(Scene.sub_engine_minigame, BuildEngine);
+		Fit("LPole", "middlePoleMount");
+		// Nothing holds the arm shut yet, so a tap on the mount takes the pole back.
+		GameObject mount = GameObject.Find("middlePoleMount");
+		mount.AddComponent<GUIButton>();
+		Tap(At(mount));
+		Engine.Run(1f);
+		Assert.True(GameObject.Find("in_LPole").activeInHierarchy);
+
+		Engine.Reset();
+		StartGame();
+		Load(Scene.sub_engine_minigame, BuildEngine);
+		sub_engine_minigame scene = UnityEngine.Object.FindObjectOfType(typeof(sub_engine_minigame)) as sub_engine_minigame;
+		Assert.False(scene.Mounts["middlePoleMount"].PieceInstalled);
+		Assert.True(GameObject.Find("in_LPole").activeInHierarchy);
+	}
 }
 
 public class RadioPuzzleTests : PuzzleTest

@@ -224,11 +224,12 @@ public class EngineMount : MonoBehaviour
         ComplexGuiUtilities.SetActiveRecursively(currentInventoryPiece.gameObject, true);
         ComplexGuiUtilities.SetActiveRecursively(currentPiece.gameObject, false);
         // One frame passes before clearing references, so callers that read CurrentInventoryPiece
-        // right after PutBackPiece still see it.
+        // right after PutBackPiece still see it; the emptied mount is saved once cleared.
         yield return null;
         currentPiece = null;
         currentInventoryPiece = null;
         busy = false;
+        scene.Save();
     }
 
     private void OnSuccess()

@@ -331,7 +331,7 @@ public class sub_engine_minigame : SceneRoot {
 		SceneManager.Instance.OnLoadScene(Scene.sub_EngineRoom);
 	}
 	
-	void Save() {
+	public void Save() {
 		// Booleans are stored via ToString and read back with bool.Parse in Load.
 		SceneState.AddObject(TRANNY_ARM_STATE, trannyArm.Open.ToString());
 		SceneState.AddObject(RED_SWITCH_STATE, redSwitch.IsOn.ToString());
