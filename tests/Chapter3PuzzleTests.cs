@@ -48,7 +48,7 @@ public class Chapter3PuzzleTests : LaterPuzzleTest
 		}
 		Go("moonAniPegs", root);
 		Anim(Button("upper_stone", root, -5, 0), 0.5f, "rockWiggle_ani", "rockFall_ani");
-		Anim(Go("intercom_string", root), 0.5f);
+		Anim(Button("intercom_string", root, -3, 0), 0.5f);
 		Add<MeshRenderer>("bulb", root);
 		Add<MeshRenderer>("ani_crank", root).enabled = false;
 		Go("in_crank", Go("complete_moon", Go("crank", Go("_dynamic", root))));
@@ -113,6 +113,26 @@ public class Chapter3PuzzleTests : LaterPuzzleTest
 		Tap(door.openDoor);
 		Engine.Run(6f);
 		Assert.Equal("house_Atrium", Engine.LoadedScenes.Last());
+	}
+
+	[Fact]
+	public void TheDoorOpenedAfterTheIntercomWasPulledIsSavedOpen()
+	{
+		Start();
+		// Every stage solved and the crank in its slot on an earlier visit.
+		StateManager.Instance.GetScene(Scene.house_Door.ToString()).AddObject("CurrentStep", "4");
+		StateManager.Instance.GetScene(Scene.house_Door.ToString()).AddObject("CrankPlaced", "True");
+		ConstellationPuzzle door = null;
+		Load(Scene.house_Door, () => door = BuildDoor());
+		Tap(GameObject.Find("intercom_string"), 6f);
+		Assert.Equal("True", Saved(Scene.house_Door).getValue("IntercomUsed"));
+
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 90, door.knob));
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 0, door.knob));
+		Engine.Run(2f);
+
+		Assert.True(door.openDoor.activeSelf);
+		Assert.Equal("True", Saved(Scene.house_Door).getValue("PuzzleCompleted"));
 	}
 
 	static readonly string[] Glass = { "star", "circle", "pentagon", "square", "triangle", "octagon" };
@@ -292,6 +312,21 @@ public class Chapter3PuzzleTests : LaterPuzzleTest
 		Assert.Equal("t", Saved("CHAPTER3").getValue("COMPLETED_MONA"));
 		Assert.True(Saved("MINIGAME").hasKey("COMPLETEDhouse_Mona"));
 		Assert.Equal("house_Library", Engine.LoadedScenes.Last());
+	}
+
+	[Fact]
+	public void MonasDialsComeBackAsTheyWereSaved()
+	{
+		Start();
+		for (int i = 0; i < 4; i++)
+		{
+			StateManager.Instance.GetScene(Scene.house_Mona.ToString()).AddObject("dialRotation" + i, "2");
+		}
+		house_Mona mona = null;
+		Load(Scene.house_Mona, () => mona = BuildMona());
+
+		Assert.Equal(new[] { 2, 2, 2, 2 }, mona.dials.Select(d => d.CurrentSection));
+		Assert.Equal(new[] { "2", "2", "2", "2" }, Enumerable.Range(0, 4).Select(i => Saved(Scene.house_Mona).getValue("dialRotation" + i)));
 	}
 
 	/// <summary>The potion book close-up: the fruit area, the fruit in its stages, the mortar, knife, pestle and pours.</summary>

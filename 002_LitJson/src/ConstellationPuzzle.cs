@@ -350,8 +350,8 @@ public class ConstellationPuzzle : SceneRoot {
         if (!this.intercomUsed) {
             this.intercomUsed = true;
             StartCoroutine(DisplayGideonDialog());
-            this.Serialize();
         }
+        this.Serialize();
     }
 
     private void PlayCrankAnimation()

@@ -111,6 +111,7 @@ public class house_Mona : SceneRoot
 		// instead of going on to the dials.
 		loadGrindMode2 = (loadType == LoadType.GrindMode1);
 		
+		SetDialRotations();
 		for (int i = 0; i < dials.Length; i++) {
 			dials[i].Game = this;
 		}
@@ -135,7 +136,6 @@ public class house_Mona : SceneRoot
 			group.Use(this, circles[i].progressBar, flags);
 		}
 		
-		SetDialRotations();
 		LoadCollectedOrbsState();
 		SetState(state);
 		

@@ -64,8 +64,8 @@ public class mona_Dial : GUIButton
 		if (game != null)
 		{
 			game.OnDialTurned();
-			// This fires on every set that lands on the correct section, hints and restores
-			// included.
+			// This fires on every set that lands on the correct section, hints included; restores
+			// come before Game is set.
 			if (IsCorrect)
 			{
 				game.OnDialCorrect();
