@@ -254,6 +254,19 @@ public class Chapter3StoryTests : StoryTest
 		Assert.False(pool.initial.activeSelf);
 		Assert.False(pool.madLabNav.disabled);
 	}
+
+	[Fact]
+	public void AnOrbIsSavedOnItsHandWhileTheArmStillMoves()
+	{
+		StartGame(true);
+		Load(Scene.house_Pool, Pool);
+		house_Pool pool = Level<house_Pool>();
+
+		UseItem(pool.gameObject, "in_orb", "hand_left");
+
+		Assert.True(pool.leftArmAnimation.isPlaying);
+		Assert.Equal("True", Saved("house_Pool").getValue("LEFT_ORB_KEY"));
+	}
 }
 
 public class Chapter4StoryTests : StoryTest

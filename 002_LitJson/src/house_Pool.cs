@@ -116,15 +116,14 @@ public class house_Pool : SceneRoot
 	{
 		AudioSource.PlayClipAtPoint(orbPlacedSound, Vector3.zero);
 		armAnimation.Play();
+        Save();
 		yield return new WaitForSeconds(armAnimation.clip.length);
 
-		// Completion and saving wait until the arm animation ends, so a scene exit mid-animation
-		// loses the placement.
+		// Completion waits until the arm animation ends.
 		if (IsCompleted())
 		{
 			StartCoroutine(Complete());
 		}
-        Save();
 	}
 
     IEnumerator Complete()
