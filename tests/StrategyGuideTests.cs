@@ -186,16 +186,16 @@ public class StrategyGuideTests : LevelTest, IDisposable
 		TapOn(GameObject.Find("StrategyGuide/chapterSelector/Chapter_1"));
 		Assert.True(Until(() => Shown() == 11));
 
-		// Every page asked for is saved, the neighbours fetched ahead too: the last asked for wins.
+		// The page on show is saved, not the neighbour fetched ahead of it.
 		Turn("next", 12);
 		SceneState saved = Saved("StrategyGuide");
 		Assert.Equal("Chapter_1", saved.getValue("lastChapterViewed"));
-		Assert.Equal("1", saved.getValue("lastPageViewed"));
+		Assert.Equal("2", saved.getValue("lastPageViewed"));
 		Travel(() => TapOn(guide.closeButton));
 		Assert.Equal(Scene.MainMenu, SceneManager.Instance.currentScene);
 
 		OpenGuide();
-		Assert.True(Until(() => Shown() == 11));
+		Assert.True(Until(() => Shown() == 12));
 		Assert.True(guide.pageDisplayer.activeSelf);
 		Assert.False(guide.chapterSelector.activeSelf);
 	}

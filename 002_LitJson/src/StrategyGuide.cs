@@ -318,10 +318,9 @@ public class StrategyGuide : SceneRoot
         // add it to the currentLoadingPages, nothing else can download
         currLoadingPages.Add(page);
         
-        // Every request, including neighbour prefetches, overwrites the saved position. The last
-        // call made wins.
+        // Every request, including neighbour prefetches, saves the page on show as the position.
         SceneState.AddObject(LAST_CHAPTER_VIEWED,chapter.ToString());
-        SceneState.AddObject(LAST_PAGE_VIEWED,page.ToString());
+        SceneState.AddObject(LAST_PAGE_VIEWED,currentPageNumber.ToString());
 		
 		// Pages are zero-padded to two digits, so page 7 becomes "page07".
 		string pageNumber = (page < 10) ? "0" + page.ToString() : page.ToString();
