@@ -108,6 +108,23 @@ public class SoundTests : PlayTest
 	}
 
 	[Fact]
+	public void AStoryVideoPlayedDuringAFadeLeavesTheNextSceneWithTheSameMusicPlayingAtItsLevel()
+	{
+		BootToMenu();
+		Engine.RegisterScene("NY_port", Harbour);
+		SceneManager.Instance.OnLoadScene(Scene.NY_port, false, true);
+		Assert.True(Engine.RunUntil(() => SoundManager.Instance.musicAudio.clip.name == "harbour", 30f));
+
+		Bootloader.Instance.StartCoroutine(Bootloader.Instance.playPrecachedVideo());
+		Settle(Scene.NY_port);
+		GoTo(Scene.sub_Lounge, () => Level(Scene.sub_Lounge, Clip("harbour")));
+		Engine.Run(2f);
+
+		Assert.True(SoundManager.Instance.musicAudio.isPlaying);
+		Assert.Equal(0.7f, SoundManager.Instance.musicAudio.volume, 3);
+	}
+
+	[Fact]
 	public void OneShotsPlayAtTheirVolumeAndFadeOutOnTheNextSceneChange()
 	{
 		BootToMenu();

@@ -406,6 +406,7 @@ public class SoundManager : MonoBehaviour {
 	public void StopAmbientSounds()
 	{
 		StopAllCoroutines();
+		isCrossFadeCoRoutineRunning = false;
 		musicAudioA.Stop ();
 		musicAudioB.Stop ();
 
@@ -417,6 +418,7 @@ public class SoundManager : MonoBehaviour {
 
 		sweetenerAudioSourceA.Stop ();
 		sweetenerAudioSourceB.Stop ();
+		musicAudioA.clip = musicAudioB.clip = loopingAudioSourceA.clip = loopingAudioSourceB.clip = ambientSoundSourceA.clip = ambientSoundSourceB.clip = sweetenerAudioSourceA.clip = sweetenerAudioSourceB.clip = null;
 	}
 	
 	private IEnumerator playAmbientSounds() {
@@ -526,8 +528,7 @@ public class SoundManager : MonoBehaviour {
 	
 	private IEnumerator CrossFadeCoRoutine() {
 		
-		// This flag is only cleared when the loop ends; StopAllCoroutines in StopAmbientSounds
-		// leaves it set, and later fades will not start.
+		// This flag is cleared when the loop ends, and by StopAmbientSounds, which stops the loop.
 		isCrossFadeCoRoutineRunning = true;
 
 		bool needsToContinue = false;
