@@ -102,4 +102,19 @@ public class SharingTests : LevelTest
 		Assert.True(Engine.RunUntil(() => Banner.animation.IsPlaying("achievement_hide"), 5f));
 		Assert.Empty(Posts());
 	}
+
+	[Fact]
+	public void AMessageTypedAfterAnEmptySendIsPostedToFacebook()
+	{
+		StartSharing();
+		Share("facebook");
+		Type(string.Empty);
+		Press("send_btn");
+
+		Type("Found it!");
+		Press("send_btn");
+
+		Assert.Equal(new[] { "Facebook Found it!" }, Posts());
+		Assert.Null(Composer());
+	}
 }

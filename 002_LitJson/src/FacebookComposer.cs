@@ -36,13 +36,12 @@ public class FacebookComposer : MonoBehaviour
                 
             case "send_btn":
                 {
-                    // Guards against double-taps. The flag is cleared only in postCallback, so an
-                    // empty message leaves send blocked.
+                    // Guards against double-taps. The flag is set when a post is sent and cleared
+                    // in postCallback.
                     if( isCurrentlySending )
                     {
                         return;
                     }
-                    isCurrentlySending = true;
                     
                     if (this.messageToSend != string.Empty)
                     {
@@ -128,6 +127,7 @@ public class FacebookComposer : MonoBehaviour
     
     private void sendFacebookMessage()
     {
+        isCurrentlySending = true;
         this.achievementDropDown.setInTheMiddleOfAFBPost(true);
         // Newlines are sent as spaces, so the post goes out as a single line.
         SocialNetworkingSystem.Instance.PostMessageToFacebook( messageToSend.Replace("\n"," "), postCallback );
