@@ -330,4 +330,21 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 		Engine.Run(6f);
 		Assert.Equal("power_Ramp", Engine.LoadedScenes.Last());
 	}
+
+	[Fact]
+	public void PowerControlSolvedByAHintStartsTheTramOnce()
+	{
+		Start();
+		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
+		Engine.RegisterScene("power_Control", BuildControl);
+		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		power_Control control = (power_Control)VignetteRoot.CurrentlyOpen;
+		Tap(control.buttons[0].gameObject, 0.5f);
+		Tap(control.buttons[2].gameObject, 0.5f);
+
+		// Buttons 1 and 3 (2 + 5) are down; the hint presses the 3 that makes ten.
+		Tap(HUD.Instance.hintButton.gameObject, 8f);
+
+		Assert.Single(Device.Calls, call => call.Method == "playPrecachedVideo");
+	}
 }

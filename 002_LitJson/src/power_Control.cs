@@ -282,10 +282,6 @@ public class power_Control : VignetteRoot {
             HUD.Instance.SendMessage("DecHint", SendMessageOptions.DontRequireReceiver);
             yield return StartCoroutine("AnimateLights");
 
-            // CheckState runs here as well as inside AnimateLights, so a solve can start
-            // PuzzleSolved twice.
-            CheckState();
-
             yield break;
         }
 
@@ -295,7 +291,6 @@ public class power_Control : VignetteRoot {
             HUD.Instance.SendMessage("DecHint", SendMessageOptions.DontRequireReceiver);
             yield return StartCoroutine("AnimateLights");
 
-            CheckState();
             yield break;
         }
 
@@ -305,7 +300,6 @@ public class power_Control : VignetteRoot {
             HUD.Instance.SendMessage("DecHint", SendMessageOptions.DontRequireReceiver);
             yield return StartCoroutine("AnimateLights");
 
-            CheckState();
             yield break;
         }
     }
