@@ -110,6 +110,17 @@ public class MatchPairsTests : HiddenObjectTest
 	}
 
 	[Fact]
+	public void ARoundFinishedLiveCompletesTheMiniGameAndEarnsTheNoHintsAchievement()
+	{
+		Play(Scene.sub_Locker, Locker(1, "cup"));
+
+		Match("cup");
+
+		Assert.True(StateManager.Instance.GetScene("MINIGAME").hasKey("COMPLETEDsub_Locker"));
+		Assert.True(Unlocked(AchievementSystem.ACHIEVEMENT_TYPE.I_FOUND_I_SOUGHT_I_CONQUERED));
+	}
+
+	[Fact]
 	public void APickThatIsNotThePartnerIsAnErrorAndFourErrorsLoseThePerfectPairer()
 	{
 		Play(Scene.sub_Locker, Locker(3));

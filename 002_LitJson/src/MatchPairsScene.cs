@@ -516,6 +516,11 @@ public class MatchPairsScene : SceneRoot
      * Tallys up achievements at the end of our match pair scene.
      */
     private void OnCompleteMatchPairScene() {
+        MiniGame.Complete(SceneManager.Instance.currentScene.ToString());
+        if (SceneManager.CumulativeStats.numberOfHintsUsedInScene == 0)
+        {
+            AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.I_FOUND_I_SOUGHT_I_CONQUERED);
+        }
         if (SceneManager.CumulativeStats.matchPairErrors <= 3)
         {
             AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER);
