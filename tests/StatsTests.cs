@@ -44,6 +44,19 @@ public class StatsTests : PlayTest
 		Assert.True(saved.hasKey("NY_portNUMBER_OF_TIMES_SCENE_VISITED"));
 	}
 
+	[Fact]
+	public void EachLevelCountsItsOwnHints()
+	{
+		BootToMenu();
+		GoTo(Scene.NY_port, () => Button<CollectibleInventoryItem>(Level(Scene.NY_port).gameObject, "rope", new Vector3(200, 0, 10)));
+		TapOn("btn_hint");
+
+		GoTo(Scene.sub_Lounge);
+		Assert.Equal(0, SceneManager.CumulativeStats.numberOfHintsUsedInScene);
+		GoTo(Scene.NY_port);
+		Assert.Equal(1, SceneManager.CumulativeStats.numberOfHintsUsedInScene);
+	}
+
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]

@@ -83,8 +83,9 @@ public class CumulativeStats
 	}
 	
 	/// <summary>
-	/// When no key is stored the field keeps whatever value it already has, so callers needing zero
-	/// must reset it first. int.Parse throws if the stored text is not a whole number.
+	/// When no key is stored the field keeps whatever value it already has (LoadSceneHintsUsed gives
+	/// zero instead), so callers needing zero must reset it first. int.Parse throws if the stored
+	/// text is not a whole number.
 	/// </summary>
 	public void LoadSceneTouches(Scene scene)
 	{
@@ -119,6 +120,7 @@ public class CumulativeStats
 	
 	public void LoadSceneHintsUsed(Scene scene)
 	{
+		numberOfHintsUsedInScene = 0;
 		if (statState.hasKey(scene.ToString() + HINTS_USED_IN_SCENE))
 		{
 			numberOfHintsUsedInScene = int.Parse(statState.getValue(scene.ToString() + HINTS_USED_IN_SCENE));

@@ -256,7 +256,7 @@ public class SceneManager : MonoBehaviour
 			
 			CumulativeStats.LoadSceneVisits(previousScene);	
 			CumulativeStats.LoadSceneTouches(previousScene);
-			CumulativeStats.LoadSceneHintsUsed(previousScene);
+			CumulativeStats.LoadSceneHintsUsed(scene);
 
 			LORVOZALib.sceneStartEvent(newSceneID);
 		}
@@ -475,7 +475,7 @@ public class SceneManager : MonoBehaviour
 
 			CumulativeStats.LoadSceneVisits(previousScene);	
 			CumulativeStats.LoadSceneTouches(previousScene);
-			CumulativeStats.LoadSceneHintsUsed(previousScene);
+			CumulativeStats.LoadSceneHintsUsed(scene);
 			
 			LORVOZALib.sceneStartEvent(newSceneID);
 		}
