@@ -83,6 +83,25 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 		Assert.Equal("city_ShedExterior", Engine.LoadedScenes.Last());
 	}
 
+	[Fact]
+	public void EachWrongWirePlaysAFailureVideoPrecachedForIt()
+	{
+		Start();
+		StateManager.Instance.GetScene(Scene.city_Bomb.ToString()).AddObject("CURRENT_STAGE", "CUTTING_WIRES");
+		city_Bomb bomb = null;
+		Load(Scene.city_Bomb, () => bomb = BuildBomb());
+
+		Use("in_multitool_open", bomb.gameObject, "wire2");
+		Engine.Run(3f);
+		Use("in_multitool_open", bomb.gameObject, "wire1");
+		Engine.Run(3f);
+
+		string[] video = Device.Calls.Select(call => call.Method).Where(method => method.Contains("recache")).ToArray();
+		int[] plays = Enumerable.Range(0, video.Length).Where(i => video[i] == "playPrecachedVideo").ToArray();
+		Assert.Equal(2, plays.Length);
+		Assert.All(plays, i => Assert.Equal("precacheVideo", video[i - 1]));
+	}
+
 	/// <summary>
 	/// The forgotten tiles: a stack that deals two tiles onto two mounts, two targets. A tile is a
 	/// frame holding the turning face of the same name, which is what is touched.

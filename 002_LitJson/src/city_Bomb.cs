@@ -495,8 +495,10 @@ public class city_Bomb : SceneRoot
         yield return StartCoroutine( Bootloader.Instance.playPrecachedVideo( false, null ) );
         yield return new WaitForSeconds( 0.1f );
 
-        // The precached video is released here, after it has played.
+        // The precached video is released here, after it has played, and precached again for the
+        // next wrong cut.
         Bootloader.Instance.deletePrecahcedVideo( false );
+        Bootloader.Instance.precacheVideo( BOMB_VIDEO );
 
         InteractiveObject newInteractiveObjectScript = UncutWires[ hitWireIndex ].AddComponent<InteractiveObject>();
         newInteractiveObjectScript.interactsWith = MULTI_TOOL_ITEM_NAME_OPEN;
