@@ -83,6 +83,25 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 		Assert.Equal("city_ShedExterior", Engine.LoadedScenes.Last());
 	}
 
+	[Fact]
+	public void EachWrongWirePlaysAFailureVideoPrecachedForIt()
+	{
+		Start();
+		StateManager.Instance.GetScene(Scene.city_Bomb.ToString()).AddObject("CURRENT_STAGE", "CUTTING_WIRES");
+		city_Bomb bomb = null;
+		Load(Scene.city_Bomb, () => bomb = BuildBomb());
+
+		Use("in_multitool_open", bomb.gameObject, "wire2");
+		Engine.Run(3f);
+		Use("in_multitool_open", bomb.gameObject, "wire1");
+		Engine.Run(3f);
+
+		string[] video = Device.Calls.Select(call => call.Method).Where(method => method.Contains("recache")).ToArray();
+		int[] plays = Enumerable.Range(0, video.Length).Where(i => video[i] == "playPrecachedVideo").ToArray();
+		Assert.Equal(2, plays.Length);
+		Assert.All(plays, i => Assert.Equal("precacheVideo", video[i - 1]));
+	}
+
 	/// <summary>
 	/// The forgotten tiles: a stack that deals two tiles onto two mounts, two targets. A tile is a
 	/// frame holding the turning face of the same name, which is what is touched.
@@ -329,5 +348,22 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 		Assert.Contains(Device.Calls, call => call.Method == "playPrecachedVideo");
 		Engine.Run(6f);
 		Assert.Equal("power_Ramp", Engine.LoadedScenes.Last());
+	}
+
+	[Fact]
+	public void PowerControlSolvedByAHintStartsTheTramOnce()
+	{
+		Start();
+		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
+		Engine.RegisterScene("power_Control", BuildControl);
+		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		power_Control control = (power_Control)VignetteRoot.CurrentlyOpen;
+		Tap(control.buttons[0].gameObject, 0.5f);
+		Tap(control.buttons[2].gameObject, 0.5f);
+
+		// Buttons 1 and 3 (2 + 5) are down; the hint presses the 3 that makes ten.
+		Tap(HUD.Instance.hintButton.gameObject, 8f);
+
+		Assert.Single(Device.Calls, call => call.Method == "playPrecachedVideo");
 	}
 }
