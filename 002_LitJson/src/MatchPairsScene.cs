@@ -301,18 +301,7 @@ public class MatchPairsScene : SceneRoot
         {
             // A puzzle already finished on load, such as one restored from a save or
             // auto-completed, is completed again here, and its achievements are rechecked.
-            MiniGame.Complete(SceneManager.Instance.currentScene.ToString());
-
-            // Unlock achievements
-            if (SceneManager.CumulativeStats.numberOfHintsUsedInScene == 0)
-            {
-                AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.I_FOUND_I_SOUGHT_I_CONQUERED);
-            }
-            // Up to 3 wrong picks still earn this achievement.
-            if (SceneManager.CumulativeStats.matchPairErrors <= 3)
-            {
-                AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER);
-            }
+            OnCompleteMatchPairScene();
             // SendMessage reaches only components on this GameObject, and DontRequireReceiver
             // keeps it from logging when none handles it.
             SendMessage("MatchPairFinished", SendMessageOptions.DontRequireReceiver);
@@ -521,6 +510,7 @@ public class MatchPairsScene : SceneRoot
         {
             AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.I_FOUND_I_SOUGHT_I_CONQUERED);
         }
+        // Up to 3 wrong picks still earn this achievement.
         if (SceneManager.CumulativeStats.matchPairErrors <= 3)
         {
             AchievementSystem.Instance.UnlockAchievement(AchievementSystem.ACHIEVEMENT_TYPE.PERFECT_PAIRER);
