@@ -366,4 +366,18 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 
 		Assert.Single(Device.Calls, call => call.Method == "playPrecachedVideo");
 	}
+
+	[Fact]
+	public void PowerControlAutoCompletedByTheCheatStartsTheTramOnce()
+	{
+		Start();
+		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
+		CheatSystem.Instance.AutoCompletePuzzles = true;
+		Engine.RegisterScene("power_Control", BuildControl);
+		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		Engine.Run(8f);
+
+		Assert.Single(Device.Calls, call => call.Method == "playPrecachedVideo");
+		Assert.Equal("power_Ramp", Engine.LoadedScenes.Last());
+	}
 }

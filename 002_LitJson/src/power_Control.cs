@@ -310,7 +310,6 @@ public class power_Control : VignetteRoot {
         HintButtonEnable(2);
         HintButtonEnable(4);
         yield return StartCoroutine("AnimateLights");
-        StartCoroutine("PuzzleSolved");
     }
 
     static void DisplayRandomMessage(string[] messages)
