@@ -318,13 +318,19 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 		control.noPowerTexts = new[] { "No power." };
 	}
 
+	/// <summary>With the power on, the close-up opened from power_Enter, as its scene does.</summary>
+	static void OpenControlWithPowerOn()
+	{
+		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
+		Engine.RegisterScene("power_Control", BuildControl);
+		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+	}
+
 	[Fact]
 	public void PowerControlStartsTheTramOnButtonsAddingUpToExactlyTenAndResetsOnAnOvershoot()
 	{
 		Start();
-		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
-		Engine.RegisterScene("power_Control", BuildControl);
-		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		OpenControlWithPowerOn();
 		power_Control control = (power_Control)VignetteRoot.CurrentlyOpen;
 		Func<int, GameObject> button = n => control.buttons[n - 1].gameObject;
 		// 4 + 5 + 3 overshoots: the lamps flash, the buttons come back up, the meter empties.
@@ -354,9 +360,7 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 	public void PowerControlSolvedByAHintStartsTheTramOnce()
 	{
 		Start();
-		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
-		Engine.RegisterScene("power_Control", BuildControl);
-		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		OpenControlWithPowerOn();
 		power_Control control = (power_Control)VignetteRoot.CurrentlyOpen;
 		Tap(control.buttons[0].gameObject, 0.5f);
 		Tap(control.buttons[2].gameObject, 0.5f);
@@ -371,10 +375,8 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 	public void PowerControlAutoCompletedByTheCheatStartsTheTramOnce()
 	{
 		Start();
-		StateManager.Instance.GetScene("CHAPTER5").AddObject("POWER_ON", "Y");
 		CheatSystem.Instance.AutoCompletePuzzles = true;
-		Engine.RegisterScene("power_Control", BuildControl);
-		Load(Scene.power_Enter, () => Root<SceneRoot>(Scene.power_Enter, Vignette.power_Control), Vignette.power_Control);
+		OpenControlWithPowerOn();
 		Engine.Run(8f);
 
 		Assert.Single(Device.Calls, call => call.Method == "playPrecachedVideo");
