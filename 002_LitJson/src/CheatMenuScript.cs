@@ -118,7 +118,7 @@ public class CheatMenuScript : MonoBehaviour
 
     void UpdateDisplayNormalList()
     {
-        if (currentChapter < 0 || currentChapter > cheatChapters.Count)
+        if (currentChapter < 0 || currentChapter >= cheatChapters.Count)
         {
             Debug.LogError("Chapter number out of range 0.." + (cheatChapters.Count - 1));
             return;
@@ -198,10 +198,10 @@ public class CheatMenuScript : MonoBehaviour
         {
             if (displayingChapters)
             {
-                // Starting at chapter -1, state -1 makes the next branch below advance to chapter
-                // 0, state 0; the states lookup at index -1 runs before that.
-                currentChapter = -1;
-                currentFirstState = -1;
+                // Starting at chapter 0, one page before state 0, makes the branch below advance
+                // to chapter 0, state 0.
+                currentChapter = 0;
+                currentFirstState = -buttonGameObjects.Count;
                 displayingChapters = false;
             }
             if (currentFirstState + buttonGameObjects.Count < cheatChapters[currentChapter].states.Count)
