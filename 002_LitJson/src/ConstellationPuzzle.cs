@@ -288,7 +288,7 @@ public class ConstellationPuzzle : SceneRoot {
                 //make sure the knob doesn't trigger this again
                 wasTurnedFarEnough = false;
                 knobControl.endKnobChange();
-                if(!this.puzzleCompleted) {
+                if(!this.puzzleCompleted && this.currentWheelStep >= MAX_WHEEL_STEPS) {
                     StartCoroutine(OpenDoor());
                 }
                 else {                    
