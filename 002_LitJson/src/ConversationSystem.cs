@@ -449,7 +449,7 @@ public class ConversationSystem : MonoBehaviour {
 		        {
 					int colonLocation = individualConversationLine.IndexOf(":");
 					
-					string personString = individualConversationLine.Substring(0,colonLocation+1).Trim();
+					string personString = individualConversationLine.Substring(0,colonLocation+1).Trim().Replace(":","");
 					if(personString.Length > 0 && !stringAdded.Contains(personString))
 					{
 						stringAdded.Add(personString);
