@@ -6,8 +6,8 @@ using System.IO;
 using System.Text;
 
 /// <summary>
-/// Output slot shared with the getURL coroutine; the caller polls it. Text results never set
-/// texture, so isDone stays false for successful text downloads.
+/// Output slot shared with the getURL coroutine; the caller polls it. Text results count as done
+/// once non-empty text is set.
 /// </summary>
 public class DownloadResult
 {
@@ -31,7 +31,7 @@ public class DownloadResult
 	
 	public bool isDone()
 	{
-		return (error != null || texture != null);
+		return (error != null || texture != null || !string.IsNullOrEmpty(text));
 	}
 
 }
@@ -81,8 +81,7 @@ public class DownloadManager : MonoBehaviour
 	
 	/// <summary>
 	/// Looks up the Documents cache first, then the bundled TextureCache folder, and downloads only
-	/// if neither gives a texture. Text read from cache is downloaded again anyway, because only
-	/// texture is checked after the lookup.
+	/// if neither gives a result. Non-empty text read from cache is used without downloading.
 	/// </summary>
 	public IEnumerator getURL(string url, bool useCache, DownloadResult r)
 	{
@@ -149,7 +148,7 @@ public class DownloadManager : MonoBehaviour
 			}
 		}
 		
-		if(r.texture == null)
+		if(!r.isDone())
 		{
 		    // Downloaded textures are never written to the cache; only text is, and only on
 		    // iPhone.
