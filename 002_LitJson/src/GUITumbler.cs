@@ -104,7 +104,7 @@ public class GUITumbler : MonoBehaviour
 
         Debug.Log("Input.GetMouseButton(0) = " + Input.GetMouseButton(0));
 
-        while (Input.GetMouseButton(0))
+        while (true)
         {
             float currentPosition = adjustedForZoomLevel ? getCursorPosition() + offsetValue / CameraZoomer.Instance.GetZoomFactor() : getCursorPosition() + offsetValue;
             // Steps are measured from where the drag started, not from the last poll. The cast
@@ -120,6 +120,10 @@ public class GUITumbler : MonoBehaviour
             {
                 currentNumber = newTumblerPosition;
                 SendMessageUpwards("TumblerValueChanged", new GUITumblerEvent(currentNumber, gameObject), SendMessageOptions.DontRequireReceiver);
+            }
+            if (!Input.GetMouseButton(0))
+            {
+                break;
             }
             // The position is sampled only every 0.3 s. A fast drag can therefore jump several
             // values in one change message.
