@@ -115,7 +115,7 @@ using UnityEngine;
 			// the local id.
 			foreach (AchievementSystem.ACHIEVEMENT_TYPE a in Enum.GetValues(typeof(AchievementSystem.ACHIEVEMENT_TYPE)))
 			{
-				if (local.Achievements.ContainsKey(a))
+				if (local.Achievements.ContainsKey(a) && !achievements.ContainsKey(a))
 				{
 					achievements.Add(a, new GameCenterAchievement(((int)a).ToString(), false, local.Achievements[a].completed, new DateTime(0), 0.0f));
 					achievementNames.Add(a, a.ToString());
