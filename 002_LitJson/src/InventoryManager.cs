@@ -22,6 +22,8 @@ public class InventoryManager : MonoBehaviour
 	public Transform objectRootMount;
 	private float maxOffsetAllowed;
 
+	private float arrowSpan;
+
 	private float currentInventoryOffset;
 
 	public GameObject leftArrowUp;
@@ -348,7 +350,11 @@ public class InventoryManager : MonoBehaviour
 		this.checkForDisablingObjects(single);
 		// The arrows and Update only run while the items are wider than the space between the
 		// arrows.
-		if (single > Mathf.Abs(this.leftArrow.collider.bounds.min.x - this.rightArrow.collider.bounds.max.x))
+		if (this.leftArrow.active && this.rightArrow.active)
+		{
+			this.arrowSpan = Mathf.Abs(this.leftArrow.collider.bounds.min.x - this.rightArrow.collider.bounds.max.x);
+		}
+		if (single > this.arrowSpan)
 		{
 			if (!base.enabled)
 			{
@@ -365,7 +371,7 @@ public class InventoryManager : MonoBehaviour
 		}
 		// Half the overflow on each side: items 10 wide between arrows 6 apart allow an offset of
 		// up to 2 either way.
-		this.maxOffsetAllowed = Mathf.Max(0f, single / 2f - Mathf.Abs(this.leftArrow.collider.bounds.min.x - this.rightArrow.collider.bounds.max.x) / 2f);
+		this.maxOffsetAllowed = Mathf.Max(0f, single / 2f - this.arrowSpan / 2f);
 		if (reserveAmount != 0f)
 		{
 			// A huge change is clamped to maxOffsetAllowed, so the bar scrolls fully to one end.
