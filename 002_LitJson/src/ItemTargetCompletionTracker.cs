@@ -56,7 +56,7 @@ public class ItemTargetCompletionTracker : MonoBehaviour {
 	{
 		// Fewer entries than listed targets means some slot never registered, and an empty puzzle
 		// never counts as solved.
-		if( complete.Count < targetArray.Length || complete.Count == 0)
+		if( complete.Count < System.Array.FindAll(targetArray, t => t != null).Length || complete.Count == 0)
 			return false;
 		
 		foreach(KeyValuePair<string, bool> kvp in complete)
