@@ -601,9 +601,8 @@ public class LetterPuzzle : VignetteRoot
 				List<int> incorrectIndices = new List<int>(puzzleSolution.Length);
 				for(int i = 0; i < puzzleSolution.Length; ++i)
 				{
-					// This comparison is case-sensitive, unlike isPuzzleFinished. A letter that
-					// differs only in case is treated as wrong here.
-					if (checkArray[i] != puzzleSolution[i])
+					// This comparison ignores case, like isPuzzleFinished.
+					if (char.ToUpper(checkArray[i]) != char.ToUpper(puzzleSolution[i]))
 					{
 						incorrectIndices.Add(i);
 					}
@@ -619,7 +618,7 @@ public class LetterPuzzle : VignetteRoot
 					int secondIndex = 0;
 					for(int i = 0; i < puzzleSolution.Length; ++i)
 					{
-						if (incorrectIndices.Contains(i) && puzzleSolution[i] == checkArray[firstIndex])
+						if (incorrectIndices.Contains(i) && char.ToUpper(puzzleSolution[i]) == char.ToUpper(checkArray[firstIndex]))
 						{
 							secondIndex = i;
 							break;
