@@ -206,10 +206,10 @@ public class MagnifierStateMachine
 		// 0.25.
 		float distance = upScreenPosition.y - screenPosition.y;
 
-		// LEFT grows only once the right probe is past the left edge (x below 0), so the whole
-		// probe span must leave the screen before it becomes positive.
-		pressureFactors[LEFT] = ( -rightScreenPosition.x ) / distance;
-		pressureFactors[RIGHT] = ( leftScreenPosition.x - cam.GetScreenWidth() ) / distance;
+		// LEFT grows once the left probe is past the left edge (x below 0), so it becomes positive
+		// while the magnifier itself is still on screen.
+		pressureFactors[LEFT] = ( -leftScreenPosition.x ) / distance;
+		pressureFactors[RIGHT] = ( rightScreenPosition.x - cam.GetScreenWidth() ) / distance;
 		pressureFactors[TOP] = ( upScreenPosition.y - cam.GetScreenHeight() ) / distance;
 		pressureFactors[BOTTOM] = ( -downScreenPosition.y ) / distance;
 
