@@ -148,7 +148,8 @@ public class MatchPairsObject : SceneObject
 		gameObject.SampleAnimation(MyAnimation.GetClip(FLOAT_ANIMATION), 0.0f);
 		
 		MyAnimation.Stop(FLOAT_ANIMATION);
-		SetDepth(transform.GetChild(0), 0.0f);
+		if(transform.childCount > 0)
+			SetDepth(transform.GetChild(0), 0.0f);
 	}
 	
 	private static void SetDepth(Transform transform, float depth)
