@@ -333,7 +333,7 @@ public class MatchPairsScene : SceneRoot
 
 
         // Then, we pick random items if needed until we have enough 
-        while (usedMatchPairItems.Count < maxPairsToFind || ((CheatSystem.Instance.GrindModeEnabled) && usedMatchPairItems.Count < allMatchPairsToFind.Count)) {
+        while ((usedMatchPairItems.Count < maxPairsToFind || CheatSystem.Instance.GrindModeEnabled) && usedMatchPairItems.Count < allMatchPairsToFind.Count) {
             KeyValuePair<string, Pair<MatchPairsObject, MatchPairsObject>> randomMatchPair = allMatchPairsToFind.ElementAt(Random.Range(0, allMatchPairsToFind.Count));
             if (!usedMatchPairItems.Contains(randomMatchPair.Key)) {
                 usedMatchPairItems.Add(randomMatchPair.Key);
