@@ -103,7 +103,7 @@ public class NY_PortVignette : VignetteRoot
 		}
 		
 		// if all the screws are out, change the state
-		if (allScrewsRemoved())
+		if (allScrewsRemoved() && vignetteState == NY_PortVignetteState.RemovingScrews)
 		{
 			setToPostScrewState();
 		}
@@ -267,13 +267,13 @@ public class NY_PortVignette : VignetteRoot
 			}
 			break;
 			
-		// Same look as BoxOpened; the coil object may already be gone here, hence the null check.
+		// Same look as BoxOpened but with the coil hidden; the coil object may already be gone here, hence the null check.
 		case NY_PortVignetteState.BioCoilRemoved:
 			lidClosed.SetActiveRecursively(false);
 			lidOpen.SetActiveRecursively(true);
 			if (bioCoil != null)
 			{
-				bioCoil.SetActiveRecursively(true);
+				bioCoil.SetActiveRecursively(false);
 			}
 			break;
 		}
