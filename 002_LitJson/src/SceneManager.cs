@@ -308,6 +308,7 @@ public class SceneManager : MonoBehaviour
 		}
 		
 		SceneRoot newScene = FindObjectOfType(typeof(SceneRoot)) as SceneRoot;
+		currentSceneRoot = newScene;
 		HUD hud = FindObjectOfType(typeof(HUD)) as HUD;
 		
 		// The root is toggled off and on around the camera reset so that its components start up
@@ -784,8 +785,8 @@ public class SceneManager : MonoBehaviour
 		else
 		{
 			Debug.Log("we are on the main menu, so quit the app");
-			// This path assumes currentSceneRoot is set, which happens only on the high-memory
-			// loader.
+			// This path assumes currentSceneRoot is set, which both loaders do once a scene has
+			// loaded.
 			if(currentSceneRoot.getCurrentVignette() != null)
 			{
 				Debug.Log("Oh there is a vignette open, we should close that");
