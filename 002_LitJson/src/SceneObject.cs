@@ -130,8 +130,9 @@ public abstract class SceneObject : HintObject
 		
 		// The component stays disabled until a flight starts, because Update dereferences frames,
 		// which is null before IOnStartFlying assigns it.
-		this.enabled = false;
-		isFlying = false;
+		if (!isFlying) {
+			this.enabled = false;
+		}
 		
 		if ( CheatSystem.Instance.ObjectBordersEnabled ) {
 			if ( renderer != null ) {
