@@ -14,6 +14,7 @@ public class SceneObjectMagnifier : Magnifier
 	private Transform originalMount;
 	private Vector3 originalPos;
 	private Vector3 originalRotation;
+	private Vector3 originalScale;
 
 	private List<GameObject> targetGameObjects;
 	private Collider targetCollider;
@@ -94,6 +95,7 @@ public class SceneObjectMagnifier : Magnifier
 		originalMount = heldItemTransform.parent;
 		originalPos = heldItemTransform.position;
 		originalRotation = heldItemTransform.eulerAngles;
+		originalScale = heldItemTransform.localScale;
 
 		heldItemTransform.parent = Mount;
 
@@ -155,8 +157,8 @@ public class SceneObjectMagnifier : Magnifier
 
 		HeldItem.transform.parent = originalMount;
 		HeldItem.transform.eulerAngles = originalRotation;
-		// Scale goes back to one, not to the value it had before Init.
-		HeldItem.transform.localScale = Vector3.one;
+		// Scale goes back to the value it had before Init.
+		HeldItem.transform.localScale = originalScale;
 
 		HeldItem.SendMessageUpwards( "OnSceneItemPutBack", HeldItem, SendMessageOptions.DontRequireReceiver );
 
