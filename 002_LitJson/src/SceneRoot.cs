@@ -195,12 +195,12 @@ public class SceneRoot : MonoBehaviour
 	
 	/// <summary>
 	/// GUI input stays off while waiting, so no second click can queue another open. With no
-	/// vignettes it breaks out early and GUI input is not turned back on.
+	/// vignettes it breaks out early after turning GUI input back on.
 	/// </summary>
 	IEnumerator _DelayedOpenVignette( Vignette vignette )
 	{
 		GUIController.Instance.IsActive = false;
-		if( vignettes.Count == 0 ) { yield break; }
+		if( vignettes.Count == 0 ) { GUIController.Instance.IsActive = true; yield break; }
 		// Polls every 0.1s until loadVignettes sets allVignettesLoaded.
 		while( !allVignettesLoaded ) { yield return new WaitForSeconds( 0.1f ); }		
 		OnShowVignette( vignette );
@@ -246,7 +246,7 @@ public class SceneRoot : MonoBehaviour
 		// Finds the VignetteRoot that was just loaded. This relies on earlier vignettes already
 		// being deactivated, because FindObjectOfType skips inactive objects.
 		VignetteRoot newVignette = FindObjectOfType(	typeof(VignetteRoot)	) as VignetteRoot;
-		if(newVignette == null) { Debug.LogError("Vignette " + vignette + " didn't load properly, we can't find a vignetteRoot for it"); }
+		if(newVignette == null) { Debug.LogError("Vignette " + vignette + " didn't load properly, we can't find a vignetteRoot for it"); yield break; }
 		
 		// Parks the vignette far along z, out of the scene camera's view, before it is
 		// deactivated.
