@@ -173,6 +173,9 @@ public class SceneState {
         return values;
     }
     string valuesCombined = this.getValue(key);
+    if (valuesCombined.Length == 0) {
+        return values;
+    }
     string[] ints = valuesCombined.Split(':');
     foreach(string s in ints) {
         values.Add(int.Parse(s));
