@@ -103,11 +103,10 @@ public class StateManager : MonoBehaviour {
   }
   
   /// <summary>
-  /// This keeps the key with a null value, so HasScene still returns true and GetScene returns null
-  /// afterwards.
+  /// This removes the key, so HasScene returns false and GetScene creates a fresh state afterwards.
   /// </summary>
   public void RemoveScene(string sceneName) {
-    sceneStates[sceneName] = null;
+    sceneStates.Remove(sceneName);
   }
   
   private void SaveInventory() {
