@@ -194,6 +194,9 @@ public class StrategyGuide : SceneRoot
             nextTexture == null || 
             previousTexture == null)
         {
+            previousTexture = null;
+            currentTexture = null;
+            nextTexture = null;
             StartCoroutine(LoadTexture(displayState,currentPageNumber));
             StartCoroutine(LoadTexture(displayState,getNextPageNumber()));
             StartCoroutine(LoadTexture(displayState,getPrevPageNumber()));
@@ -219,6 +222,9 @@ public class StrategyGuide : SceneRoot
 				nextTexture == null || 
 				previousTexture == null) 
         {
+            previousTexture = null;
+            currentTexture = null;
+            nextTexture = null;
             StartCoroutine(LoadTexture(displayState,currentPageNumber));
             StartCoroutine(LoadTexture(displayState,getNextPageNumber()));
             StartCoroutine(LoadTexture(displayState,getPrevPageNumber()));
