@@ -43,6 +43,7 @@ public class WheelButton : MonoBehaviour {
         if(wheelTransform==null){
             index = int.Parse(name.Replace("Wheel_btn", string.Empty));
             wheelTransform = GameObject.Find("Wheel" + index).transform;
+            pegParent = GameObject.Find("WheelsSpin").transform.Find(name);
         }
 
         if(constellationPuzzle==null){
