@@ -46,7 +46,7 @@ public class beach_Crate : SceneRoot
     private void OnItemMagnifierHit(ItemMagnifier.ItemMagnifierHit magnifierHit)
     {
         // Any held item, or a touch on the lid collider itself, opens the crate.
-        if (magnifierHit.item != null || BoxLid.name == magnifierHit.colliderName)
+        if (currentState == BeachCrateState.Closed && (magnifierHit.item != null || BoxLid.name == magnifierHit.colliderName))
         {
             AudioSource.PlayClipAtPoint(CrateOpenSound, Vector3.zero);
             currentState = BeachCrateState.Open;
