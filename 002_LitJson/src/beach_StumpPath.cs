@@ -69,8 +69,8 @@ public class beach_StumpPath : SceneRoot {
 	}
 
 	private void OnItemMagnifierHit(ItemMagnifier.ItemMagnifierHit magnifierHit) {
-		// Any item dropped on the magnifier, not only the key, opens the door.
-		if (magnifierHit.item != null || interacticeDoor.name == magnifierHit.colliderName) {
+		// Only an item dropped on the door opens it.
+		if (magnifierHit.item != null && interacticeDoor.name == magnifierHit.colliderName) {
 			SceneState.AddObject(OPENED_DOOR, "Y");		
 			AudioSource.PlayClipAtPoint(DoorOpenSound, Vector3.zero);	
 			SetDoor(true);
