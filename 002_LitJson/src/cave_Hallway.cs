@@ -70,6 +70,9 @@ public class cave_Hallway : SceneRoot {
 	}
 	
 	private void OnItemMagnifierHit( ItemMagnifier.ItemMagnifierHit magnifierHit ) {
+		if( this.SceneState.activeObjects.ContainsKey( cave_Hallway.WORM_WEB_STATE ) ) {
+			return;
+		}
 		// The state is saved before the coroutine starts, so leaving mid-sequence still counts the
 		// web as cleared on the next load.
 		this.SceneState.AddObject( cave_Hallway.WORM_WEB_STATE, "y" );
