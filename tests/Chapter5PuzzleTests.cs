@@ -124,7 +124,7 @@ public class Chapter5PuzzleTests : LaterPuzzleTest
 			game.tiles[i] = Add<MovableGamePiece>("tile" + (i + 1), Go("deck", root, 0, 2.5f));
 			game.tiles[i].gameObject.AddComponent<MeshRenderer>();
 			game.tiles[i].target = game.targets[i].collider;
-			Button("tile" + (i + 1), game.tiles[i].gameObject, 0, 0).AddComponent<RotatingGamePiece>().targetRotation = new Vector3(0, 0, 45);
+			Button("tile" + (i + 1), game.tiles[i].gameObject, 0, 0).AddComponent<RotatingGamePiece>().targetRotation = new Vector3(0, 0, 90);
 		}
 		return game;
 	}

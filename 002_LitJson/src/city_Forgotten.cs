@@ -342,6 +342,7 @@ public class city_Forgotten : SceneRoot
 		
 		rgp.transform.localPosition 	= pos;
 		rgp.OnRotate();
+		Save();
 		CheckWin( );
 		pressed							= false;
 		busy 							= false;
@@ -360,7 +361,7 @@ public class city_Forgotten : SceneRoot
         for (int i = 0; i < tileMounts.Length; i++)
         {
             //rotate to be random
-			tileObjects[i].transform.localEulerAngles = new Vector3( 0, 0, Random.Range( 0, 4 ) * 90 + 45 );
+			tileObjects[i].transform.localEulerAngles = new Vector3( 0, 0, Random.Range( 0, 4 ) * 90 );
 
             //find a mount, remove from the available list
             int randomMount = Random.Range( 0, mounts.Count );
