@@ -53,13 +53,13 @@ public class city_MainSt : SceneRoot
 
     private void OnItemMagnifierHit( ItemMagnifier.ItemMagnifierHit magnifierHit )
     {
-        if ( magnifierHit.colliderName == coinTarget.name )
+        if ( coinTarget != null && magnifierHit.colliderName == coinTarget.name )
         {
 			SceneState.AddObject( TOKEN_USED, "y" );
 			StartCoroutine( "PlayForgottenGame" );
+			// The coin target is destroyed only when the magnifier hits it.
+			Destroy( coinTarget );
         }
-        // The coin target is destroyed on any magnifier hit, even one that misses it.
-        Destroy( coinTarget );
 	}
 	
 	
