@@ -27,8 +27,8 @@ public class house_Explosion : VignetteRoot
 	}
 	
 	private void OnItemMagnifierHit(ItemMagnifier.ItemMagnifierHit magnifierHit) {
-		// Either condition starts the pour: any item used, or a hit on the object named like Pour.
-		if (magnifierHit.item != null || Pour.name == magnifierHit.colliderName) {
+		// The pour starts only when an item is used on the object named like Pour.
+		if (magnifierHit.item != null && Pour.name == magnifierHit.colliderName) {
 			StartPour();
 		}
 	}
