@@ -144,7 +144,7 @@ public class house_Lever : VignetteRoot
 	}
 	
 	private bool CheckWin() {
-		return index == 1;
+		return keyUsed && index == 1;
 	}
 	
 	private void OnAnimationFinish() {
