@@ -37,14 +37,16 @@ public class house_MadLab : SceneRoot
     protected override void OnSceneLoaded()
     {
         base.OnSceneLoaded();
-        SetState(GetStartState());
+        State startState = GetStartState();
 
         // The video is precached only for states that can still reach Movie; Puzzle and Leave
         // never play it.
-        if (currentState == State.Entering || currentState == State.Collecting || currentState == State.Movie)
+        if (startState == State.Entering || startState == State.Collecting || startState == State.Movie)
         {
             Bootloader.Instance.precacheVideo("house_madlab_delia");
         }
+
+        SetState(startState);
     }
 
     private State GetStartState()
