@@ -48,11 +48,11 @@ public class power_Penthouse : SceneRoot
 		base.OnSceneLoaded();
 		
 		State startState = GetStartState();
-		SetState(startState);
     
-    	// Preloads the video the loaded state will play next, so a resumed save can still play its
-    	// cutscene.
+    	// Preloads the video the loaded state plays or will play next, before SetState can start it,
+    	// so a resumed save can still play its cutscene.
     	precacheVideoForState(startState);
+		SetState(startState);
 		
 		// Only the Gideon confrontation uses its own ambience; every other state uses the general
 		// one.
@@ -185,14 +185,15 @@ public class power_Penthouse : SceneRoot
     {
         switch (nextState)
         {
+            case State.GideonIntro:
             case State.PutDeliaInPlane:
                 Bootloader.Instance.precacheVideo("end_gideonRises");        
                 break;
+            case State.GideonFall:
             case State.ZapGideon:
                 Bootloader.Instance.precacheVideo("end_gideonFalls");        
                 break;
-            // GideonIntro, GideonFall and Credits have no case here, because those states play a
-            // video that an earlier state preloaded.
+            // Credits has no case here, because it plays a video that the Leave state preloaded.
             case State.Leave:
                 Bootloader.Instance.precacheVideo("endgame_short");
                 break;
