@@ -116,6 +116,22 @@ public class Chapter3PuzzleTests : LaterPuzzleTest
 	}
 
 	[Fact]
+	public void TheCrankTurnedBeforeTheStagesAreSolvedLeavesTheDoorShut()
+	{
+		Start();
+		ConstellationPuzzle door = null;
+		Load(Scene.house_Door, () => door = BuildDoor());
+		Use("in_crank", door.gameObject, "crank_collider");
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 90, door.knob));
+		door.SendMessage("GUIKnobControlChanged", new GUIKnobControl.GUIKnobEvent(3, 0.3f, 90, 0, door.knob));
+		Engine.Run(2f);
+
+		Assert.False(door.puzzleCompleted);
+		Assert.False(door.openDoor.activeSelf);
+		Assert.False(Unlocked(AchievementSystem.ACHIEVEMENT_TYPE.STARS_ALIGNED));
+	}
+
+	[Fact]
 	public void TheDoorOpenedAfterTheIntercomWasPulledIsSavedOpen()
 	{
 		Start();
@@ -418,13 +434,33 @@ public class Chapter3PuzzleTests : LaterPuzzleTest
 		lever.drainWater.animations = new[] { new ImageAnimator.ImageAnimation { name = "water", frameCount = 18 } };
 	}
 
-	[Fact]
-	public void LeverDrainsTheWaterOnlyWithTheKeyTurnedToTheSecondPlace()
+	/// <summary>The walkway with the lever's close-up open.</summary>
+	static house_Lever OpenLever()
 	{
 		Start();
 		Engine.RegisterScene("house_Lever", BuildLever);
 		Load(Scene.house_Walkway, () => Root<SceneRoot>(Scene.house_Walkway, Vignette.house_Lever), Vignette.house_Lever);
-		house_Lever lever = (house_Lever)VignetteRoot.CurrentlyOpen;
+		return (house_Lever)VignetteRoot.CurrentlyOpen;
+	}
+
+	[Fact]
+	public void LeverPulledAtTheSecondPlaceWithoutTheKeyDrainsNothing()
+	{
+		house_Lever lever = OpenLever();
+		Vector2 dial = At(lever.dial);
+		Drag(dial, dial + new Vector2(0, 45), 0.1f, 0.4f);
+		Vector2 handle = At(lever.leverIdle);
+		Drag(handle, handle - new Vector2(0, 45), 0.1f, 0.4f);
+		Engine.Run(2f);
+
+		Assert.True(lever.leverIdle.activeSelf);
+		Assert.False(Saved("CHAPTER3").hasKey("WATER_DRAINED"));
+	}
+
+	[Fact]
+	public void LeverDrainsTheWaterOnlyWithTheKeyTurnedToTheSecondPlace()
+	{
+		house_Lever lever = OpenLever();
 		Use("in_walkwayKey", lever.gameObject);
 		Assert.True(lever.keyHole == null);
 		Assert.Equal("0", Saved(Scene.house_Walkway).getValue("KEY_INDEX"));

@@ -449,6 +449,19 @@ public class EndSequenceTests : StoryTest
 	}
 
 	[Fact]
+	public void APenthouseLeftDuringGideonsVideoPrecachesItBeforePlayingItAgain()
+	{
+		StartGame(true);
+		StateManager.Instance.GetScene("power_Penthouse").AddObject("SCENE_STATE_KEY", "GideonIntro");
+		Load(Scene.power_Penthouse, Penthouse);
+
+		string[] videoCalls = Device.Calls.Select(call => call.Method).Where(method => method.EndsWith("recacheVideo") || method.StartsWith("play")).ToArray();
+		Assert.Equal(new[] { "precacheVideo", "playPrecachedVideo" }, videoCalls.Take(2));
+		Assert.Equal("end_gideonRises_HD.mp4", Precached()[0]);
+		Assert.Equal("ZapGideon", Saved("power_Penthouse").getValue("SCENE_STATE_KEY"));
+	}
+
+	[Fact]
 	public void TheEndOfGameplayScreenPlaysItsVideoThenResetsProgressAndReturnsToTheMainMenu()
 	{
 		StartGame(true);
