@@ -40,10 +40,9 @@ public class ItemMagnifier : Magnifier
 		// Colliders of items and scene objects that accept the held item are gathered once here.
 		foreach (InventoryItem inventoryItem in InventoryManager.Instance.InventoryItems)
 		{
-			String[] str = inventoryItem.canCombineWithArr;
-			for (int i = 0; i < (int)str.Length; i++)
+			for (int i = 0; i < inventoryItem.canCombineWithArr.Length; i++)
 			{
-				if (str[i] == this.HeldItem.name)
+				if (inventoryItem.canCombineWithArr[i] == this.HeldItem.name)
 				{
 					this.inventoryItemColliders.Add(inventoryItem.collider);
 				}
@@ -51,7 +50,7 @@ public class ItemMagnifier : Magnifier
 		}
 		// Only objects present at the moment of grabbing are collected.
 		InteractiveObject[] interactiveObjectArray = UnityEngine.Object.FindObjectsOfType(typeof(InteractiveObject)) as InteractiveObject[];
-		for (int j = 0; j < (int)interactiveObjectArray.Length; j++)
+		for (int j = 0; j < interactiveObjectArray.Length; j++)
 		{
 			InteractiveObject interactiveObject = interactiveObjectArray[j];
 			if (interactiveObject.InteractsWith(this.HeldItem))
@@ -71,82 +70,80 @@ public class ItemMagnifier : Magnifier
 	{
 		if (this.HeldItem != null)
 		{
-			GameObject gameObject = null;
-			InventoryItem component = null;
+			InventoryItem targetItem = null;
 			// The HUD camera is checked first, so an inventory item under the finger takes
 			// priority over the scene behind it.
-			gameObject = this.CheckForObject(HUD.Instance.HUDCamera, ~(1 << LayerMask.NameToLayer("Text")));
-			if (gameObject != null)
+			GameObject hudObject = this.CheckForObject(HUD.Instance.HUDCamera, ~(1 << LayerMask.NameToLayer("Text")));
+			if (hudObject != null)
 			{
-				component = gameObject.GetComponent<InventoryItem>();
+				targetItem = hudObject.GetComponent<InventoryItem>();
 			}
-			if (component == null)
+			if (targetItem == null)
 			{
-				GameObject gameObject1 = null;
-				gameObject1 = this.CheckForObject(Camera.main, ~(1 << LayerMask.NameToLayer("Text")));
-				if (gameObject1 != null)
+				GameObject sceneObject = this.CheckForObject(Camera.main, ~(1 << LayerMask.NameToLayer("Text")));
+				if (sceneObject != null)
 				{
-					InteractiveObject interactiveObject = gameObject1.GetComponent<InteractiveObject>();
+					InteractiveObject hoveredObject = sceneObject.GetComponent<InteractiveObject>();
 					// Exit is sent for the previous object before Enter for the new one, so a
 					// receiver never sees two objects entered at once.
-					if (this.interactiveObject != null && this.interactiveObject != interactiveObject)
+					if (this.interactiveObject != null && this.interactiveObject != hoveredObject)
 					{
-						ItemMagnifier.ItemMagnifierHit itemMagnifierHit = new ItemMagnifier.ItemMagnifierHit();
-						itemMagnifierHit.item = this.inventoryItem;
-						itemMagnifierHit.colliderName = this.interactiveObject.name;
-						this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectExit", itemMagnifierHit, SendMessageOptions.DontRequireReceiver);
+						ItemMagnifier.ItemMagnifierHit exitHit = new ItemMagnifier.ItemMagnifierHit();
+						exitHit.item = this.inventoryItem;
+						exitHit.colliderName = this.interactiveObject.name;
+						this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectExit", exitHit, SendMessageOptions.DontRequireReceiver);
 						this.interactiveObject = null;
 					}
-					if (interactiveObject != null && interactiveObject != this.interactiveObject)
+					if (hoveredObject != null && hoveredObject != this.interactiveObject)
 					{
-						this.interactiveObject = interactiveObject;
-						ItemMagnifier.ItemMagnifierHit itemMagnifierHit1 = new ItemMagnifier.ItemMagnifierHit();
-						itemMagnifierHit1.item = this.inventoryItem;
-						itemMagnifierHit1.colliderName = this.interactiveObject.name;
-						this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectEnter", itemMagnifierHit1, SendMessageOptions.DontRequireReceiver);
+						this.interactiveObject = hoveredObject;
+						ItemMagnifier.ItemMagnifierHit enterHit = new ItemMagnifier.ItemMagnifierHit();
+						enterHit.item = this.inventoryItem;
+						enterHit.colliderName = this.interactiveObject.name;
+						this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectEnter", enterHit, SendMessageOptions.DontRequireReceiver);
 					}
 				}
-				else if (gameObject1 == null && this.interactiveObject != null)
+				else if (sceneObject == null && this.interactiveObject != null)
 				{
-					ItemMagnifier.ItemMagnifierHit itemMagnifierHit2 = new ItemMagnifier.ItemMagnifierHit();
-					itemMagnifierHit2.item = this.inventoryItem;
-					itemMagnifierHit2.colliderName = this.interactiveObject.name;
-					this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectExit", itemMagnifierHit2, SendMessageOptions.DontRequireReceiver);
+					ItemMagnifier.ItemMagnifierHit leaveHit = new ItemMagnifier.ItemMagnifierHit();
+					leaveHit.item = this.inventoryItem;
+					leaveHit.colliderName = this.interactiveObject.name;
+					this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectExit", leaveHit, SendMessageOptions.DontRequireReceiver);
 					this.interactiveObject = null;
 				}
 			}
-			bool flag = false;
+			bool combined = false;
 			// On release, an open hover is always closed first, whatever the drop does.
 			if (IsTouchUp())
 			{
 			    if (this.interactiveObject != null)
 			    {
-				    ItemMagnifier.ItemMagnifierHit itemMagnifierHit3 = new ItemMagnifier.ItemMagnifierHit();
-				    itemMagnifierHit3.item = this.inventoryItem;
-				    itemMagnifierHit3.colliderName = this.interactiveObject.name;
-				    this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectExit", itemMagnifierHit3, SendMessageOptions.DontRequireReceiver);
+				    ItemMagnifier.ItemMagnifierHit releaseHit = new ItemMagnifier.ItemMagnifierHit();
+				    releaseHit.item = this.inventoryItem;
+				    releaseHit.colliderName = this.interactiveObject.name;
+				    this.interactiveObject.transform.root.SendMessage("OnInteractiveObjectExit", releaseHit, SendMessageOptions.DontRequireReceiver);
 			    }
 			    // Text layer hits are a separate target, used only when no item or interactive
 			    // object is under the finger.
-			    GameObject gameObject2 = this.CheckForObject(Camera.main, 1 << LayerMask.NameToLayer("Text"));
-                if (component != null)
+			    GameObject textObject = this.CheckForObject(Camera.main, 1 << LayerMask.NameToLayer("Text"));
+                if (targetItem != null)
 			    {
 				    //we must be trying to combine items here if an inventory item was hit
-                    if (this.inventoryItem.HasCanCombine() && gameObject != null && component != null)
+                    if (this.inventoryItem.HasCanCombine() && hudObject != null && targetItem != null)
 				    {
-					    if (component.HasCanCombine())
+					    if (targetItem.HasCanCombine())
 					    {
-						    // flag true means the held copy becomes part of the combine result and
+						    // combined true means the held copy becomes part of the combine result and
 						    // must not fly back.
-						    flag = InventoryManager.Instance.Combine(this.inventoryItem, component);
+						    combined = InventoryManager.Instance.Combine(this.inventoryItem, targetItem);
 					    }
 				    }
 			    }
 			    else if (this.interactiveObject != null && !this.interactiveObject.disabled)
 			    {
-				    ItemMagnifier.ItemMagnifierHit itemMagnifierHit4 = new ItemMagnifier.ItemMagnifierHit();
-				    itemMagnifierHit4.item = this.inventoryItem;
-				    itemMagnifierHit4.colliderName = this.interactiveObject.name;
+				    ItemMagnifier.ItemMagnifierHit useHit = new ItemMagnifier.ItemMagnifierHit();
+				    useHit.item = this.inventoryItem;
+				    useHit.colliderName = this.interactiveObject.name;
 				    if (this.interactiveObject.InteractsWith(this.inventoryItem.gameObject))
 				    {
 					    // The component is destroyed so the object cannot be used again, but
@@ -155,13 +152,13 @@ public class ItemMagnifier : Magnifier
 					    UnityEngine.Object.Destroy(this.interactiveObject);
 					    if (this.currentSceneRoot)
 					    {
-						    this.currentSceneRoot.gameObject.SendMessage("OnItemMagnifierHit", itemMagnifierHit4, SendMessageOptions.DontRequireReceiver);
+						    this.currentSceneRoot.gameObject.SendMessage("OnItemMagnifierHit", useHit, SendMessageOptions.DontRequireReceiver);
 					    }
 					    if (this.currentVignette)
 					    {
-						    this.currentVignette.gameObject.SendMessage("OnItemMagnifierHit", itemMagnifierHit4, SendMessageOptions.DontRequireReceiver);
+						    this.currentVignette.gameObject.SendMessage("OnItemMagnifierHit", useHit, SendMessageOptions.DontRequireReceiver);
 					    }
-					    this.interactiveObject.SendMessage("OnItemMagnifierHit", itemMagnifierHit4, SendMessageOptions.DontRequireReceiver);
+					    this.interactiveObject.SendMessage("OnItemMagnifierHit", useHit, SendMessageOptions.DontRequireReceiver);
 					    if (this.interactiveObject.destroyAfterInteraction)
 					    {
 						    HUD.Instance.canScrollCamera = true;
@@ -172,16 +169,16 @@ public class ItemMagnifier : Magnifier
 					    }
 				    }
 			    }
-			    else if (gameObject2 != null)
+			    else if (textObject != null)
 			    {
-				    ItemMagnifier.ItemMagnifierHit itemMagnifierHit5 = new ItemMagnifier.ItemMagnifierHit();
-				    itemMagnifierHit5.item = this.inventoryItem;
-				    itemMagnifierHit5.colliderName = gameObject2.name;
-				    gameObject2.SendMessage("OnItemMagnifierHit", itemMagnifierHit5, SendMessageOptions.DontRequireReceiver);
+				    ItemMagnifier.ItemMagnifierHit textHit = new ItemMagnifier.ItemMagnifierHit();
+				    textHit.item = this.inventoryItem;
+				    textHit.colliderName = textObject.name;
+				    textObject.SendMessage("OnItemMagnifierHit", textHit, SendMessageOptions.DontRequireReceiver);
 			    }
 			    // Any drop that did not combine or consume the item sends it flying back into the
 			    // bar.
-			    if (!flag)
+			    if (!combined)
 			    {
 				    this.PutBack();
 			    }
@@ -192,9 +189,9 @@ public class ItemMagnifier : Magnifier
 			{
 				this.UpdatePosition();
 				// Combine feedback is only shown when both items have a combine entry.
-				if (component != null && this.inventoryItem.HasCanCombine() && component.HasCanCombine())
+				if (targetItem != null && this.inventoryItem.HasCanCombine() && targetItem.HasCanCombine())
 				{
-					this.SetState(this.inventoryItem.ItemCanCombineWith(component));
+					this.SetState(this.inventoryItem.ItemCanCombineWith(targetItem));
 				}
 				else if (this.interactiveObject == null || string.IsNullOrEmpty(this.interactiveObject.interactsWith) || this.interactiveObject.disabled)
 				{
@@ -239,7 +236,7 @@ public class ItemMagnifier : Magnifier
 	{
 		Ray ray = rayCamera.ScreenPointToRay(Input.mousePosition);
 		RaycastHit[] raycastHitArray = Physics.RaycastAll(ray, rayCamera.farClipPlane, layer);
-		for (int i = 0; i < (int)raycastHitArray.Length; i++)
+		for (int i = 0; i < raycastHitArray.Length; i++)
 		{
 			RaycastHit raycastHit = raycastHitArray[i];
 			InteractiveObject component = raycastHit.transform.GetComponent<InteractiveObject>();
