@@ -110,8 +110,8 @@ public class InventoryManager : MonoBehaviour
 	/// </summary>
 	private bool CheckCombine(InventoryItem itemA, InventoryItem itemB)
 	{
-        int num = Mathf.Min((int)itemA.canCombineWithArr.Length, (int)itemA.combinedItemArr.Length);
-		for (int i = 0; i < num; i++)
+        int pairCount = Mathf.Min(itemA.canCombineWithArr.Length, itemA.combinedItemArr.Length);
+		for (int i = 0; i < pairCount; i++)
 		{
 			// The first match wins; any later entry naming the same partner is never used.
 			if (!string.IsNullOrEmpty(itemA.combinedItemArr[i]) && !string.IsNullOrEmpty(itemA.canCombineWithArr[i]) && itemA.canCombineWithArr[i] == itemB.name)
@@ -178,7 +178,7 @@ public class InventoryManager : MonoBehaviour
 		StateManager.Instance.ResetInventory();
 		this.ReloadInventory();
         UnityEngine.Object[] objArray = Resources.LoadAll("Prefabs/Inventory/Chapter" + SceneManager.Instance.GetChapter());
-		for (int i = 0; i < (int)objArray.Length; i++)
+		for (int i = 0; i < objArray.Length; i++)
 		{
 			this.OnAddItem(objArray[i].name, false);
 		}
@@ -226,8 +226,8 @@ public class InventoryManager : MonoBehaviour
 	{
 		if (b.GetComponent<InventoryItem>())
 		{
-        	GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.magnifierPrefab);
-			gameObject.GetComponent<ItemMagnifier>().Init(b.gameObject);
+        	GameObject magnifier = (GameObject)UnityEngine.Object.Instantiate(this.magnifierPrefab);
+			magnifier.GetComponent<ItemMagnifier>().Init(b.gameObject);
 			// The item leaves the bar while held, but with save false it stays in saved state
 			// until used up.
 			this.RemoveItem(b.name, false);
@@ -251,19 +251,19 @@ public class InventoryManager : MonoBehaviour
 	/// </summary>
 	public UnityEngine.Vector3 reserveSpot(string objectName)
 	{
-		UnityEngine.Object @object = Resources.Load(string.Concat("Prefabs/Inventory/Chapter", SceneManager.Instance.GetChapter(), "/", objectName));
-		if (@object == null)
+		UnityEngine.Object prefab = Resources.Load(string.Concat("Prefabs/Inventory/Chapter", SceneManager.Instance.GetChapter(), "/", objectName));
+		if (prefab == null)
 		{
 			Debug.LogError(string.Concat("Could not find Prefabs/Inventory/Chapter", SceneManager.Instance.GetChapter(), "/", objectName));
 			return Vector3.zero;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(@object) as GameObject;
+		GameObject sizingCopy = UnityEngine.Object.Instantiate(prefab) as GameObject;
 		// The temporary copy is parked far off screen so it is not seen during the frame before it
 		// is destroyed.
-		gameObject.transform.position = new Vector3(1000000f, 0f, 0f);
+		sizingCopy.transform.position = new Vector3(1000000f, 0f, 0f);
 		// A non-zero reserve makes refreshItemDisplay scroll to the end, so the new slot is in
 		// view.
-		this.refreshItemDisplay(0f, gameObject.collider.bounds.size.x);
+		this.refreshItemDisplay(0f, sizingCopy.collider.bounds.size.x);
         InventoryItem inventoryItem = null;
 		// The last active item is used as the anchor; hidden items off the visible edges are
 		// skipped.
@@ -278,13 +278,12 @@ public class InventoryManager : MonoBehaviour
 		Vector3 position = this.objectRootMount.position;
 		if (inventoryItem != null)
 		{
-			Vector3 vector3 = inventoryItem.transform.position;
+			position = inventoryItem.transform.position;
 			// The new slot sits one width of the new item further along from that anchor on the x
 			// axis.
-			vector3.x -= gameObject.collider.bounds.size.x;
-			position = vector3;
+			position.x -= sizingCopy.collider.bounds.size.x;
 		}
-		UnityEngine.Object.Destroy(gameObject);
+		UnityEngine.Object.Destroy(sizingCopy);
 		return position;
 	}
 
@@ -331,30 +330,30 @@ public class InventoryManager : MonoBehaviour
 	/// </summary>
 	private void refreshItemDisplay(float change, float reserveAmount = 0f)
 	{
-		float single = reserveAmount;
+		float totalWidthOfObjects = reserveAmount;
 		foreach (InventoryItem inventoryItem in this.inventoryItems)
 		{
 			// Every item is turned on first so its collider bounds can be measured.
 			inventoryItem.gameObject.SetActiveRecursively(true);
-			single += inventoryItem.collider.bounds.size.x;
+			totalWidthOfObjects += inventoryItem.collider.bounds.size.x;
 		}
 		// Items are centred on the mount: with widths 2 and 4 the total is 6, start is -3, and
 		// local x comes out as 2 and -1.
-		float single1 = -single / 2f;
-		foreach (InventoryItem inventoryItem1 in this.inventoryItems)
+		float slotEdge = -totalWidthOfObjects / 2f;
+		foreach (InventoryItem inventoryItem in this.inventoryItems)
 		{
-			Collider collider = inventoryItem1.collider;
-			inventoryItem1.transform.localPosition = new Vector3(-single1 - collider.bounds.extents.x, 0f, 0f);
-			single1 += collider.bounds.size.x;
+			Collider collider = inventoryItem.collider;
+			inventoryItem.transform.localPosition = new Vector3(-slotEdge - collider.bounds.extents.x, 0f, 0f);
+			slotEdge += collider.bounds.size.x;
 		}
-		this.checkForDisablingObjects(single);
+		this.checkForDisablingObjects(totalWidthOfObjects);
 		// The arrows and Update only run while the items are wider than the space between the
 		// arrows.
 		if (this.leftArrow.active && this.rightArrow.active)
 		{
 			this.arrowSpan = Mathf.Abs(this.leftArrow.collider.bounds.min.x - this.rightArrow.collider.bounds.max.x);
 		}
-		if (single > this.arrowSpan)
+		if (totalWidthOfObjects > this.arrowSpan)
 		{
 			if (!base.enabled)
 			{
@@ -371,13 +370,13 @@ public class InventoryManager : MonoBehaviour
 		}
 		// Half the overflow on each side: items 10 wide between arrows 6 apart allow an offset of
 		// up to 2 either way.
-		this.maxOffsetAllowed = Mathf.Max(0f, single / 2f - this.arrowSpan / 2f);
+		this.maxOffsetAllowed = Mathf.Max(0f, totalWidthOfObjects / 2f - this.arrowSpan / 2f);
 		if (reserveAmount != 0f)
 		{
 			// A huge change is clamped to maxOffsetAllowed, so the bar scrolls fully to one end.
 			this.updateOffset(100000f);
 			// Run again because the scroll has moved items across the visible edges.
-			this.checkForDisablingObjects(single);
+			this.checkForDisablingObjects(totalWidthOfObjects);
 		}
 		else
 		{
@@ -424,23 +423,23 @@ public class InventoryManager : MonoBehaviour
 
 	private void addItem(string newName, bool save = false)
 	{
-		UnityEngine.Object @object = Resources.Load(string.Concat("Prefabs/Inventory/Chapter", SceneManager.Instance.GetChapter(), "/", newName));
-		if (@object == null)
+		UnityEngine.Object prefab = Resources.Load(string.Concat("Prefabs/Inventory/Chapter", SceneManager.Instance.GetChapter(), "/", newName));
+		if (prefab == null)
 		{
 			Debug.LogError(string.Concat("Could not find Prefabs/Inventory/Chapter", SceneManager.Instance.GetChapter(), "/", newName));
 		}
 		else
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(@object);
-			gameObject.transform.parent = this.objectRootMount;
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject newItem = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			newItem.transform.parent = this.objectRootMount;
+			newItem.transform.localEulerAngles = Vector3.zero;
+			newItem.transform.localScale = Vector3.one;
 			// The name is reset to the plain prefab name so lookups and combine entries match
 			// without the clone suffix.
-			gameObject.name = newName;
+			newItem.name = newName;
 			// Placed on the HUD layer so the HUD camera draws and raycasts it.
-			gameObject.layer = LayerMask.NameToLayer("HUD");
-			this.inventoryItems.Add(gameObject.GetComponent<InventoryItem>());
+			newItem.layer = LayerMask.NameToLayer("HUD");
+			this.inventoryItems.Add(newItem.GetComponent<InventoryItem>());
 			if (save)
             {
 				this.inventoryState.AddItem(newName);
