@@ -26,21 +26,21 @@ public class InteractiveObject : MonoBehaviour
 	/// </summary>
 	public bool InteractsWith(GameObject gameObject)
 	{
-		bool flag = false;
+		bool matches = false;
 		switch (this.matchType)
 		{
 			case InteractiveObject.InteractionMatch.StrictMatch:
 			{
-				flag = gameObject.name.Equals(this.interactsWith);
+				matches = gameObject.name.Equals(this.interactsWith);
 				break;
 			}
 			case InteractiveObject.InteractionMatch.StartsWith:
 			{
-				flag = gameObject.name.StartsWith(this.interactsWith);
+				matches = gameObject.name.StartsWith(this.interactsWith);
 				break;
 			}
 		}
-		return flag;
+		return matches;
 	}
 
 	public enum InteractionMatch

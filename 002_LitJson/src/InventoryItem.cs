@@ -15,10 +15,9 @@ public class InventoryItem : MonoBehaviour
 	/// </summary>
 	public bool HasCanCombine()
 	{
-		String[] str = this.canCombineWithArr;
-		for (int i = 0; i < (int)str.Length; i++)
+		for (int i = 0; i < this.canCombineWithArr.Length; i++)
 		{
-			if (!string.IsNullOrEmpty(str[i]))
+			if (!string.IsNullOrEmpty(this.canCombineWithArr[i]))
 			{
 				return true;
 			}
@@ -36,10 +35,9 @@ public class InventoryItem : MonoBehaviour
 		{
 			return false;
 		}
-		String[] str = this.canCombineWithArr;
-		for (int i = 0; i < (int)str.Length; i++)
+		for (int i = 0; i < this.canCombineWithArr.Length; i++)
 		{
-			if (str[i] == item.name)
+			if (this.canCombineWithArr[i] == item.name)
 			{
 				return true;
 			}
