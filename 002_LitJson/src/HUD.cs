@@ -702,8 +702,8 @@ public class HUD : MonoBehaviour
       if(!CheatSystem.Instance.UnlimitedHints) {
         hints--;
       } else {
-        // With UnlimitedHints on, the stored count is reset to 4 instead of going down.
-        hints = 4;
+        // With UnlimitedHints on, the stored count is reset to the default instead of going down.
+        hints = DEFAULT_HINTS_REMAINING;
       }
       // Reaching 0 plays the last-hint sound. Then SetNumHints, through UpdateHintDisplay, starts
       // the recharge.
