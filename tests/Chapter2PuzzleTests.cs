@@ -130,7 +130,7 @@ public class ElevatorKnobsTests : PuzzleTest
 		}
 		GUISliderControl slider = Touchable(go, "slider", 0, -250).AddComponent<GUISliderControl>();
 		slider.GetComponent<BoxCollider>().size = new Vector3(400, 60, 1);
-		slider.slideDirection = GUISliderControl.SlideDirection.LEFT_POSITIVE;
+		slider.slideDirection = GUISliderControl.SlideDirection.RIGHT_POSITIVE;
 		slider.maxDivisionValue = 9;
 		slider.sliderObject = Child(slider.gameObject, "arrow");
 		panel.slider = slider.gameObject;

@@ -202,6 +202,14 @@ public class TouchControlTests : GameTest
 		return At((float)(100 * System.Math.Cos(radians)), (float)(100 * System.Math.Sin(radians)));
 	}
 
+	/// <summary>The finger moves there for a single frame and is lifted there.</summary>
+	static void FlickAndLift(Vector2 point)
+	{
+		Input.SetTouches(new Touch(0, point, TouchPhase.Moved));
+		Engine.Frame();
+		LiftAt(point);
+	}
+
 	static int[] Divisions(Probe probe, string message)
 	{
 		return probe.All(message).Select(e => ((GUIKnobControl.GUIKnobEvent)e).newDivision).ToArray();
@@ -215,13 +223,34 @@ public class TouchControlTests : GameTest
 
 		Press(AtAngle(0));
 		MoveTo(AtAngle(100));
-		MoveTo(AtAngle(200));
-		Lift();
+		FlickAndLift(AtAngle(200));
 
 		Assert.Equal(new[] { 3, 6 }, Divisions(probe, "GUIKnobControlChanged"));
 		Assert.Equal(new[] { 6 }, Divisions(probe, "GUIKnobControlSet"));
 		Assert.Equal(200f, GameObject.Find("dial").transform.localEulerAngles.z, 1);
 		Assert.True(HUD.Instance.canScrollCamera);
+	}
+
+	[Theory]
+	[InlineData(GUIKnobControl.TurnDirection.CLOCKWISE_POSITIVE, GUIKnobControl.BoundingType.BOUND_TO_ARC, 180, 170, 200, 180)]
+	[InlineData(GUIKnobControl.TurnDirection.COUNTER_CLOCKWISE_POSITIVE, GUIKnobControl.BoundingType.WRAPPING_BOUND_TO_ARC, 90, -45, -110, 270)]
+	public void AKnobTurnedPastTheEndOfItsArcStopsAtThatEndOnItsLastDivision(GUIKnobControl.TurnDirection direction, GUIKnobControl.BoundingType bounding, float arc, float near, float past, float end)
+	{
+		SceneRoot puzzle = Puzzle(root =>
+		{
+			GUIKnobControl knob = Knob(root, GUIKnobControl.ResetType.NO_RESET);
+			knob.turnDireciton = direction;
+			knob.boundingType = bounding;
+			knob.arcSize = arc;
+		});
+
+		Press(AtAngle(0));
+		MoveTo(AtAngle(near));
+		MoveTo(AtAngle(past));
+		Lift();
+
+		Assert.Equal(new[] { 10 }, Divisions(puzzle.GetComponent<Probe>(), "GUIKnobControlSet"));
+		Assert.Equal(end, GameObject.Find("dial").transform.localEulerAngles.z, 1);
 	}
 
 	[Fact]
@@ -242,15 +271,18 @@ public class TouchControlTests : GameTest
 		Assert.Equal(set.newDegrees, GameObject.Find("dial").transform.localEulerAngles.z, 3);
 	}
 
-	[Fact]
-	public void ASliderReportsTheDivisionsItIsDraggedToAndSnapsToTheMiddleOfTheLast()
+	[Theory]
+	[InlineData(GUISliderControl.SlideDirection.UP_POSITIVE, 0, 1)]
+	[InlineData(GUISliderControl.SlideDirection.RIGHT_POSITIVE, 1, 0)]
+	[InlineData(GUISliderControl.SlideDirection.LEFT_POSITIVE, -1, 0)]
+	public void ASliderReportsTheDivisionsItIsDraggedToAndSnapsToTheMiddleOfTheLast(GUISliderControl.SlideDirection direction, float x, float y)
 	{
 		SceneRoot puzzle = Puzzle(root =>
 		{
 			GUISliderControl slider = Button<GUISliderControl>(root, "slider", new Vector3(0, 0, 10));
-			slider.GetComponent<BoxCollider>().size = new Vector3(100, 400, 1);
+			slider.GetComponent<BoxCollider>().size = new Vector3(x != 0 ? 400 : 100, y != 0 ? 400 : 100, 1);
 			slider.sliderObject = Child(slider.gameObject, "thumb");
-			slider.slideDirection = GUISliderControl.SlideDirection.UP_POSITIVE;
+			slider.slideDirection = direction;
 			slider.minDivisionValue = 0;
 			slider.maxDivisionValue = 9;
 			slider.slideDataType = GUISliderControl.SlideDataType.INTEGER;
@@ -258,17 +290,17 @@ public class TouchControlTests : GameTest
 		});
 		Probe probe = puzzle.GetComponent<Probe>();
 		Transform thumb = GameObject.Find("thumb").transform;
-		// Ten divisions of 40 from -200 to 200: the thumb starts in the middle of division 5.
-		Assert.Equal(20f, thumb.localPosition.y, 1);
+		// Ten divisions of 40 along the slide, -200 to 200: the thumb starts in the middle of
+		// division 5, and the last move lasts a single frame before the lift.
+		Assert.Equal(new Vector3(20 * x, 20 * y, 0), thumb.localPosition);
 
-		Press(At(0, 20));
-		MoveTo(At(0, -130));
-		MoveTo(At(0, 130));
-		Lift();
+		Press(At(20 * x, 20 * y));
+		MoveTo(At(-130 * x, -130 * y));
+		FlickAndLift(At(130 * x, 130 * y));
 
 		Assert.Equal(new[] { 1, 8 }, probe.All("SliderValueChanged").Select(e => ((GUISliderControl.GUISliderEvent<int>)e).newValue));
 		Assert.Equal(new[] { 8 }, probe.All("SliderValueSet").Select(e => ((GUISliderControl.GUISliderEvent<int>)e).newValue));
-		Assert.Equal(140f, thumb.localPosition.y, 1);
+		Assert.Equal(new Vector3(140 * x, 140 * y, 0), thumb.localPosition);
 	}
 
 	[Theory]

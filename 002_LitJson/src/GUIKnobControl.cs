@@ -209,8 +209,7 @@ public class GUIKnobControl : MonoBehaviour
 			currentDivisionValue = newDivision;
 			currentFrac = newFrac;
 			cachedKnobTransform.localEulerAngles = new Vector3(0,0,currentAngle);
-			// The drag is sampled about every 0.3 seconds, not every frame.
-			yield return new WaitForSeconds(0.3f);
+			yield return null;
 		}
 		endKnobChange();
 	}
@@ -401,9 +400,9 @@ public class GUIKnobControl : MonoBehaviour
 					// _arcSize..360 and the dead zone lies below it.
 					if (-a > -_arcSize) {
 						if (a > _arcSize/2 && a < endOfArcMidPoint) {
-							return 0;
-						}
 							return _arcSize;
+						}
+							return 0;
 					}
 					return a;
 				case BoundingType.BOUND_TO_ARC:
@@ -528,8 +527,7 @@ public class GUIKnobControl : MonoBehaviour
 	/// A <see cref="System.Int32"/>
 	/// </returns>
 	private int _getCurrentDivision() {
-		// Truncates toward zero. A fraction of exactly 1.0 gives maxDivisionValue + 1, since
-		// nothing clamps it here.
-		return ((int)(_getCurrentFrac()*numDivisions))+minDivisionValue;
+		// Truncates toward zero; a fraction of exactly 1.0 is held to maxDivisionValue.
+		return Mathf.Min(((int)(_getCurrentFrac()*numDivisions))+minDivisionValue, maxDivisionValue);
 	}
 }

@@ -169,16 +169,17 @@ public class GUISliderControl : MonoBehaviour
 	private float getSliderPosition() {
 		switch (slideDirection) {
 			case SlideDirection.LEFT_POSITIVE:
-				// The sign depends on direction: LEFT_POSITIVE and UP_POSITIVE return the raw
-				// local coordinate, RIGHT and DOWN the negated one. setSliderPosition negates the
-				// same way, so a value read here can be written back unchanged.
-				return cachedSliderTransform.localPosition.x;
+				// The sign depends on direction: RIGHT_POSITIVE and UP_POSITIVE return the raw
+				// local coordinate, LEFT and DOWN the one mirrored within the bounds.
+				// setSliderPosition mirrors the same way, so a value read here can be written back
+				// unchanged.
+				return minBounds + maxBounds - cachedSliderTransform.localPosition.x;
 			case SlideDirection.RIGHT_POSITIVE:
-				return -cachedSliderTransform.localPosition.x;
+				return cachedSliderTransform.localPosition.x;
 			case SlideDirection.UP_POSITIVE:
 				return cachedSliderTransform.localPosition.y;
 			case SlideDirection.DOWN_POSITIVE:
-				return -cachedSliderTransform.localPosition.y;
+				return minBounds + maxBounds - cachedSliderTransform.localPosition.y;
 		}
 		return 0;
 	}
@@ -194,18 +195,18 @@ public class GUISliderControl : MonoBehaviour
 		Vector3 newLocalPos = cachedSliderTransform.localPosition;
 		switch (slideDirection) {
 			case SlideDirection.LEFT_POSITIVE:
-				// For RIGHT and DOWN the clamp applies to the negated value, so the bounds hold in
+				// For LEFT and DOWN the clamp applies to the mirrored value, so the bounds hold in
 				// raw local coordinates in every direction.
-				newLocalPos.x = bound(newPosition);
+				newLocalPos.x = bound(minBounds + maxBounds - newPosition);
 				break;
 			case SlideDirection.RIGHT_POSITIVE:
-				newLocalPos.x = bound(-newPosition);
+				newLocalPos.x = bound(newPosition);
 				break;
 			case SlideDirection.UP_POSITIVE:
 				newLocalPos.y = bound(newPosition);
 				break;
 			case SlideDirection.DOWN_POSITIVE:
-				newLocalPos.y = bound(-newPosition);
+				newLocalPos.y = bound(minBounds + maxBounds - newPosition);
 				break;
 		}
 		cachedSliderTransform.localPosition = newLocalPos;
@@ -329,8 +330,7 @@ public class GUISliderControl : MonoBehaviour
 					SendMessageUpwards("SliderValueChanged",new GUISliderEvent<float>(currentFrac,gameObject),SendMessageOptions.DontRequireReceiver);
 				}			
 			}
-			// Position and events update about every 0.3 seconds during a drag.
-			yield return new WaitForSeconds(0.3f);
+			yield return null;
 		}
 		endSliderChange();
 	}
