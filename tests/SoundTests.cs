@@ -125,6 +125,59 @@ public class SoundTests : PlayTest
 	}
 
 	[Fact]
+	public void AStoryVideoLetsOneShotsAndTheEffectsPreviewRunToTheirEnd()
+	{
+		BootToMenu();
+		SoundManager sound = SoundManager.Instance;
+		sound.effectChangeSound = Clip("tick", 1);
+		sound.setEffectsVolume(0.4f);
+		AudioSource effect = sound.PlayClipAtPoint(Clip("crate", 1), Vector3.zero);
+
+		Bootloader.Instance.StartCoroutine(Bootloader.Instance.playPrecachedVideo());
+		Assert.True(Engine.RunUntil(() => Time.timeScale == 1f, 15f));
+		Engine.Run(2f);
+		sound.setEffectsVolume(0.5f);
+
+		Assert.True(effect == null);
+		Assert.Equal(new[] { "tick", "tick" }, AudioSource.PlayedAtPoint);
+	}
+
+	[Fact]
+	public void MusicMutedDuringAFadeStillFadesTheOldMusicOut()
+	{
+		BootToMenu();
+		AudioSource menuMusic = SoundManager.Instance.musicAudio;
+		Engine.RegisterScene("NY_port", Harbour);
+		SceneManager.Instance.OnLoadScene(Scene.NY_port, false, true);
+		Assert.True(Engine.RunUntil(() => SoundManager.Instance.musicAudio.clip.name == "harbour", 30f));
+
+		SoundManager.Instance.setMusicVolume(0f);
+		Engine.Run(10f);
+
+		Assert.Equal(0f, menuMusic.volume, 3);
+		Assert.Null(menuMusic.clip);
+	}
+
+	[Fact]
+	public void WithTheAmbienceClearedTheMusicLevelIsSavedAndMusicPlayedInTurnCrossFades()
+	{
+		BootToMenu();
+		SoundManager sound = SoundManager.Instance;
+		sound.SetAmbientSoundSet(null);
+		sound.setMusicVolume(0.4f);
+		Assert.Equal(0.4f, PlayerPrefs.GetFloat("musicVolume"), 3);
+
+		sound.playMusic(Clip("locker"));
+		AudioSource locker = sound.musicAudio;
+		sound.playMusic(Clip("fish"));
+		Engine.Run(2f);
+
+		Assert.Equal(0f, locker.volume, 3);
+		Assert.Equal("fish", sound.musicAudio.clip.name);
+		Assert.Equal(0.4f, sound.musicAudio.volume, 3);
+	}
+
+	[Fact]
 	public void OneShotsPlayAtTheirVolumeAndFadeOutOnTheNextSceneChange()
 	{
 		BootToMenu();

@@ -278,9 +278,9 @@ public class SoundManager : MonoBehaviour {
 		musicAudio.volume = v;
 		sweetenerAudioSource.volume = v;
 		ambientSoundSource.volume = v;
-		// Needs currentAmbientPlayer set; the current side of each pair changes, and the fades aim
-		// for it at the new level.
-		loopingAudioSource.volume = v * currentAmbientPlayer.instantLooperVolumeMod;
+		// The current side of each pair changes, and the fades aim for it at the new level; with no
+		// ambient set the looper is left unscaled.
+		loopingAudioSource.volume = v * (currentAmbientPlayer != null ? currentAmbientPlayer.instantLooperVolumeMod : 1f);
 		musicAudioATargetVolume = aIsCurrentMusicAudioSource ? v : 0f;
 		musicAudioBTargetVolume = aIsCurrentMusicAudioSource ? 0f : v;
 		sweetenerAudioSourceATargetVolume = aIsCurrentSweetenerAudioSource ? v : 0f;
@@ -326,7 +326,7 @@ public class SoundManager : MonoBehaviour {
 		{
 			// Only one cross-fade runs at a time; a running one reads the updated targets on its
 			// next step.
-			StartCoroutine(CrossFadeCoRoutine());
+			StartCoroutine("CrossFadeCoRoutine");
 		}
 
 	}
@@ -405,7 +405,10 @@ public class SoundManager : MonoBehaviour {
 
 	public void StopAmbientSounds()
 	{
-		StopAllCoroutines();
+		// Only the ambience's own loops stop; one-shots and the volume preview run on to their end.
+		StopCoroutine("CrossFadeCoRoutine");
+		StopCoroutine("playAmbientSounds");
+		StopCoroutine("playAmbientSweeteners");
 		isCrossFadeCoRoutineRunning = false;
 		musicAudioA.Stop ();
 		musicAudioB.Stop ();
@@ -537,8 +540,9 @@ public class SoundManager : MonoBehaviour {
 
 			// Step is a fixed share of the current music volume, so every fade takes about
 			// CHANGE_TOTAL_TIME whatever the level: 0.7 / (0.5 / 0.05) = 0.07 per 0.05 s step, ten
-			// steps from full to silent.
-			float generalStepSize = musicVolume/(CHANGE_TOTAL_TIME/CHANGE_STEP_TIME);
+			// steps from full to silent. Muted music steps as the lowest level, 0.05, so the fade
+			// still ends.
+			float generalStepSize = boundFloat(musicVolume, 0.05f, 1f)/(CHANGE_TOTAL_TIME/CHANGE_STEP_TIME);
 
 			if(modifyVolumeByOneStep(musicAudioA, musicAudioATargetVolume, generalStepSize))
 			{
@@ -572,12 +576,12 @@ public class SoundManager : MonoBehaviour {
 
 			// Looper steps are scaled by its volume modifier so it finishes with the others, but
 			// are held to at least 0.01 so a tiny modifier cannot stall the fade.
-			if(modifyVolumeByOneStep(loopingAudioSourceA, loopingAudioSourceATargetVolume, boundFloat(generalStepSize * currentAmbientPlayer.instantLooperVolumeMod, 0.01f, 1f)))
+			if(modifyVolumeByOneStep(loopingAudioSourceA, loopingAudioSourceATargetVolume, boundFloat(generalStepSize * (currentAmbientPlayer != null ? currentAmbientPlayer.instantLooperVolumeMod : 1f), 0.01f, 1f)))
 			{
 				needsToContinue = true;
 			}
 			
-			if(modifyVolumeByOneStep(loopingAudioSourceB, loopingAudioSourceBTargetVolume, boundFloat(generalStepSize * currentAmbientPlayer.instantLooperVolumeMod, 0.01f, 1f)))
+			if(modifyVolumeByOneStep(loopingAudioSourceB, loopingAudioSourceBTargetVolume, boundFloat(generalStepSize * (currentAmbientPlayer != null ? currentAmbientPlayer.instantLooperVolumeMod : 1f), 0.01f, 1f)))
 			{
 				needsToContinue = true;
 			}
