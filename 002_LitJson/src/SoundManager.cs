@@ -574,14 +574,16 @@ public class SoundManager : MonoBehaviour {
 				needsToContinue = true;
 			}
 
-			// Looper steps are scaled by its volume modifier so it finishes with the others, but
-			// are held to at least 0.01 so a tiny modifier cannot stall the fade.
-			if(modifyVolumeByOneStep(loopingAudioSourceA, loopingAudioSourceATargetVolume, boundFloat(generalStepSize * (currentAmbientPlayer != null ? currentAmbientPlayer.instantLooperVolumeMod : 1f), 0.01f, 1f)))
+			// Looper steps are scaled by its volume modifier (unscaled with no ambient set) so it
+			// finishes with the others, but are held to at least 0.01 so a tiny modifier cannot
+			// stall the fade.
+			float looperStepSize = boundFloat(generalStepSize * (currentAmbientPlayer != null ? currentAmbientPlayer.instantLooperVolumeMod : 1f), 0.01f, 1f);
+			if(modifyVolumeByOneStep(loopingAudioSourceA, loopingAudioSourceATargetVolume, looperStepSize))
 			{
 				needsToContinue = true;
 			}
 			
-			if(modifyVolumeByOneStep(loopingAudioSourceB, loopingAudioSourceBTargetVolume, boundFloat(generalStepSize * (currentAmbientPlayer != null ? currentAmbientPlayer.instantLooperVolumeMod : 1f), 0.01f, 1f)))
+			if(modifyVolumeByOneStep(loopingAudioSourceB, loopingAudioSourceBTargetVolume, looperStepSize))
 			{
 				needsToContinue = true;
 			}
